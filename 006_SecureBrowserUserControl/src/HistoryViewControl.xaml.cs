@@ -1,0 +1,122 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace SecureBrowserUserControl
+{
+    /// <summary>
+    /// HistoryViewControl.xaml の相互作用ロジック
+    /// </summary>
+    public partial class HistoryViewControl : AppContainerBase
+    {
+        /// <summary>
+        /// 足コンストラクタ
+        /// </summary>
+        public HistoryViewControl()
+        {
+            InitializeComponent();
+            this.AppTye = AppType.APP_HISTORY;
+        }
+
+        /// <summary>
+        /// ロードイベント
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void AppContainerBase_Loaded(object sender, RoutedEventArgs e)
+        {
+            // リソースからコンテキストメニュー取得
+            var menu = this.FindResource("textBlockMenu") as ContextMenu;
+            if ( menu != null ){
+                // A ContextMenu is not part of the visual tree and does not inherit DataContext.
+                // The shared menu resource is given this control's DataContext here so its
+                // bindings resolve.
+                menu.DataContext = this.DataContext;
+            }
+            this.dgHistory.Focus();
+        }
+
+        /// <summary>
+        /// 画面更新
+        /// </summary>
+        public override void GoRefresh()
+        {
+            base.GoRefresh();
+            // ViewModel取得
+            var vm = this.DataContext as HistoryViewViewModel;
+            if ( vm != null ){
+                vm.SetViewHistoryData();
+            }
+        }
+
+        /// <summary>
+        /// 現在のURLを取得
+        /// </summary>
+        /// <returns></returns>
+        public override string GetLocationUrl()
+        {
+            // A fixed name, not a web address, is returned as this view's location.
+            return "history";
+        }
+
+        /// <summary>
+        /// アプリケーションウィンドウ遷移
+        /// </summary>
+        /// <param name="url"></param>
+        public override void NavigateUrl(string url)
+        {
+            // ViewModel取得
+            var vm = this.DataContext as HistoryViewViewModel;
+            if ( vm != null ){
+                // OpenNewWebpage takes a TreeDataViewModel, so the URL is carried in its ItemUrl.
+                WpfCommonLib.TreeDataViewModel tdvm = new WpfCommonLib.TreeDataViewModel();
+                tdvm.ItemUrl = url;
+                vm.OpenNewWebpage(tdvm);
+            }
+        }
+
+        /// <summary>
+        /// ブックマークタイトルのコンテキストメニューClickイベント
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void title_ContextMenuOpening( object sender, ContextMenuEventArgs e )
+        {
+            // sender:TextBlock
+            var tb = sender as TextBlock;
+            if ( tb != null )
+            {
+                // All rows share one menu resource, so Edit (index 1, following the XAML order) is
+                // re-enabled on every opening before the check below may disable it again.
+                var cm = tb.ContextMenu;
+                if ( cm!=null )
+                {
+                    // メニュー：編集 をEnableにする
+                    var mi0 = cm.Items[1] as MenuItem;
+                    if ( mi0 != null ){
+                        mi0.IsEnabled = true;
+                    }
+                }
+
+                var path = tb.Tag as string;
+                // Tag holds the row's URL. Edit stays enabled when the URL cannot be parsed, and
+                // is disabled when its local path contains the quick access directory path.
+                if ( Uri.TryCreate( path, UriKind.RelativeOrAbsolute, out Uri uri ) )
+                {
+                    if (uri.LocalPath != null && uri.LocalPath.Contains( WpfCommonLib.GrobalSettingInfo.GetInstance().QuickAccessDirPath ))
+                    {
+                        if ( cm != null )
+                        {
+                            // メニュー：編集 をDisableにする
+                            var mi0 = cm.Items[1] as MenuItem;
+                            if ( mi0 != null ){
+                                mi0.IsEnabled = false;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace SecureBrowserUserControl
+{
+    /// <summary>
+    /// Upload target service variants.
+    /// </summary>
+    public enum UploadSite
+    {
+        FileZen,
+        FileZenS,
+        FileZenSN
+    }
+}
