@@ -29,11 +29,30 @@ namespace DWCTRLLib
             this.m_ConnectionPointContainer = (IConnectionPointContainer)RCWObject;
         }
         
+        ~_DDwCtrlEvents_EventProvider() {
+            this.Release();
+        }
+
         public void Dispose() {
-            this.Finalize();
-            // Suppressing after the explicit Finalize call keeps the finalizer from running again
+            this.Release();
+            // Suppressing after the explicit release keeps the finalizer from running again
             // on collection.
             GC.SuppressFinalize(this);
+        }
+
+        private void Release() {
+            try {
+                if (this.m_ConnectionPoint != null) {
+                    foreach (_DDwCtrlEvents_SinkHelper sink in this.m_aEventSinkHelpers) {
+                        this.m_ConnectionPoint.Unadvise(sink.m_dwCookie);
+                    }
+                    Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                    this.m_ConnectionPoint = null;
+                    this.m_aEventSinkHelpers = null;
+                }
+            }
+            catch (Exception) {
+            }
         }
     }
 
