@@ -85,7 +85,7 @@ namespace SOControlUI
                 return;
             string right = rightListItems[idxRight].ItemFormat;
             if (firstOption.IsChecked == true)
-                right += "#,##";
+                right = "#,##" + right;
             if (secondOption.IsChecked == true)
                 right += "E+00";
             NumberItem left = leftListItems[idxLeft];
