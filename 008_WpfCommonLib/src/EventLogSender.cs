@@ -143,7 +143,18 @@ namespace WpfCommonLib
             ClipBoad = 4,
             Login = 5,
             Rdp = 6,
-            Web = 7
+            Web = 7,
+            WEB = Web
+        }
+
+        /// <summary>
+        /// Sub IDs passed as logCode, cast to uint by the callers.
+        /// </summary>
+        public enum EventId : uint
+        {
+            WEBACCESS = LOGCLIENT_WEB_WEBACCESS,
+            RENAMEDIRECTORY = LOGCLIENT_FOLDER_RENAME,
+            DELETEDIRECTORY = LOGCLIENT_FOLDER_DELETE
         }
     }
 }

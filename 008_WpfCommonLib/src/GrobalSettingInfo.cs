@@ -5,7 +5,7 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using System.Runtime.CompilerServices;
-using SSGPolicy.SsgInfo;
+using static WpfCommonLib.SSGPolicy.SsgInfo;
 using System.Diagnostics;
 
 namespace WpfCommonLib
@@ -802,6 +802,10 @@ namespace WpfCommonLib
         /// レンダリングバージョン
         /// </summary>
         public int IeRenderingVersion { get; set; }
+        /// <summary>
+        /// 互換表示サイトリスト
+        /// </summary>
+        public System.Collections.Specialized.StringCollection ComatibleSiteList { get; set; }
         /// <summary>
         /// ダミー文字列
         /// </summary>

@@ -27,6 +27,10 @@ namespace WpfCommonLib
 		public static Int32 maxLogAge { set; get; }
 		public static Int32 queueSize { set; get; }
 		public static Boolean isOutLog { get; set; }
+		/// <summary>
+		/// When true, each written entry also goes to the sandbox's debug log (TrayUtil).
+		/// </summary>
+		public Boolean UseSandBoxLog { get; set; }
 
 		private static string ProcId = "-";
 
@@ -227,10 +231,22 @@ namespace WpfCommonLib
 							{
 								Directory.CreateDirectory(fileDir);
 							}
+							String line = string.Format(@"{0} {1} ({2}) [{3}][{4}({5})] {6}", outLog.LogDate, outLog.LogTime, ProcId, outLog.Level, outLog.Method, outLog.Line, outLog.Message);
 							using (FileStream fs = File.Open(logFileFullPath, FileMode.Append, FileAccess.Write))
 							using (StreamWriter writer = new StreamWriter(fs))
 							{
-								writer.WriteLine(string.Format(@"{0} {1} ({2}) [{3}][{4}({5})] {6}", outLog.LogDate, outLog.LogTime, ProcId, outLog.Level, outLog.Method, outLog.Line, outLog.Message));
+								writer.WriteLine(line);
+							}
+							if (UseSandBoxLog)
+							{
+								// A missing TrayUtil.dll must not stop the file log.
+								try
+								{
+									TrayPluginWrapper.OutputDebugLog(line);
+								}
+								catch
+								{
+								}
 							}
 						}
 					}

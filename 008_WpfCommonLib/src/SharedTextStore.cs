@@ -24,7 +24,8 @@ namespace WpfCommonLib
         public enum SharedState
         {
             Empty = 0,
-            Set = 1
+            Set = 1,
+            Ready = Set
         }
 
         // AES/HMAC 사이즈

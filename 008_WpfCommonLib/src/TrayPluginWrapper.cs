@@ -18,6 +18,21 @@ namespace WpfCommonLib
         public const int TRAYPLUGIN_MODE_WRAPPINGBOX = 1;
         public const int TRAYPLUGIN_MODE_unknown = -1;
 
+        /// <summary>
+        /// Win32 error that RunProgram returns when the program may not be started.
+        /// </summary>
+        public const int ERROR_ACCESS_DENIED = 5;
+
+        /// <summary>
+        /// Result codes of the ssbauth calls (values as in GrobalSettingInfo.SSBAUTH_*).
+        /// </summary>
+        public enum SSBERR : uint
+        {
+            ERROR_SUCCESS = GrobalSettingInfo.SSBAUTH_SUCCESS,
+            SSBAUTH_ERR_UNTRUSTED_ROOT_SRV = GrobalSettingInfo.SSBAUTH_UNTRUSTED_ROOT_SRV,
+            SSBAUTH_ERR_BUFFER_SHORT = GrobalSettingInfo.SSBAUTH_INFO_BUFFER_SHORT
+        }
+
         [DllImport("kernel32.dll")]
         static extern bool ProcessIdToSessionId(uint dwProcessId, out uint pSessionId);
 
@@ -85,6 +100,17 @@ namespace WpfCommonLib
 
         [DllImport("TrayPlugin.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true, CharSet = CharSet.Unicode)]
         static extern uint TRAYPLUGIN_RunProgram(bool isLogon, bool isAdmin, [MarshalAs(UnmanagedType.LPWStr)] string path);
+
+        // The two checks return true on failure; the answer is in the out parameter.
+        [DllImport("TrayPlugin.dll", EntryPoint = "TRAYPLUGIN_IsBuiltInAccount", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+        public static extern bool IsBuiltInAccount(uint SessionID, out bool pIsBuiltIn);
+
+        [DllImport("TrayPlugin.dll", EntryPoint = "TRAYPLUGIN_ILIsHigh", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+        public static extern bool ILIsHigh(uint ProcessID, out bool pIsHigh);
+
+        // Starts the command line at medium integrity; returns 0 or a Win32 error code.
+        [DllImport("TrayPlugin.dll", EntryPoint = "TRAYPLUGIN_RunProgram_Medium", CallingConvention = CallingConvention.StdCall, SetLastError = true, CharSet = CharSet.Unicode)]
+        public static extern uint RunProgram_Medium([MarshalAs(UnmanagedType.LPWStr)] string commandLine);
 
         [DllImport("TrayPlugin.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true, CharSet = CharSet.Unicode)]
         static extern bool TRAYPLUGIN_GetStartProgramViewNameLength(string path, out uint length);

@@ -1,4 +1,5 @@
 // ReSharper disable InconsistentNaming
+using System.Runtime.InteropServices;
 
 namespace WpfCommonLib
 {
@@ -29,6 +30,23 @@ namespace WpfCommonLib
         STATURL_QUERYFLAG_NOURL = 0x00020000,
         STATURL_QUERYFLAG_NOTITLE = 0x00040000,
         STATURL_QUERYFLAG_TOPLEVEL = 0x00080000
+    }
+
+    /// <summary>
+    /// One entry of the URL history (IUrlHistoryStg), as the native side lays it out.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct STATURL
+    {
+        public uint cbSize;
+        [MarshalAs(UnmanagedType.LPWStr)]
+        public string pwcsUrl;
+        [MarshalAs(UnmanagedType.LPWStr)]
+        public string pwcsTitle;
+        public FILETIME ftLastVisited;
+        public FILETIME ftLastUpdated;
+        public FILETIME ftExpires;
+        public STATURLFLAGS dwFlags;
     }
 
     public struct UUID
