@@ -15,6 +15,15 @@ namespace SecureBrowserUserControl
         /// Blank and init sit apart at 98 and 99, so new app kinds can take 8 upward.
         /// </summary>
         APP_BLANK = 98,
-        APP_INIT = 99
+        APP_INIT = 99,
+
+        /// <summary>
+        /// Names the apps use for the values above.
+        /// </summary>
+        Browser = APP_BROWSER, WebBrowser = APP_BROWSER, Web = APP_BROWSER, web = APP_BROWSER, WebPage = APP_BROWSER,
+        Windows = APP_BROWSER, Pdf = APP_BROWSER,
+        History = APP_HISTORY,
+        FileView = APP_VIEWER, FileViewer = APP_VIEWER, file_viewer = APP_VIEWER, VirtualLocalFile = APP_VIEWER,
+        Placeholder = APP_BLANK, BLANK = APP_BLANK
     }
 }

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Runtime.InteropServices;
-using WpfCommonLib.WebBrowserAPI;
+using static WpfCommonLib.WebBrowserAPI;
 using System.IO;
 using System.Runtime.InteropServices.ComTypes;
 using System.Web;

@@ -96,6 +96,13 @@ namespace SecureBrowserUserControl
 			TabNo      = no;
 		}
 
+		/// <summary>
+		/// For text that belongs to no tab: TabNo is -1.
+		/// </summary>
+		public StatusTextChangedEventArgs( string text ) : this( text , -1 )
+		{
+		}
+
 		~StatusTextChangedEventArgs()
 		{
 			StatusText = null;

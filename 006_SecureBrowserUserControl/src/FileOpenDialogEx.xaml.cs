@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Interop;
@@ -542,6 +543,17 @@ namespace SecureBrowserUserControl
                 }
             }
         }
+
+        // The row buttons, the bookmark tree and the order buttons go to the view model.
+        private void OpenButtonClick(object sender, RoutedEventArgs e) => (DataContext as DownloadedFileViewModel)?.OpenButtonClick(sender, e);
+
+        private void CancelButtonClick(object sender, RoutedEventArgs e) => (DataContext as DownloadedFileViewModel)?.CancelButtonClick(sender, e);
+
+        private void BookmarkSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e) => (DataContext as DownloadedFileViewModel)?.BookmarkSelectedItemChanged(sender, e);
+
+        private void UpButtonClick(object sender, RoutedEventArgs e) => (DataContext as DownloadedFileViewModel)?.UpButtonClick(sender, e);
+
+        private void DownButtonClick(object sender, RoutedEventArgs e) => (DataContext as DownloadedFileViewModel)?.DownButtonClick(sender, e);
 
         private void miDlCancel_Click(object sender, RoutedEventArgs e)
         {

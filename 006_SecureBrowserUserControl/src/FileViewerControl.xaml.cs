@@ -629,6 +629,35 @@ namespace SecureBrowserUserControl
             }
         }
 
+        // The toolbar goes to the view model, which pages, zooms, searches and prints.
+        private FileViewerViewModel? ViewModel => DataContext as FileViewerViewModel;
+
+        private void PrintButtonClick(object sender, RoutedEventArgs e) => ViewModel?.PrintButtonClick(sender, e);
+
+        private void OutlineButtonClick(object sender, RoutedEventArgs e) => ViewModel?.OutlineButtonClick(sender, e);
+
+        private void PrevPageButtonClick(object sender, RoutedEventArgs e) => ViewModel?.PrevPageButtonClick(sender, e);
+
+        private void NextPageButtonClick(object sender, RoutedEventArgs e) => ViewModel?.NextPageButtonClick(sender, e);
+
+        private void ControlPageKeyDown(object sender, System.Windows.Input.KeyEventArgs e) => ViewModel?.ControlPageKeyDown(sender, e);
+
+        private void CurrentPageLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e) => ViewModel?.CurrentPageLostKeyboardFocus(sender, e);
+
+        private void ZoomOutButtonClick(object sender, RoutedEventArgs e) => ViewModel?.ZoomOutButtonClick(sender, e);
+
+        private void ZoomInButtonClick(object sender, RoutedEventArgs e) => ViewModel?.ZoomInButtonClick(sender, e);
+
+        private void FitWidthButtonClick(object sender, RoutedEventArgs e) => ViewModel?.FitWidthButtonClick(sender, e);
+
+        private void FitPageButtonClick(object sender, RoutedEventArgs e) => ViewModel?.FitPageButtonClick(sender, e);
+
+        private void SearchBoxKeyDown(object sender, System.Windows.Input.KeyEventArgs e) => ViewModel?.SearchBoxKeyDown(sender, e);
+
+        private void PrevSearchButtonClick(object sender, RoutedEventArgs e) => ViewModel?.PrevSearchButtonClick(sender, e);
+
+        private void NextSearchButtonClick(object sender, RoutedEventArgs e) => ViewModel?.NextSearchButtonClick(sender, e);
+
         /// <summary>
         /// ArtifexViewerが記述されているwebページを開こうとしたときにコールバックを受ける関数
         /// </summary>

@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using static WpfCommonLib.SoundLib;
 using System.Diagnostics;
 using System.IO;
 using Application = System.Windows.Application;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace SecureBrowserUserControl
 {
@@ -36,6 +37,26 @@ namespace SecureBrowserUserControl
             }
             this.dgHistory.Focus();
         }
+
+        // The row titles, the context menu and the keys go to the view model, which opens the
+        // entries and sets the status text.
+        private HistoryViewViewModel ViewModel => DataContext as HistoryViewViewModel;
+
+        private void TitleMouseLeftButtonDown(object sender, MouseButtonEventArgs e) => ViewModel?.TitleMouseLeftButtonDown(sender, e);
+
+        private void TitleMouseLeftButtonUp(object sender, MouseButtonEventArgs e) => ViewModel?.TitleMouseLeftButtonUp(sender, e);
+
+        private void TitleMouseEnter(object sender, MouseEventArgs e) => ViewModel?.TitleMouseEnter(sender, e);
+
+        private void TitleMouseLeave(object sender, MouseEventArgs e) => ViewModel?.TitleMouseLeave(sender, e);
+
+        private void HistoryViewKeyDown(object sender, KeyEventArgs e) => ViewModel?.HistoryViewKeyDown(sender, e);
+
+        private void OpenNewTabClick(object sender, RoutedEventArgs e) => ViewModel?.OpenNewTabClick(sender, e);
+
+        private void OpenNewWindowClick(object sender, RoutedEventArgs e) => ViewModel?.OpenNewWindowClick(sender, e);
+
+        private void CopyUrlClick(object sender, RoutedEventArgs e) => ViewModel?.CopyUrlClick(sender, e);
 
         /// <summary>
         /// 画面更新
@@ -87,12 +108,12 @@ namespace SecureBrowserUserControl
             var tb = sender as TextBlock;
             if ( tb != null )
             {
-                // All rows share one menu resource, so Edit (index 1, following the XAML order) is
-                // re-enabled on every opening before the check below may disable it again.
+                // All rows share one menu resource, so "open in new window" (index 1, following the
+                // XAML order) is re-enabled on every opening before the check below may disable it again.
                 var cm = tb.ContextMenu;
                 if ( cm!=null )
                 {
-                    // メニュー：編集 をEnableにする
+                    // メニュー：新しいウィンドウで開く をEnableにする
                     var mi0 = cm.Items[1] as MenuItem;
                     if ( mi0 != null ){
                         mi0.IsEnabled = true;
@@ -100,7 +121,7 @@ namespace SecureBrowserUserControl
                 }
 
                 var path = tb.Tag as string;
-                // Tag holds the row's URL. Edit stays enabled when the URL cannot be parsed, and
+                // Tag holds the row's URL. The item stays enabled when the URL cannot be parsed, and
                 // is disabled when its local path contains the quick access directory path.
                 if ( Uri.TryCreate( path, UriKind.RelativeOrAbsolute, out Uri uri ) )
                 {
@@ -108,7 +129,7 @@ namespace SecureBrowserUserControl
                     {
                         if ( cm != null )
                         {
-                            // メニュー：編集 をDisableにする
+                            // メニュー：新しいウィンドウで開く をDisableにする
                             var mi0 = cm.Items[1] as MenuItem;
                             if ( mi0 != null ){
                                 mi0.IsEnabled = false;

@@ -8,6 +8,8 @@ namespace SecureBrowserUserControl
         ADD,
         EDIT,
         DELETE,
-        ALLDEL
+        ALLDEL,
+        HistoryDelete = DELETE,
+        HistoryDeleteAll = ALLDEL
     }
 }

@@ -44,6 +44,25 @@ namespace SecureBrowserUserControl
             InitializeComponent();
         }
 
+        // The buttons, keys and closing go to the view model, which edits the list and closes the dialog.
+        private QuickAccessCustomizeViewModel ViewModel => DataContext as QuickAccessCustomizeViewModel;
+
+        private void UpButtonClick(object sender, RoutedEventArgs e) => ViewModel?.UpButtonClick(sender, e);
+
+        private void DownButtonClick(object sender, RoutedEventArgs e) => ViewModel?.DownButtonClick(sender, e);
+
+        private void AddDelButtonClick(object sender, RoutedEventArgs e) => ViewModel?.AddDelButtonClick(sender, e);
+
+        private void ResetButtonClick(object sender, RoutedEventArgs e) => ViewModel?.ResetButtonClick(sender, e);
+
+        private void OkButtonClick(object sender, RoutedEventArgs e) => ViewModel?.OkButtonClick(sender, e);
+
+        private void CancelButtonClick(object sender, RoutedEventArgs e) => ViewModel?.CancelButtonClick(sender, e);
+
+        private void WindowKeyDown(object sender, KeyEventArgs e) => ViewModel?.WindowKeyDown(sender, e);
+
+        private void DialogClosing(object sender, System.ComponentModel.CancelEventArgs e) => ViewModel?.DialogClosing(sender, e);
+
         private void dgQuickAccessRow_MouseDown(object sender, MouseButtonEventArgs e)
         {
             DataGridRow obj = sender as DataGridRow;

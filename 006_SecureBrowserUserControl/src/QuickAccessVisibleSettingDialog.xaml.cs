@@ -21,6 +21,13 @@ namespace SecureBrowserUserControl
 
         }
 
+        // OK, Cancel and the Enter/Escape keys go to the view model, which closes the dialog.
+        private void OkButtonClick(object sender, RoutedEventArgs e) => (DataContext as QuickAccessVisibleSettingViewModel)?.OkButtonClick(sender, e);
+
+        private void CancelButtonClick(object sender, RoutedEventArgs e) => (DataContext as QuickAccessVisibleSettingViewModel)?.CancelButtonClick(sender, e);
+
+        private void WindowKeyDown(object sender, System.Windows.Input.KeyEventArgs e) => (DataContext as QuickAccessVisibleSettingViewModel)?.WindowKeyDown(sender, e);
+
         public void SetDefaultBookmarkItem(List<QuickAccessDataViewModel> list)
         {
             foreach (var item in list)

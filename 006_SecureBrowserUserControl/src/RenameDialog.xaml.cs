@@ -49,6 +49,13 @@ namespace SecureBrowserUserControl
 
         }
 
+        // The buttons and keys go to the view model, which checks the name and closes the dialog.
+        private void OkClick(object sender, RoutedEventArgs e) => (DataContext as RenameDialogViewModel)?.OkClick(sender, e);
+
+        private void CancelClick(object sender, RoutedEventArgs e) => (DataContext as RenameDialogViewModel)?.CancelClick(sender, e);
+
+        private void WindowBase_KeyDown(object sender, System.Windows.Input.KeyEventArgs e) => (DataContext as RenameDialogViewModel)?.KeyDown(sender, e);
+
         public void SetItemLabel(string label)
         {
             if (!string.IsNullOrWhiteSpace(label))

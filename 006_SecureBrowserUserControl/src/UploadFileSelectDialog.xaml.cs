@@ -276,6 +276,18 @@ namespace SecureBrowserUserControl
             }
         }
 
+        // The buttons and the folder trees go to the view model, which lists the folder's files and
+        // closes the dialog with the choice.
+        private UploadFileSelectDialogViewModel ViewModel => DataContext as UploadFileSelectDialogViewModel;
+
+        private void OpenButtonClick(object sender, RoutedEventArgs e) => ViewModel?.OpenButtonClick(sender, e);
+
+        private void CancelButtonClick(object sender, RoutedEventArgs e) => ViewModel?.CancelButtonClick(sender, e);
+
+        private void DownloadFileSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e) => ViewModel?.DownloadFileSelectedItemChanged(sender, e);
+
+        private void LocalFileSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e) => ViewModel?.LocalFileSelectedItemChanged(sender, e);
+
         private void Button_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Runs in the Preview phase, so the folder is set to stay expanded before the button's

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using WpfCommonLib;
-using WpfCommonLib.WebBrowserAPI;
+using static WpfCommonLib.WebBrowserAPI;
 
 
 namespace SecureBrowserUserControl
@@ -136,6 +136,14 @@ namespace SecureBrowserUserControl
             GetDownloadFileList(DownLoadRootItem);
             // When isBoth is true, the local folder browser is shown next to the download folder.
             LocalFileVisible = isBoth;
+            if (isBoth)
+            {
+                // The local tree starts with the computer's drives; a drive's folders load when it
+                // is selected.
+                DownloadItemViewModel LocalRootItem = new DownloadItemViewModel();
+                GetLocalDriveList(LocalRootItem);
+                LocalFileList = LocalRootItem.Children;
+            }
 
             // The root gets an expander only when the download folder holds a subfolder.
             DownloadItemViewModel item = DownLoadRootItem.Children.FirstOrDefault(p => p.IsDirectory == true);
@@ -176,6 +184,12 @@ namespace SecureBrowserUserControl
             DwonloadFileList.Add(DownLoadRootItem);
             GetDownloadFileList(DownLoadRootItem);
             LocalFileVisible = isBoth;
+            if (isBoth)
+            {
+                DownloadItemViewModel LocalRootItem = new DownloadItemViewModel();
+                GetLocalDriveList(LocalRootItem);
+                LocalFileList = LocalRootItem.Children;
+            }
 
             DownloadItemViewModel item = DownLoadRootItem.Children.FirstOrDefault(p => p.IsDirectory == true);
             if (item != null)
@@ -228,9 +242,10 @@ namespace SecureBrowserUserControl
                 // is there now, not what was cached.
                 var mytask = Task.Factory.StartNew(() =>
                 {
-                    item.Children.Clear();
                     Action action = new Action(() =>
                    {
+                       // Children is bound to the tree, so it is cleared on the UI thread too.
+                       item.Children.Clear();
                        GetLocalDirList(item);
                        GetLocalFileList(item);
                    });
@@ -246,9 +261,8 @@ namespace SecureBrowserUserControl
 
 
                 });
-                // Waiting here means SelectedFileData and SelectedFile are set before the handler
-                // returns to the tree.
-                mytask.Wait();
+                // Not waited for: the task's Dispatcher.Invoke needs the UI thread this handler
+                // runs on, so waiting here would deadlock.
             }
 
         }

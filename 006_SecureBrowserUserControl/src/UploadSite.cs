@@ -7,6 +7,7 @@ namespace SecureBrowserUserControl
     {
         FileZen,
         FileZenS,
-        FileZenSN
+        FileZenSN,
+        MyBox = FileZenSN
     }
 }

@@ -11,7 +11,7 @@ using System.Windows.Threading;
 using System.Collections.ObjectModel;
 using System.Web;
 using WpfCommonLib;
-using WpfCommonLib.SSGPolicy.PortalSite;
+using static WpfCommonLib.SSGPolicy.PortalSite;
 using System.Windows.Input;
 using System.Windows.Controls;
 
@@ -771,6 +771,14 @@ namespace SecureBrowserUserControl
     /// </summary>
     public class OriginalApplicationViewModelBase : WpfCommonLib.ViewModelBase
     {
+        /// <summary>
+        /// Values of Visible: an app that can be connected to is shown.
+        /// </summary>
+        public static class VisibleState
+        {
+            public const System.Windows.Visibility Connectable = System.Windows.Visibility.Visible;
+        }
+
         /// <summary>
         /// Items start hidden; Init puts them back to Collapsed.
         /// </summary>

@@ -1,0 +1,208 @@
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Media;
+using WpfCommonLib;
+
+namespace SecureBrowserUserControl
+{
+    /// <summary>
+    /// ブックマーク（またはフォルダ）の追加・編集ダイアログのViewModel
+    /// Holds the title, URL and target folder the dialog edits. OK closes the dialog with true
+    /// only when a title is given, a URL too for a bookmark, and a folder is chosen; the caller
+    /// then reads Title, Url, SelectedData and IsShowQuickAccess.
+    /// </summary>
+    public class AddBookmarkDialogViewModel : ViewModelBase
+    {
+        private string _Title = "";
+        private string _Url = "";
+        private string _WindowTitle = Properties.Resources.titleAddBookmark;
+        private bool _IsBookmark = true;
+        private bool _IsShowQuickAccess = false;
+        private bool _IsTouchIcon = false;
+        private TreeDataViewModel _SelectedData;
+
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        /// <param name="root">ブックマークのルート（保存先フォルダの一覧の元）</param>
+        /// <param name="title">タイトル</param>
+        /// <param name="url">URL</param>
+        /// <param name="icon">アイコン</param>
+        /// <param name="data">編集対象（新規追加は null）</param>
+        public AddBookmarkDialogViewModel(TreeDataViewModel root, string title, string url, ImageSource icon, TreeDataViewModel data = null)
+        {
+            this.Title = title ?? "";
+            this.Url = url ?? "";
+            this.Icon = icon;
+            this.EditData = data;
+            this.Folders = new ObservableCollection<TreeDataViewModel>();
+            AddFolders(root);
+            this.SelectedData = root;
+        }
+
+        /// <summary>
+        /// 保存先に選べるフォルダ（ルートから順に、階層をたどった並び）
+        /// </summary>
+        public ObservableCollection<TreeDataViewModel> Folders { get; private set; }
+
+        /// <summary>
+        /// 編集対象のデータ（新規追加は null）
+        /// </summary>
+        public TreeDataViewModel EditData { get; private set; }
+
+        public ImageSource Icon { get; private set; }
+
+        public string Title
+        {
+            get { return _Title; }
+            set
+            {
+                if (_Title != value)
+                {
+                    _Title = value;
+                    OnPropertyChanged("Title");
+                    OnPropertyChanged("IsOkEnabled");
+                }
+            }
+        }
+
+        public string Url
+        {
+            get { return _Url; }
+            set
+            {
+                if (_Url != value)
+                {
+                    _Url = value;
+                    OnPropertyChanged("Url");
+                    OnPropertyChanged("IsOkEnabled");
+                }
+            }
+        }
+
+        /// <summary>
+        /// ダイアログのタイトル
+        /// </summary>
+        public string WindowTitle
+        {
+            get { return _WindowTitle; }
+            set
+            {
+                _WindowTitle = value;
+                OnPropertyChanged("WindowTitle");
+            }
+        }
+
+        /// <summary>
+        /// ブックマークか（false はフォルダで、URLは使わない）
+        /// </summary>
+        public bool IsBookmark
+        {
+            get { return _IsBookmark; }
+            set
+            {
+                _IsBookmark = value;
+                OnPropertyChanged("IsBookmark");
+                OnPropertyChanged("UrlVisible");
+                OnPropertyChanged("IsOkEnabled");
+            }
+        }
+
+        public Visibility UrlVisible
+        {
+            get { return _IsBookmark ? Visibility.Visible : Visibility.Collapsed; }
+        }
+
+        /// <summary>
+        /// クイックアクセスに表示するか
+        /// </summary>
+        public bool IsShowQuickAccess
+        {
+            get { return _IsShowQuickAccess; }
+            set
+            {
+                _IsShowQuickAccess = value;
+                OnPropertyChanged("IsShowQuickAccess");
+            }
+        }
+
+        /// <summary>
+        /// アイコンがタッチアイコン（大きい画像）か
+        /// </summary>
+        public bool IsTouchIcon
+        {
+            get { return _IsTouchIcon; }
+            set
+            {
+                _IsTouchIcon = value;
+                OnPropertyChanged("IsTouchIcon");
+            }
+        }
+
+        /// <summary>
+        /// 保存先フォルダ
+        /// </summary>
+        public TreeDataViewModel SelectedData
+        {
+            get { return _SelectedData; }
+            set
+            {
+                _SelectedData = value;
+                OnPropertyChanged("SelectedData");
+                OnPropertyChanged("IsOkEnabled");
+            }
+        }
+
+        /// <summary>
+        /// OKできるか：タイトルがあり、ブックマークならURLもあり、保存先が選ばれている
+        /// </summary>
+        public bool IsOkEnabled
+        {
+            get
+            {
+                return !string.IsNullOrWhiteSpace(_Title)
+                    && (!_IsBookmark || !string.IsNullOrWhiteSpace(_Url))
+                    && _SelectedData != null;
+            }
+        }
+
+        private void AddFolders(TreeDataViewModel data)
+        {
+            if (data == null || !data.IsDirectory)
+            {
+                return;
+            }
+            Folders.Add(data);
+            foreach (var node in data.Nodes)
+            {
+                AddFolders(node);
+            }
+        }
+
+        public void OkClick(object sender, RoutedEventArgs e)
+        {
+            if (IsOkEnabled)
+            {
+                OnRequestClose(true);
+            }
+        }
+
+        public void CancelClick(object sender, RoutedEventArgs e)
+        {
+            OnRequestClose(false);
+        }
+
+        public void KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Return)
+            {
+                OkClick(sender, e);
+            }
+            else if (e.Key == Key.Escape)
+            {
+                CancelClick(sender, e);
+            }
+        }
+    }
+}
