@@ -13,6 +13,8 @@ using CsCore.Properties;
 using CsCore.Sandbox;
 using OneGateLoginView;
 using OneGateLoginView.View;
+using Logger = WpfCommonLib.Logger;
+using TrayPlugin = WpfCommonLib.TrayPluginWrapper;
 
 namespace OneGateLogin {
   /// <summary>

@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace OneGateLoginView.View {
+  /// <summary>
+  /// The login window: shows the startup error handed to Main.ConfigureService, if any.
+  /// </summary>
+  public partial class MainWindow : Window {
+    public MainWindow() {
+      InitializeComponent();
+      if (Main.SandBoxState != null) {
+        StateText.Text = Main.SandBoxState.Message;
+      }
+    }
+  }
+}
