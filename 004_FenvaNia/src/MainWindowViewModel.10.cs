@@ -21,7 +21,6 @@ using WpfCommonLib;
 using SecureBrowserUserControl;
 using Application = System.Windows.Application;
 using Message = System.Windows.Forms.Message;
-using Keyboard = WpfCommonLib.Keyboard;
 using System.Runtime.Serialization.Json;
 using System.Text;
 

@@ -335,14 +335,6 @@ namespace FenvaNia
         }
 
         /// <summary>
-        /// ใใผใธไฟๅญ่ตทๅๆไฝ
-        /// </summary>
-        public void SavePageMenuClick(object sender, System.Windows.RoutedEventArgs e)
-        {
-            logger.WriteInfoLog("SavePageMenuClick");
-        }
-
-        /// <summary>
         /// ้ฝๅบฆใณใผใๅๅพๆ้ฉ็จๆไฝ
         /// </summary>
         public void SubCodeMenuClick(object sender, System.Windows.RoutedEventArgs e)

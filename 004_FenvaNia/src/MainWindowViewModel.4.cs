@@ -1,10 +1,5 @@
 using Dragablz;
 using SecureBrowserUserControl;
-using SecureWebUploadControl;
-using SecurityViewer.View;
-using FenvaNia.ViewModel;
-using FenvaNia.View;
-using SuspendAndResume;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -20,9 +15,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Xml;
 using WpfCommonLib;
-using WpfCommonLib.PasswordPolicy;
-using WpfCommonLib.SSGPolicy;
-using WpfCommonLib.SSGPolicyJson;
+using static WpfCommonLib.SSGPolicy;
 namespace FenvaNia
 {
     /// <summary>

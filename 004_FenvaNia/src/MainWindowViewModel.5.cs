@@ -9,8 +9,8 @@ using System.Windows.Media.Imaging;
 using System.Xml;
 using SecureBrowserUserControl;
 using WpfCommonLib;
-using WpfCommonLib.SSGPolicy;
-using WpfCommonLib.WebBrowserAPI;
+using static WpfCommonLib.SSGPolicy;
+using static WpfCommonLib.WebBrowserAPI;
 
 namespace FenvaNia
 {
@@ -642,7 +642,7 @@ namespace FenvaNia
                {
                    using (var _lease = IpcFileLock.Acquire("", 5000))
                    {
-                       lock (HistoryLock)
+                       lock (HistoryLockObj)
                        {
                            XmlDocument XmlTreeData = new XmlDocument();
 
@@ -736,7 +736,7 @@ namespace FenvaNia
 
             DownloadItemViewModel dl = new DownloadItemViewModel(e.DownloadOperation);
             dl.BrowserUid = e.Uid;
-            dl.Status = BINDSTATUS.BEGINDOWNLOADDATA;
+            dl.Status = BINDSTATUS.BINDSTATUS_BEGINDOWNLOADDATA;
             dl.MaxProgress = e.DownloadOperation.TotalBytesToReceive.GetValueOrDefault();
             dl.FileName = Path.GetFileName(e.FileName);
             dl.FilePath = e.FilePath;

@@ -16,9 +16,8 @@ using System.Windows;
 using System.Windows.Threading;
 using WpfCommonLib;
 using static Microsoft.Web.WebView2.Core.CoreWebView2EnvironmentOptions;
-using static SecureBrowserUserControl.DownloadItemManager;
+using static SecureBrowserUserControl.DownloadManager;
 using Item = WpfCommonLib.SSGPolicy.CommonBookmark.Item;
-using MessageBox = JalraRia.MessageReceiver;
 
 namespace FenvaNia
 {
@@ -170,7 +169,7 @@ namespace FenvaNia
                     profileClient.CommunicationCompleted += GetPolicyClient_CommunicationCompleted;
                     // The result is the client's own return value. A response that carries errors
                     // or no profile can still return true here.
-                    res = profileClient.GetProfile(GrobalInfo.ProfileServicePort);
+                    res = profileClient.GetProfile(GrobalInfo.ProfileServicePort, false);
                     // SetPrivatePolicy copies m_PrivatePolicyTemp as it stands after GetProfile
                     // returns, so it applies whatever the completion handler stored by then.
                     if (isSetPolicy)
@@ -304,7 +303,7 @@ namespace FenvaNia
                             }
                             if (m_PrivatePolicy.commonpolicy.ssg.ssg6 != null)
                             {
-                                GrobalInfo.LogoutForPolicyUpdate = (int)m_PrivatePolicy.commonpolicy.ssg.ssg6;
+                                GrobalInfo.LogoutForPolicyUpdate = (bool)m_PrivatePolicy.commonpolicy.ssg.ssg6;
                             }
                             if (m_PrivatePolicy.commonpolicy.ssg.ssg7 != null)
                             {
@@ -312,7 +311,7 @@ namespace FenvaNia
                             }
                             if (m_PrivatePolicy.commonpolicy.ssg.ssg8 != null)
                             {
-                                GrobalInfo.LogoutForNoInput = (int)m_PrivatePolicy.commonpolicy.ssg.ssg8;
+                                GrobalInfo.LogoutForNoInput = (bool)m_PrivatePolicy.commonpolicy.ssg.ssg8;
                             }
                         }
 
@@ -523,7 +522,7 @@ namespace FenvaNia
                 {
                     SSGWebServiceClient profileClient = new SSGWebServiceClient(GrobalInfo.HostName, GrobalInfo.UserInfoServicePort, HttpUtility.UrlEncode(UseUserId));
                     profileClient.CommunicationCompleted += GetUserDataClient_CommunicationCompleted;
-                    resultFlg = profileClient.GetUserData(GrobalInfo.UserInfoServicePort);
+                    resultFlg = profileClient.GetUserData(GrobalInfo.UserInfoServicePort, false);
                     profileClient.Dispose();
                 }
 

@@ -1,6 +1,4 @@
 using SecureBrowserUserControl;
-using SecureBrowserView.Util;
-using TalvoraOneDrive;
 using JalraRia;
 using System;
 using System.Collections.Generic;
@@ -14,11 +12,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using WpfCommonLib;
-using WpfCommonLib.SSGPolicy;
-using static FenvaNia.Bookmark.BookmarkWindowViewModel;
+using static WpfCommonLib.SSGPolicy;
 using static FenvaNia.SSBProMainWindow;
-using static WpfCommonLib.Statics;
-using static WpfCommonLib.Utilities;
 
 namespace FenvaNia
 {
@@ -399,13 +394,13 @@ namespace FenvaNia
         {
             // Matches only while the secure mail app is visible and has at least one entry. Only
             // the first entry's full URI is compared, exactly.
-            if (string.IsNullOrEmpty(url) || (SecureMailApp == null) || SecureMailApp.Visible != BrowserApplicationBase.VisibleMode.Visible || SecureMailApp.DataList.Count == 0 || SecureMailApp.DataList[0].HostUri == null) return false;
+            if (string.IsNullOrEmpty(url) || (SecureMailApp == null) || SecureMailApp.Visible != Visibility.Visible || SecureMailApp.DataList.Count == 0 || SecureMailApp.DataList[0].HostUri == null) return false;
 
             return (SecureMailApp.DataList[0].HostUri.AbsoluteUri == url) ? true : false;
         }
         private bool IsSsfLogin(String url)
         {
-            if (string.IsNullOrEmpty(url) || (SecureFileApp == null) || (SecureFileApp.Visible != BrowserApplicationBase.VisibleMode.Visible) || (SecureFileApp.DataList.Count == 0) || (SecureFileApp.DataList[0].HostUri == null)) return false;
+            if (string.IsNullOrEmpty(url) || (SecureFileApp == null) || (SecureFileApp.Visible != Visibility.Visible) || (SecureFileApp.DataList.Count == 0) || (SecureFileApp.DataList[0].HostUri == null)) return false;
 
             return (SecureFileApp.DataList[0].HostUri.AbsoluteUri == url) ? true : false;
         }

@@ -9,22 +9,20 @@ using System.Windows.Controls;
 using System.Threading;
 using System.ComponentModel;
 using WpfCommonLib;
-using WpfCommonLib.SSGPolicy;
+using static WpfCommonLib.SSGPolicy;
 using System.Threading.Tasks;
 using SecureBrowserUserControl;
 using System.Windows.Automation;
 using System.Xml.Serialization;
 using System.Windows.Input.StylusPlugIns;
-using Deploy;
 using System.Net.Security;
 using System.Web;
-using SSBPOptionForm;
 using Microsoft.Win32;
 using System.Collections.ObjectModel;
-using SSBAddInLib;
 using Microsoft.Web.WebView2.Core;
 using System.Management;
 using FenvaNia.Properties;
+using Application = System.Windows.Application;
 
 namespace FenvaNia
 {

@@ -1,18 +1,8 @@
 using Dragablz;
 using Microsoft.Web.WebView2.Core;
 using JalraRia;
-using JalraRia.CommandMessage;
-using JalraRia.CommandMessage.Internal;
-using JalraRia.Communication;
-using JalraRia.Item;
-using JalraRia.MemoryCache;
-using JalraRia.SecureToken;
-using JalraRia.UpdateData;
 using SecureBrowserUserControl;
 using FenvaNia.Properties;
-using FenvaNia.SubWindows;
-using FenvaNia.WinFormApp;
-using IWshRuntimeLibrary;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -38,7 +28,6 @@ using System.Windows;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using Message = WpfCommonLib.TrayPluginWrapper.Message;
 
 namespace FenvaNia
 {
@@ -681,7 +670,7 @@ namespace FenvaNia
 						var node = CreateLoalBookmarkData();
 						if (node != null && node.Nodes != null && node.Nodes.Count > 0)
 						{
-							ClearQaPersonalBookmarkVisible(node.Nodes, true);
+							ClearQaPersonalBookmarkVisible(node.Nodes);
 							SaveLocalBookmark(node);
 						}
 					}

@@ -40,5 +40,11 @@ namespace FenvaNia
             // Start with the alias box focused so typing begins at the first field.
             txtAlias.Focus();
         }
+
+        private SSBProAddServerWindowViewModel ViewModel => DataContext as SSBProAddServerWindowViewModel;
+
+        private void OkClick(object sender, RoutedEventArgs e) => ViewModel?.OkClick(sender, e);
+        private void CancelClick(object sender, RoutedEventArgs e) => ViewModel?.CancelClick(sender, e);
+        private void WindowKeyDown(object sender, System.Windows.Input.KeyEventArgs e) => ViewModel?.WindowKeyDown(sender, e);
     }
 }

@@ -32,7 +32,6 @@ using System.Windows.Markup;
 using System.CodeDom.Compiler;
 using Drawing = System.Drawing;
 using System.Windows.Shapes;
-using WpfCommonLib.ExternalLink;
 using System.Security.Permissions;
 
 namespace FenvaNia
@@ -2595,5 +2594,36 @@ namespace FenvaNia
         }
 
         #endregion 全画面対応
+
+        #region ビューモデルのイベントハンドラへの中継（XAMLから）
+
+        private MainWindowViewModel ViewModel => this.DataContext as MainWindowViewModel;
+
+        private void PrevButtonClick(object sender, RoutedEventArgs e) => ViewModel?.PrevButtonClick(sender, e);
+        private void HomeButtonClick(object sender, RoutedEventArgs e) => ViewModel?.HomeButtonClick(sender, e);
+        private void SecureIconClick(object sender, RoutedEventArgs e) => ViewModel?.SecureIconClick(sender, e);
+        private void EscapeKeyDown(object sender, RoutedEventArgs e) => ViewModel?.EscapeKeyDown(sender, e);
+        private void ShowCertClick(object sender, RoutedEventArgs e) => ViewModel?.ShowCertClick(sender, e);
+        private void AddBookmarkClick(object sender, RoutedEventArgs e) => ViewModel?.AddBookmarkClick(sender, e);
+        private void SsoEditClick(object sender, RoutedEventArgs e) => ViewModel?.SsoEditClick(sender, e);
+        private void DownloadMenuClick(object sender, RoutedEventArgs e) => ViewModel?.DownloadMenuClick(sender, e);
+        private void HistoryMenuClick(object sender, RoutedEventArgs e) => ViewModel?.HistoryMenuClick(sender, e);
+        private void SavePageMenuClick(object sender, RoutedEventArgs e) => ViewModel?.SavePageMenuClick(sender, e);
+        private void BookmarkMgrClick(object sender, RoutedEventArgs e) => ViewModel?.BookmarkMgrClick(sender, e);
+        private void BookmarkImportClick(object sender, RoutedEventArgs e) => ViewModel?.BookmarkImportClick(sender, e);
+        private void CommonBkRefreshClick(object sender, RoutedEventArgs e) => ViewModel?.CommonBkRefreshClick(sender, e);
+        private void SmartOnRefreshClick(object sender, RoutedEventArgs e) => ViewModel?.SmartOnRefreshClick(sender, e);
+        private void SubCodeMenuClick(object sender, RoutedEventArgs e) => ViewModel?.SubCodeMenuClick(sender, e);
+        private void LaunchWordMenuClick(object sender, RoutedEventArgs e) => ViewModel?.LaunchWordMenuClick(sender, e);
+        private void LaunchExcelMenuClick(object sender, RoutedEventArgs e) => ViewModel?.LaunchExcelMenuClick(sender, e);
+        private void LaunchPowerPointMenuClick(object sender, RoutedEventArgs e) => ViewModel?.LaunchPowerPointMenuClick(sender, e);
+        private void BookMarkClick(object sender, MouseButtonEventArgs e) => ViewModel?.BookMarkClick(sender, e);
+
+        /// <summary>
+        /// アプリメニュー（miSsd/miSsm/miSsf）：DataContextのアプリ情報のメニュー処理
+        /// </summary>
+        private void AppMenuClick(object sender, RoutedEventArgs e) => ((sender as FrameworkElement)?.DataContext as OriginalApplicationViewModelBase)?.AppMenuClick(sender, e);
+
+        #endregion
     }
 }

@@ -1,4 +1,3 @@
-using SSPEndpointSecuritySettings;
 using System;
 using System.Collections;
 using System.Collections.Specialized;

@@ -620,6 +620,7 @@ namespace FenvaNia
             IsOpenAppOffice = FenvaNia.Properties.Settings.Default.IsOpenAppOffice;
             IsOpenAppPdf = FenvaNia.Properties.Settings.Default.IsOpenAppPdf;
             IsDirectOpenApp = FenvaNia.Properties.Settings.Default.IsDirectOpenApp;
+            ViewSiteList = FenvaNia.Properties.Settings.Default.CompatiSiteList;
         }
 
         #region "RoutedEventHandler"
@@ -840,6 +841,43 @@ namespace FenvaNia
             LibraryInfoDlg.ShowDialog();
             LibraryInfoDlg = null;
         }
+
+        /// <summary>
+        /// サポート情報作成ボタンイベント：保存先を選び、ProgressDialogを表示したまま作成する
+        /// </summary>
+        public void MakeInfoClick(object sender, RoutedEventArgs e)
+        {
+            // キャンセル時にmsinfo32を全て終了するため、既に開いている場合は作成しない
+            if (Process.GetProcessesByName("msinfo32").Length > 0)
+            {
+                MessageBox.Show((Window)View, Properties.Resources.dlgSysInfoWinOpen, Properties.Resources.dlgComTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            string tmpDir = "ssbp_diag_" + DateTime.Now.ToString("yyyyMMddHHmmss");
+            Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
+            dialog.FileName = tmpDir + ".zip";
+            dialog.DefaultExt = "zip";
+            dialog.Filter = Properties.Resources.ciKind + "(*.zip)|*.zip";
+            dialog.Title = Properties.Resources.ciTitle;
+            if (dialog.ShowDialog((Window)View) != true)
+            {
+                return;
+            }
+
+            ProgressDialog pd = new ProgressDialog();
+            pd.Owner = (Window)View;
+            ProgressDialogViewModel vm = new ProgressDialogViewModel(pd, Properties.Resources.ciTitle,
+                CreateSupportInfo_DoWork, CreateSupportInfo_ProgressChanged, CreateSupportInfo_RunWorkerCompleted);
+            vm.CancelMessage = Properties.Resources.ciCancel;
+            vm.CancelEvent += vm_CancelEvent;
+            pd.DataContext = vm;
+
+            // 画面のDPI（96×拡大率）
+            var source = PresentationSource.FromVisual(View);
+            string dpi = (source != null && source.CompositionTarget != null) ? (96 * source.CompositionTarget.TransformToDevice.M11).ToString() : "";
+            vm.Start(new List<object>() { dialog.FileName, tmpDir, vm, dpi });
+            pd.ShowDialog();
+        }
          public void ExportClick(object sender, RoutedEventArgs e)
         {
             logger.WriteInfoLog("ExportClick");
@@ -1054,6 +1092,7 @@ namespace FenvaNia
             Properties.Settings.Default.IsOpenAppOffice = IsOpenAppOffice;
             Properties.Settings.Default.IsOpenAppPdf = IsOpenAppPdf;
             Properties.Settings.Default.IsDirectOpenApp = IsDirectOpenApp;
+            Properties.Settings.Default.CompatiSiteList = ViewSiteList;
             Properties.Settings.Default.Save();
 
             logger.WriteInfoLog("Save SecureGateway Setting.");

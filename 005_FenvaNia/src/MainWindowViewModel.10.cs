@@ -148,13 +148,6 @@ namespace FenvaNia
             }
         }
 
-        public ObservableCollection<TreeDataViewModel> SmartOnBookmarkData { get; set; }
-        public SecureDesktopAppViewModel SecureDesktopApp { get; set; }
-        public SecureMailAppViewModel SecureMailApp { get; set; }
-        public SecureFileAppViewModel SecureFileApp { get; set; }
-
-        public GrobalSettingInfo GrobalInfo { get; set; }
-
         /// <summary>
         /// クイックアクセスデータを保存する
         /// </summary>

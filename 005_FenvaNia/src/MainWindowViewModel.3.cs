@@ -8,10 +8,7 @@ using System.Linq.Expressions;
 using System.IO;
 using System.IO.Pipes;
 using System.Web;
-using WpfProgressDialog;
-using WpfProgressDialog.DialogResult;
 using WpfCommonLib;
-using Privilege;
 using SecureBrowserUserControl;
 using System.Windows.Controls;
 using System.Security.Cryptography.X509Certificates;
@@ -105,18 +102,18 @@ namespace FenvaNia
             {
                 // The indexer is assumed to return an entry for the selected item; the null check
                 // only covers a stored null value.
-                AppWindow appWin = this.AppWindows[this.SelectedItem];
+                AppContainerBase appWin = this.SelectedItem.Content as AppContainerBase;
                 // A BLANK container is left as it is and is never redirected.
-                if (appWin != null && appWin.AppContainer.AppTye != AppType.BLANK)
+                if (appWin != null && appWin.AppTye != AppType.BLANK)
                 {
                     //--------------------------------------------------------------
                     //[SSB_BTS#18208] 使用上の注意を表示したときに徐々にポータルサイトが現れる
                     appWin.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            // Navigation is queued on the app window's dispatcher instead of
+                            // Navigation is queued on the tab's dispatcher instead of
                             // running inline, so it runs after the work already pending on that
                             // thread.
-                            appWin.AppContainer.NavigateUrl(url);
+                            appWin.NavigateUrl(url);
                         })
                     );
                 }
@@ -127,6 +124,7 @@ namespace FenvaNia
                 // since both cases fall into the else branch.
                 this.logger.WriteErrorLog("SelectedItem is null.");
             }
+            IsNavigatePortalCompleted = true;
         }
         #endregion
 

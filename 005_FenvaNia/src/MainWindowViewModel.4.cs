@@ -25,8 +25,6 @@ using System.Runtime.Serialization.Json;
 using System.Windows.Controls;
 using Dragablz;
 using SecureBrowserUserControl;
-using WpfCommonLib.Controls;
-using WpfCommonLib.Const;
 using System.Windows.Forms;
 using System.Collections;
 using System.Net.Security;
@@ -78,6 +76,8 @@ namespace FenvaNia
         //タブリスト
         private ObservableCollection<DragTabHeaderedItemViewModel> _items = new ObservableCollection<DragTabHeaderedItemViewModel>();
 
+#if IE_ENGINE
+        // IE engine only (per-tab AppWindow threads): out of the build, see README.
         //タブごとのAppWindow
         Dictionary<DragTabHeaderedItemViewModel, AppWindow> AppWindows = new Dictionary<DragTabHeaderedItemViewModel, AppWindow>();
 
@@ -86,11 +86,14 @@ namespace FenvaNia
 
         // アプリ起動DockPanel, AppWindow
         Dictionary<System.Windows.Controls.DockPanel, AppWindow> AppPanelContents = new Dictionary<System.Windows.Controls.DockPanel, AppWindow>();
+#endif
 
         //セキュアSSONを持つ
         List<SSGPolicy.PortalSite.Item> m_SsoList = new List<SSGPolicy.PortalSite.Item>();
 
+#if IE_ENGINE
         List<AppWindow> DelayCloseWindowList = new List<AppWindow>();
+#endif
 
         object DelayCloseWindowLock = new object();
         #endregion
@@ -150,7 +153,15 @@ namespace FenvaNia
             var iPAddress = IPAddress.Parse(uIPAddress);
             var uPort = 51924;
             var ep = new IPEndPoint(iPAddress, uPort);
-            m_UdpClient = new UdpClient(ep);
+            try
+            {
+                m_UdpClient = new UdpClient(ep);
+            }
+            catch (SocketException ex)
+            {
+                // Each new window is a process of its own; only the first one can take the port.
+                logger.WriteWarnLog(ex.Message);
+            }
 
 
 #if STA_THREAD
@@ -926,273 +937,31 @@ namespace FenvaNia
                 OnPropertyChanged("CertInfoSiteName");
             }
         }
-        public string CertInfoIssureName
-        {
-            get
-            {
-                if (ActiveAppHost == null)
-                {
-                    return "";
-                }
-                return ActiveAppHost.CertInfoIssureName;
-            }
-            set 
-            {
-                ActiveAppHost.CertInfoIssureName = value;
-                OnPropertyChanged("CertInfoIssureName");
-            }
-
-        }
 
 
 
 
-
-        public Visibility AppMenuVisibility
-        {
-            get {
-                if (m_AppList == null || m_AppList.Count == 0)
-                {
-                    return Visibility.Collapsed;
-                }
-
-                foreach (OriginalApplicationViewModelBase app in m_AppList)
-                {
-                    if ((byte)app.Visible == 0)
-                    {
-                        return Visibility.Visible;
-                    }
-                }
-
-                return Visibility.Collapsed;
-            }
-        }
-
-        public Visibility SmartOnMenuVisibility
-        {
-            get
-            {
-                if (GrobalInfo.m_MarsPort > 0)
-                {
-                    return Visibility.Visible;
-                }
-
-                return Visibility.Collapsed;
-            }
-        }
 
         private System.Windows.Visibility _SubcodeVisibility = System.Windows.Visibility.Collapsed;
-        public System.Windows.Visibility SubcodeVisibility
-        {
-            get
-            {
-                return _SubcodeVisibility;
-            }
-            set
-            {
-                if (_SubcodeVisibility != value)
-                {
-                    _SubcodeVisibility = value;
-                    OnPropertyChanged("SubcodeVisibility");
-                }
-            }
-        }
 
         private System.Windows.Visibility _AuthFailedVisibility = System.Windows.Visibility.Collapsed;
-        public System.Windows.Visibility AuthFailedVisibility
-        {
-            get
-            {
-                return _AuthFailedVisibility;
-            }
-            set
-            {
-                if (_AuthFailedVisibility != value)
-                {
-                    _AuthFailedVisibility = value;
-                    OnPropertyChanged("AuthFailedVisibility");
-                }
-            }
-        }
 
         private SecureDesktopAppViewModel _SecureDesktopApp = new SecureDesktopAppViewModel();
-        public SecureDesktopAppViewModel SecureDesktopApp
-        {
-            get
-            {
-                return _SecureDesktopApp;
-            }
-            set
-            {
-                if (_SecureDesktopApp != null)
-                {
-                    _SecureDesktopApp = value;
-                    OnPropertyChanged("SecureDesktopApp");
-                }
-            }
-        }
         private SecureMailAppViewModel _SecureMailApp = new SecureMailAppViewModel();
-        public SecureMailAppViewModel SecureMailApp
-        {
-            get
-            {
-                return _SecureMailApp;
-            }
-            set
-            {
-                if (_SecureMailApp != null)
-                {
-                    _SecureMailApp = value;
-                    OnPropertyChanged("SecureMailApp");
-                }
-            }
-        }
 
         private SecureFileAppViewModel _SecureFileApp = new SecureFileAppViewModel();
-        public SecureFileAppViewModel SecureFileApp
-        {
-            get
-            {
-                return _SecureFileApp;
-            }
-            set
-            {
-                if (_SecureFileApp != null)
-                {
-                    _SecureFileApp = value;
-                    OnPropertyChanged("SecureFileApp");
-                }
-            }
-        }
 
         private FileZenAppViewModel _FileZenApp = new FileZenAppViewModel();
-        public FileZenAppViewModel FileZenApp
-        {
-            get
-            {
-                return _FileZenApp;
-            }
-            set
-            {
-                if (_FileZenApp != null)
-                {
-                    _FileZenApp = value;
-                    OnPropertyChanged("FileZenApp");
-                }
-            }
-        }
-
-        public bool AllowPrint
-        {
-            get
-            {
-                return _AllowPrint;
-            }
-            set
-            {
-                _AllowPrint = value;
-                OnPropertyChanged("AllowPrint");
-            }
-        }
 
 
 
-        public bool AllowDownload
-        {
-            get
-            {
-                return _AllowDownload;
-            }
-            set
-            {
-                _AllowDownload = value;
-                OnPropertyChanged("AllowDownload");
-                OnPropertyChanged("DisableDownload");
-            }
-        }
 
-
-        public Boolean DisableDownload
-        {
-            get
-            {
-                return !_AllowDownload;
-            }
-        }
-
-        //DLStatus
-        public int DownloadState
-        {
-            get
-            {
-                return _DownloadState;
-            }
-            set
-            {
-                if (_DownloadState != value)
-                {
-                    _DownloadState = value;
-                    OnPropertyChanged("DownloadState");
-                }
-            }
-        }
-
-
-        public bool AllowPersonalBookmark
-        {
-            get
-            {
-                return _AllowPersonalBookmark;
-            }
-            set
-            {
-                _AllowPersonalBookmark = value;
-                OnPropertyChanged("AllowPersonalBookmark");
-            }
-        }
 
         private Stack<string> QaBackStack = new Stack<string>();
 
-        public bool LaunchWordEnabled
-        {
-            get
-            {
-                return _LaunchWordEnabled;
-            }
-            set
-            {
-                _LaunchWordEnabled = value;
-                OnPropertyChanged("LaunchWordEnabled");
-            }
-        }
         private string WordPath = "";
 
-        public bool LaunchExcelEnabled
-        {
-            get
-            {
-                return _LaunchExcelEnabled;
-            }
-            set
-            {
-                _LaunchExcelEnabled = value;
-                OnPropertyChanged("LaunchExcelEnabled");
-            }
-        }
         private string ExcelPath = "";
-
-        public bool LaunchPowerPointEnabled
-        {
-            get
-            {
-                return _LaunchPowerPointEnabled;
-            }
-            set
-            {
-                _LaunchPowerPointEnabled = value;
-                OnPropertyChanged("LaunchPowerPointEnabled");
-            }
-        }
 
         private string PowerPointPath = "";
 
@@ -1204,7 +973,7 @@ namespace FenvaNia
         private string tmpHostName = "";
         private bool _IsUserDataUpdateSuccess = true;
         private bool isFirst = true;
-        private object HistoryLock = new object();
+        private object HistoryLockObj = new object();
         private bool IsLocationBackup = true;
         private object GetFaviconObj = new object();
         private nint IEServerHandle = System.IntPtr.Zero;

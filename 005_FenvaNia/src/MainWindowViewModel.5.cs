@@ -1,4 +1,4 @@
-using AngleSharp.Parser.Html;
+using AngleSharp.Html.Parser;
 using SecureBrowserUserControl;
 using System;
 using System.Collections.Generic;
@@ -43,7 +43,7 @@ namespace FenvaNia
                 // TAB幅変更
                 ((SSBProMainWindow)View).ResizeTabWidth();
 
-                tabWin.AppContainer.NavigateUrl(tb.Text);
+                ((AppContainerBase)tabWin.Content).NavigateUrl(tb.Text);
                 
             }
             else
@@ -54,17 +54,17 @@ namespace FenvaNia
                     return;
                 }
                 var url = tb.Text;
-                var appWin = AppWindows[SelectedItem] as AppWindow;
+                var appWin = SelectedItem;
                 if (appWin != null)
                 {
-                    if (appWin.AppContainer.AppTye != AppType.Web)
+                    if (((AppContainerBase)appWin.Content).AppTye != AppType.Web)
                     {
-                        var dispOpe = appWin.Dispatcher.BeginInvoke(new Action(() =>
+                        var dispOpe = View.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            RemoveApp(appWin.AppContainer);
-                            var br = CreateApp(AppType.Browser, url, false, appWin.PanelHandle);
+                            RemoveApp((AppContainerBase)appWin.Content);
+                            var br = CreateApp(AppType.Browser, url, false, View.WindowHandle);
                             br.uid = appWin.uid;
-                            appWin.SetWindowContent(br);
+                            appWin.Content = br;
                             br.NavigateUrl(url);
                         }), null);
 
@@ -81,7 +81,7 @@ namespace FenvaNia
                         // タブを開いて遷移
                         ((SSBProMainWindow)View).InitialTabablzControl.Dispatcher.Invoke(new Action(() =>
                         {
-                            AddNewTabWindow(url);
+                            AddNewTabWindow(url, true);
                         }));
 
                         View.Dispatcher.Invoke(new Action(() =>
@@ -112,17 +112,17 @@ namespace FenvaNia
                             return;
                         }
                         var url = data.ItemUrl;
-                        var appWin = AppWindows[SelectedItem] as AppWindow;
+                        var appWin = SelectedItem;
                         if (appWin != null)
                         {
-                            if (appWin.AppContainer.AppTye != AppType.Web)
+                            if (((AppContainerBase)appWin.Content).AppTye != AppType.Web)
                             {
-                                var dispOpe = appWin.Dispatcher.BeginInvoke(new Action(() =>
+                                var dispOpe = View.Dispatcher.BeginInvoke(new Action(() =>
                                 {
-                                    RemoveApp(appWin.AppContainer);
-                                    var br = CreateApp(AppType.Browser, url, false, appWin.PanelHandle);
+                                    RemoveApp((AppContainerBase)appWin.Content);
+                                    var br = CreateApp(AppType.Browser, url, false, View.WindowHandle);
                                     br.uid = appWin.uid;
-                                    appWin.SetWindowContent(br);
+                                    appWin.Content = br;
                                     br.NavigateUrl(url);
                                 }), null);
 
@@ -139,7 +139,7 @@ namespace FenvaNia
                                 // タブを開いて遷移
                                 ((SSBProMainWindow)View).InitialTabablzControl.Dispatcher.Invoke(new Action(() =>
                                 {
-                                    AddNewTabWindow(url);
+                                    AddNewTabWindow(url, true);
                                 }));
 
                                 View.Dispatcher.Invoke(new Action(() =>
@@ -178,12 +178,11 @@ namespace FenvaNia
         {
             if (SelectedItem == null) return;
             var url = "";
-            var appWin = AppWindows[SelectedItem] as AppWindow;
-            var br = appWin.AppContainer as BrowserControl;
+            var br = ActiveAppHost as BrowserControl;
             if (br != null)
             {
                 // テキストをブラウザの URL に戻す
-                var dispOpe = appWin.Dispatcher.BeginInvoke(new Action(() =>
+                var dispOpe = br.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     url = br.GetLocationUrl();
                 }), null);
@@ -221,7 +220,7 @@ namespace FenvaNia
                     // TAB幅変更
                     ((SSBProMainWindow)this.View).ResizeTabWidth();
 
-                    tabWin.AppContainer.NavigateUrl(data.ItemUrl);
+                    ((AppContainerBase)tabWin.Content).NavigateUrl(data.ItemUrl);
                 }
             }
         }
@@ -261,12 +260,11 @@ namespace FenvaNia
         /// <param name="e">イベント引数</param>
         public void ShowCertClick(object sender, RoutedEventArgs e)
         {
-            var appWin = AppWindows[SelectedItem] as AppWindow;
-            var br = appWin.AppContainer as BrowserControl;
+            var br = ActiveAppHost as BrowserControl;
             if (br != null)
             {
                 IsCertInfoOpend = false;
-                appWin.Dispatcher.BeginInvoke(new Action(() =>
+                br.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     br.ShowCertificateDialog();
                 }), null);
@@ -289,14 +287,13 @@ namespace FenvaNia
         /// <param name="e">イベント引数</param>
         public void AddBookmarkClick(object sender, RoutedEventArgs e)
         {
-            var appWin = AppWindows[SelectedItem] as AppWindow;
-            var br = appWin.AppContainer as BrowserControl;
+            var br = ActiveAppHost as BrowserControl;
             if (br != null)
             {
                 string title = "";
                 string url = "";
                 IsCertInfoOpend = false;
-                var dispOpe = appWin.Dispatcher.BeginInvoke(new Action(() =>
+                var dispOpe = br.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     title = br.PageTitle;
                     url = br.PageUrl;
@@ -494,7 +491,7 @@ namespace FenvaNia
                 if (tmpcm != null)
                 {
                     this.CommonBookmarkData.Clear();
-                    this.VirCommonBkData = CreateServerBookmarkData(tmpcm, false);
+                    this.VirCommonBkData = CreateServerBookmarkData(tmpcm, BookmarkKind.COMMON);
                     if (this.m_AppList.Count > 0 || GrobalInfo.AllowPrivateBookmark)
                     {
                         if (VirCommonBkData.Nodes.Count == 0)
@@ -540,51 +537,6 @@ namespace FenvaNia
             }
         }
 
-        private string DecodeUTF8(byte[] param)
-        {
-            int idx = Array.IndexOf<byte>(param, 0);
-            if (idx < 0)
-            {
-                logger.WriteWarnLog("Buffer size is not enough for Common Bookmark.");
-                return "";
-            }
-            string rec = Encoding.UTF8.GetString(param, 0, idx);
-            return rec;
-        }
-
-        /// <summary>
-        /// パーソナルプログラム Word メニュークリックイベント
-        /// </summary>
-        /// <param name="sender">イベント発火ボタン</param>
-        /// <param name="e">イベント引数</param>
-        public void LaunchWordMenuClick(object sender, RoutedEventArgs e)
-        {
-            logger.WriteInfoLog("LaunchWordMenuClick");
-            LaunchProgram(WordPath);
-        }
-
-        /// <summary>
-        /// パーソナルプログラム Excel メニュークリックイベント
-        /// </summary>
-        /// <param name="sender">イベント発火ボタン</param>
-        /// <param name="e">イベント引数</param>
-        public void LaunchExcelMenuClick(object sender, RoutedEventArgs e)
-        {
-            logger.WriteInfoLog("LaunchExcelMenuClick");
-            LaunchProgram(ExcelPath);
-        }
-
-        /// <summary>
-        /// パーソナルプログラム PowerPoint メニュークリックイベント
-        /// </summary>
-        /// <param name="sender">イベント発火ボタン</param>
-        /// <param name="e">イベント引数</param>
-        public void LaunchPowerPointMenuClick(object sender, RoutedEventArgs e)
-        {
-            logger.WriteInfoLog("LaunchPowerPointMenuClick");
-            LaunchProgram(PowerPointPath);
-        }
-
         /// <summary>
         /// ページを保存クリックイベント
         /// </summary>
@@ -593,286 +545,15 @@ namespace FenvaNia
         public void SavePageMenuClick(object sender, RoutedEventArgs e)
         {
             logger.WriteInfoLog("SavePageMenuClick");
-            var appWin = AppWindows[SelectedItem] as AppWindow;
-            var br = appWin.AppContainer as BrowserControl;
+            var br = ActiveAppHost as BrowserControl;
             if (br != null)
             {
-                appWin.Dispatcher.BeginInvoke(new Action(() =>
+                br.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    br.InnerBrowser.ShowSaveAsDialog();
+                    br.InnerBrowser.CoreWebView2.ShowSaveAsUIAsync();
                 }), null);
             }
         }
 
-        /// <summary>
-        /// サブコード認証クリックイベント
-        /// </summary>
-        /// <param name="sender">イベント発火ボタン</param>
-        /// <param name="e">イベント引数</param>
-        public void SubCodeMenuClick(object sender, RoutedEventArgs e)
-        {
-            logger.WriteInfoLog("Subcode menu click.");
-            SubCodeExcec();
-        }
-
-        /// <summary>
-        /// SmartOn ID 更新クリックイベント
-        /// </summary>
-        /// <param name="sender">イベント発火ボタン</param>
-        /// <param name="e">イベント引数</param>
-        public void SmartOnRefreshClick(object sender, RoutedEventArgs e)
-        {
-            logger.WriteInfoLog("SmartOn ID Refresh menu click.");
-            //ログアウト
-            if (!String.IsNullOrEmpty(m_MarsLoginJsonBase64String))
-            {
-                this.PostMarsLogout();
-            }
-
-            var encstr = PostMarsLoginData(false);
-            if (!String.IsNullOrEmpty(encstr) && !String.IsNullOrEmpty(m_MarsSmartOnTicket.code))
-            {
-                var ret = GetSmartOnPassData();
-                if (ret)
-                {
-                    if (View != null)
-                    {
-                        ((SSBProMainWindow)View).ShowNotify(FenvaNia.Properties.Resources.dlgUpdateSmartonSuccess);
-                    }
-                }
-                else
-                {
-                    if (View != null)
-                    {
-                        ((SSBProMainWindow)View).ShowNotify(FenvaNia.Properties.Resources.dlgUpdateSmartonError);
-                    }
-                }
-                this.PostMarsLogout();
-                SetSmartOnQaData(true);
-            }
-            else
-            {
-                if (View != null)
-                {
-                    ((SSBProMainWindow)View).ShowNotify(FenvaNia.Properties.Resources.dlgAuthSmartonError);
-                }
-                SetSmartOnQaData(false);
-            }
-        }
-
-        /// <summary>
-        /// フォーム認証データ編集クリックイベント
-        /// </summary>
-        /// <param name="sender">イベント発火ボタン</param>
-        /// <param name="e">イベント引数</param>
-        public void SsoEditClick(object sender, RoutedEventArgs e)
-        {
-            logger.WriteInfoLog("SsoEditClick.");
-            if (AuthFormStyle == 0)
-            {
-                bool isSetup = true;
-                if (m_UserData != null && m_UserData.credmgr != null && !String.IsNullOrEmpty(m_UserData.credmgr.init))
-                {
-                    isSetup = false;
-                }
-                if (PasswordInputDlg == null)
-                {
-                    PasswordInputDlg = new PasswordInputDialog(isSetup);
-
-                }
-                try
-                {
-                    PasswordInputDlg.Owner = View;
-                    try
-                    {
-                        var dpiScaleX = 1.0;
-                        var dpiScaleY = 1.0;
-                        PresentationSource source = PresentationSource.FromVisual(View);
-                        if (source != null && source.CompositionTarget != null)
-                        {
-                            dpiScaleX = source.CompositionTarget.TransformToDevice.M11;
-                            dpiScaleY = source.CompositionTarget.TransformToDevice.M22;
-                        }
-                        PasswordInputDlg.WindowStartupLocation = WindowStartupLocation.Manual;
-                        var pos = (sender as Control).PointToScreen(new Point(0, 0));
-                        PasswordInputDlg.Top = pos.Y / dpiScaleY + 30;
-                        PasswordInputDlg.Left = pos.X / dpiScaleX - PasswordInputDlg.Width + 30;
-                    }
-                    catch
-                    {
-                        PasswordInputDlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                    }
-                    PasswordInputDlg.ShowDialog();
-                    if (PasswordInputDlg.WindowResult == true)
-                    {
-                        if (PasswordInputDlg.IsClearExcec)
-                        {
-                            logger.WriteInfoLog("FormAuth data all clear.");
-                            m_UserData.credmgr = null;
-                            m_SsoList.Clear();
-                            EditUserDataTime = SysUtil.TruncMillSecond(DateTime.Now);
-                            CheckSaveUserData(true, true, false, true);
-                            return;
-                        }
-                        GrobalInfo.FormAuthPassword = SysUtil.EncryptString(PasswordInputDlg.Password, GrobalInfo.Dummy);
-                        if (isSetup)
-                        {
-                            // 初回登録
-                            if (m_UserData.credmgr == null)
-                            {
-                                m_UserData.credmgr = new SSGUserData.CredMgr();
-                            }
-                            try
-                            {
-                                m_UserData.credmgr.init = SysUtil.EncryptAesData2Base64withoutIV(SysUtil.GetSHA256Hash(GrobalInfo.FormAuthPassword2), FORM_AUTH_INIT_CONTENT);
-                                EditUserDataTime = SysUtil.TruncMillSecond(DateTime.Now);
-                                CheckSaveUserData(true, true, false, true);
-                            }
-                            catch (Exception ex)
-                            {
-                                GrobalInfo.FormAuthPassword = "";
-                                logger.WriteErrorLog(ex.Message);
-                                logger.WriteErrorLog(ex.StackTrace);
-                                return;
-                            }
-                        }
-                        else
-                        {
-                            // 復号化
-                            try
-                            {
-                                string deccheck = SysUtil.DecryptAesData4Base64withoutIV(SysUtil.GetSHA256Hash(GrobalInfo.FormAuthPassword2), m_UserData.credmgr.init);
-                                if (String.Compare(deccheck, FORM_AUTH_INIT_CONTENT) != 0)
-                                {
-                                    GrobalInfo.FormAuthPassword = "";
-                                    logger.WriteInfoLog("FormAuth decrypt failed.");
-                                    MessageBox.Show(View, FenvaNia.Properties.Resources.msgErrorMasterPass, FenvaNia.Properties.Resources.dlgComTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
-                                    return;
-                                }
-                                logger.WriteInfoLog("FormAuth decrypt ok.");
-                            }
-                            catch (Exception ex)
-                            {
-                                GrobalInfo.FormAuthPassword = "";
-                                logger.WriteInfoLog("FormAuth decrypt failed.");
-                                logger.WriteErrorLog(ex.Message);
-                                MessageBox.Show(View, FenvaNia.Properties.Resources.msgErrorMasterPass, FenvaNia.Properties.Resources.dlgComTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
-                                return;
-                            }
-                        }
-                        AuthFormStyle = 1;
-                    }
-                }
-                finally
-                {
-                    PasswordInputDlg = null;
-                }
-            }
-            else if (AuthFormStyle == 1)
-            {
-                if (FormAuthListWin == null)
-                {
-                    FormAuthListWin = new FormAuthListWindow();
-                }
-                // DataContextを設定する
-                FormAuthListViewModel dataContext = new FormAuthListViewModel(m_SsoList);
-                FormAuthListWin.DataContext = dataContext;
-                FormAuthListWin.Owner = View;
-                FormAuthListWin.FormAuthRemovedEvent += Win_FormAuthRemovedEvent;
-                try
-                {
-                    var dpiScaleX = 1.0;
-                    var dpiScaleY = 1.0;
-                    PresentationSource source = PresentationSource.FromVisual(View);
-                    if (source != null && source.CompositionTarget != null)
-                    {
-                        dpiScaleX = source.CompositionTarget.TransformToDevice.M11;
-                        dpiScaleY = source.CompositionTarget.TransformToDevice.M22;
-                    }
-                    FormAuthListWin.WindowStartupLocation = WindowStartupLocation.Manual;
-                    var pos = (sender as Control).PointToScreen(new Point(0, 0));
-                    FormAuthListWin.Top = pos.Y / dpiScaleY + 30;
-                    FormAuthListWin.Left = pos.X / dpiScaleX - FormAuthListWin.Width + 30;
-                }
-                catch
-                {
-                    FormAuthListWin.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                }
-                FormAuthListWin.ShowDialog();
-                FormAuthListWin = null;
-            }
-            else if (ActiveAppHost != null && ActiveAppHost.SsoData != null)
-            {
-                if (FormAuthInputDlg == null)
-                {
-                    FormAuthInputDlg = new AuthInputDialog(false);
-                }
-                FormAuthInputDlg.Owner = View;
-                FormAuthInputDlg.SetUrl(ActiveAppHost.SsoData.url);
-                try
-                {
-                    var dpiScaleX = 1.0;
-                    var dpiScaleY = 1.0;
-                    PresentationSource source = PresentationSource.FromVisual(View);
-                    if (source != null && source.CompositionTarget != null)
-                    {
-                        dpiScaleX = source.CompositionTarget.TransformToDevice.M11;
-                        dpiScaleY = source.CompositionTarget.TransformToDevice.M22;
-                    }
-                    FormAuthInputDlg.WindowStartupLocation = WindowStartupLocation.Manual;
-                    var pos = (sender as Control).PointToScreen(new Point(0, 0));
-                    FormAuthInputDlg.Top = pos.Y / dpiScaleY + 30;
-                    FormAuthInputDlg.Left = pos.X / dpiScaleX - FormAuthInputDlg.Width + 30;
-                }
-                catch
-                {
-                    FormAuthInputDlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                }
-                FormAuthInputDlg.ShowDialog();
-                if (FormAuthInputDlg.WindowResult == true)
-                {
-                    var portal = new PortalSite.Item();
-                    portal.IsHomeSite = false;
-                    portal.IsSSOAlreadyExec = false;
-                    portal.IsSSOEnable = true;
-                    portal.IsClientSsoData = true;
-                    portal.IsSmartOn = false;
-                    portal.ClientSsoUserId = FormAuthInputDlg.UserId;
-
-                    // Base64暗号化したパスワードを保存する
-                    portal.ClientSsoPass = SysUtil.EncryptAesData2Base64withoutIV(SysUtil.GetSHA256Hash(GrobalInfo.FormAuthPassword2), FormAuthInputDlg.Password);
-
-                    portal.URL = ActiveAppHost.SsoData.url;
-                    portal.ssoaccid = string.Format("{0}@{1}", ActiveAppHost.SsoData.User.tag, ActiveAppHost.SsoData.User.val);
-                    portal.ssopwdid = string.Format("{0}@{1}", ActiveAppHost.SsoData.Pass.tag, ActiveAppHost.SsoData.Pass.val);
-                    portal.ssourlcomptype = 1;
-                    if (ActiveAppHost.SsoData.Submit == null || string.IsNullOrEmpty(ActiveAppHost.SsoData.Submit.tag) || string.IsNullOrEmpty(ActiveAppHost.SsoData.Submit.val))
-                    {
-                        portal.ssoformsubmit = true;
-                    }
-                    else
-                    {
-                        portal.ssoformsubmit = false;
-                        portal.ssobtnenable = true;
-                        portal.ssobtntag = "input";
-                        portal.ssobtnid = string.Format("{0}@{1}", ActiveAppHost.SsoData.Submit.tag, ActiveAppHost.SsoData.Submit.val);
-                    }
-                    m_SsoList.Add(portal);
-                    if (!SsoWorker.IsBusy)
-                    {
-                        var temp = new List<object>();
-                        temp.Add(ActiveAppHost);
-                        temp.Add(portal);
-                        SsoWorker.RunWorkerAsync(temp);
-                    }
-                    EditUserDataTime = SysUtil.TruncMillSecond(DateTime.Now);
-                    CheckSaveUserData(true, true, false, true);
-
-                    AuthFormStyle = 1;
-                }
-
-                FormAuthInputDlg = null;
-            }
-        }
     }
 }

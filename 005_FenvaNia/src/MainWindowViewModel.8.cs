@@ -33,7 +33,7 @@ namespace FenvaNia
         /// Handles ssbp: commands from the quick-access page. Exact names are compared first;
         /// prefixed commands (dir/, removeQA/) carry a uid after the first '/'.
         /// </summary>
-        private void browser_QuickAccessExec(object sender, QuickAccessExecEventArgs e)
+        private async void browser_QuickAccessExec(object sender, QuickAccessExecEventArgs e)
         {
             BrowserControl browser = sender as BrowserControl;
             if (browser == null)
@@ -250,7 +250,7 @@ namespace FenvaNia
                 // The page's current uid is read and pushed before the new page is set, so that
                 // ssbp:back can return to it.
                 string[] script = new string[] { "GetCurrentPage()" };
-                string currUid = browser.InvokScript(script);
+                string currUid = (await browser.InvokScript(script)).Trim('"');
                 QaBackStack.Push(currUid);
                 // The uid is JavaScript-string encoded before it is placed inside the quoted
                 // script argument.
@@ -399,6 +399,9 @@ namespace FenvaNia
             }
         }
 
+#if IE_ENGINE
+        // IE engine only (image save through the IE cookie store and the save dialog of the
+        // interception library): out of the build, see README.
         /// <summary>
         /// Cookie and domain are read here on the event's thread, because the browser control is
         /// not touched from the worker task.
@@ -1069,6 +1072,7 @@ namespace FenvaNia
                 }
             }
         }
+#endif
         #endregion
     }
 }

@@ -8,8 +8,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
-using AngleSharp.Parser.Html;
+using AngleSharp.Html.Dom;
+using AngleSharp.Html.Parser;
 using SecureBrowserUserControl;
 using WpfCommonLib;
 
@@ -17,36 +17,6 @@ namespace FenvaNia
 {
     public partial class MainWindowViewModel
     {
-        /// <summary>
-        /// フォーム認証データ削除
-        /// </summary>
-        private void Win_FormAuthRemovedEvent(object sender, FormAuthRemovedEventArgs e)
-        {
-            if (e.UrlList != null && e.UrlList.Count > 0)
-            {
-                bool isRemoved = false;
-                foreach (string url in e.UrlList)
-                {
-                    // Only the first entry with each URL is removed per listed URL. Later
-                    // duplicates with the same URL stay in the list.
-                    WpfCommonLib.SSGPolicy.PortalSite.Item site = m_SsoList.FirstOrDefault(p => p.URL == url);
-                    if (site != null)
-                    {
-                        logger.WriteInfoLog("Delete FormAuth data.[{0}]", site.URL);
-                        m_SsoList.Remove(site);
-                        isRemoved = true;
-                    }
-                }
-
-                // User data is saved only when something was actually removed. The timestamp is
-                // cut to whole seconds before the save check.
-                if (isRemoved)
-                {
-                    EditUserDataTime = SysUtil.TruncMillSecond(DateTime.Now);
-                    CheckSaveUserData(true, false, false, true);
-                }
-            }
-        }
 
         /// <summary>
         /// ブックマークインポート
@@ -74,7 +44,7 @@ namespace FenvaNia
                     HtmlParser parser = new HtmlParser();
                     try
                     {
-                        IHtmlDocument doc = parser.Parse(html);
+                        IHtmlDocument doc = parser.ParseDocument(html);
                         // Only files whose doctype name matches the Netscape bookmark format,
                         // ignoring case, are imported. Any other HTML is reported as an invalid
                         // format.
@@ -137,18 +107,18 @@ namespace FenvaNia
                             // Open quick-access pages are refreshed so imported folders appear
                             // without a reload. The script calls must run on each window's own
                             // dispatcher.
-                            foreach (KeyValuePair<DragTabHeaderedItemViewModel, AppWindow> pair in AppWindows)
+                            foreach (DragTabHeaderedItemViewModel pair in Items)
                             {
-                                AppContainerBase app = pair.Value.AppContainer;
+                                AppContainerBase app = pair.Content as AppContainerBase;
                                 if (app.AppTye == AppType.WebBrowser)
                                 {
-                                    pair.Value.Dispatcher.Invoke(new Action(() =>
+                                    app.Dispatcher.Invoke(new Action(async () =>
                                     {
                                         BrowserControl browser = app as BrowserControl;
-                                        if (browser.InnerBrowser.Url != null && !string.IsNullOrEmpty(browser.InnerBrowser.Url.LocalPath) && browser.InnerBrowser.Url.LocalPath.Contains(GrobalInfo.QuickAccessDirPath))
+                                        if (browser.InnerBrowser.Source != null && !string.IsNullOrEmpty(browser.InnerBrowser.Source.LocalPath) && browser.InnerBrowser.Source.LocalPath.Contains(GrobalInfo.QuickAccessDirPath))
                                         {
                                             string[] param1 = { "GetCurrentPage()" };
-                                            string name1 = browser.InvokScript(param1);
+                                            string name1 = (await browser.InvokScript(param1)).Trim('"');
                                             // An empty result from GetCurrentPage means the page
                                             // shows the top level, so the whole tile set is
                                             // rebuilt. Otherwise only the named folder is redrawn.
@@ -311,7 +281,7 @@ namespace FenvaNia
                 url += "subcode/";
                 (View as SSBProMainWindow).InitialTabablzControl.Dispatcher.Invoke(new Action(() =>
                 {
-                    AddNewTabWindow(url);
+                    AddNewTabWindow(url, true);
                 }));
             }
             else
@@ -586,20 +556,20 @@ namespace FenvaNia
                             qa.Order = filtered.Count + 1;
                             QaDataList.QuickAccessDataList.Insert(filtered.Count, qa);
                             SaveQuickAccessData();
-                            foreach (KeyValuePair<DragTabHeaderedItemViewModel, AppWindow> pair in AppWindows)
+                            foreach (DragTabHeaderedItemViewModel pair in Items)
                             {
-                                AppContainerBase app = pair.Value.AppContainer;
+                                AppContainerBase app = pair.Content as AppContainerBase;
                                 if (app.AppTye == AppType.WebBrowser)
                                 {
                                     // BeginInvoke does not wait, so each window inserts the tile
                                     // on its own thread after this method has moved on.
-                                    pair.Value.Dispatcher.BeginInvoke(new Action(() =>
+                                    app.Dispatcher.BeginInvoke(new Action(async () =>
                                     {
                                         BrowserControl br = app as BrowserControl;
-                                        if (br.InnerBrowser.Url != null && !string.IsNullOrEmpty(br.InnerBrowser.Url.LocalPath) && br.InnerBrowser.Url.LocalPath.Contains(GrobalInfo.QuickAccessDirPath))
+                                        if (br.InnerBrowser.Source != null && !string.IsNullOrEmpty(br.InnerBrowser.Source.LocalPath) && br.InnerBrowser.Source.LocalPath.Contains(GrobalInfo.QuickAccessDirPath))
                                         {
                                             string[] param1 = { "GetCurrentPage()" };
-                                            string name1 = br.InvokScript(param1);
+                                            string name1 = (await br.InvokScript(param1)).Trim('"');
                                             // The tile is only inserted live when the page shows
                                             // the top level. Pages showing a folder pick it up on
                                             // their next rebuild.

@@ -713,6 +713,24 @@ namespace WpfCommonLib
             return FindChild<T>(parent);
         }
 
+        /// <summary>
+        /// The characters of source in a random order (dummy key material).
+        /// </summary>
+        public static IEnumerable<char> Shuffle(this string source)
+        {
+            using (var rng = RandomNumberGenerator.Create())
+            {
+                return source.OrderBy(c => NextRandom(rng)).ToArray();
+            }
+        }
+
+        private static int NextRandom(RandomNumberGenerator rng)
+        {
+            var bytes = new byte[4];
+            rng.GetBytes(bytes);
+            return BitConverter.ToInt32(bytes, 0);
+        }
+
         public static T GetVisualChild<T>(DependencyObject parent) where T : DependencyObject
         {
             return FindChild<T>(parent);
