@@ -629,6 +629,11 @@ namespace FenvaNia
 
 			SetSsgConfigFile(ssgList);
 
+			// プロセス間共有メモリ（フォーム認証のマスターパスワード、アップロード中、セキュア無効化）
+			GrobalInfo.FormAuthStore = SharedTextStoreManager.GetOrCreate(GrobalSettingInfo.FORMAUTH_STORE, GrobalSettingInfo.FIXED_KEY, GrobalSettingInfo.FORMAUTH_STORE_SIZE);
+			GrobalInfo.FileZenStore = SharedTextStoreManager.GetOrCreate(GrobalSettingInfo.FILEZEN_STORE, GrobalSettingInfo.FIXED_KEY);
+			GrobalInfo.DisableSecureStore = SharedTextStoreManager.GetOrCreate(GrobalSettingInfo.DISABLE_SECURE_STORE, GrobalSettingInfo.FIXED_KEY);
+
 			logger.WriteInfoLog("MainWindow Create Start.");
 			GrobalInfo.BrowserZoomRatio = FenvaNia.Properties.Settings.Default.BrowserZoomRatio;//初期値記憶
 			mainWindow = new SSBProMainWindow();

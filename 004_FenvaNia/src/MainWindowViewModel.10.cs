@@ -260,6 +260,16 @@ namespace FenvaNia
                     {
                         _shortcutConsumedUntilKeyUp = false;
                     }
+                    // Alt+キー：メニュー・ボタン・ダウンロード通知の操作（キーを離すまで1回だけ）
+                    else if (lParam.Msg == WM_SYSKEYDOWN && View.IsActive && "BMDFHSOAU".IndexOf((char)lParam.WParam.ToInt32()) >= 0)
+                    {
+                        if (!_shortcutConsumedUntilKeyUp)
+                        {
+                            _shortcutConsumedUntilKeyUp = true;
+                            ((SSBProMainWindow)View).OpenMenuFromKey((System.Windows.Forms.Keys)lParam.WParam.ToInt32());
+                        }
+                        lParam.Msg = 0; // WM_NULL：ウィンドウには渡さない
+                    }
                 }
                 catch (Exception )
                 {

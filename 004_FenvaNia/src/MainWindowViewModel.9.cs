@@ -558,6 +558,8 @@ namespace FenvaNia
                 if(MasterBrowser != null)
                 {
                     MasterBrowser.uid = "MASTAER";
+                    // WebView2 はウィンドウに置かれて初めて初期化される（タブではない隠れた置き場）
+                    ((SSBProMainWindow)base.View).gdMasterBrowser.Children.Add(MasterBrowser);
                     logger.WriteInfoLog("Webview2 version from Webview2 Control:" + MasterBrowser.Webview2RTVersion);
                 }
             }

@@ -54,6 +54,7 @@ namespace FenvaNia
 
         private const int WM_KEYUP = 0x0101;
         private const int WM_SYSKEYUP = 0x0105;
+        private const int WM_SYSKEYDOWN = 0x0104;
         private const int WM_SYSCOMMAND = 0x0112;
         private const int SC_CLOSE = 0xF060;
         // 005 では保存ダイアログの文字列長として使う
@@ -184,9 +185,6 @@ namespace FenvaNia
         [DllImport("urlmon.dll")]
         [return: MarshalAs(UnmanagedType.Error)]
         private static extern int CoInternetSetFeatureEnabled(INTERNETFEATURELIST feature, int dwFlags, bool fEnable);
-
-        [DllImport("wininet.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-        private static extern bool InternetSetCookie(string url, string name, string data);
 
         #endregion
 
@@ -532,6 +530,14 @@ namespace FenvaNia
                 browser.OpenNewWindow += Browser_OpenNewWindow;
                 browser.CloseRequested += Browser_CloseRequested;
                 browser.RequestControlFocus += Browser_RequestControlFocus;
+                // ページの全画面表示（動画など）に合わせてウィンドウを全画面にする・戻す
+                browser.InnerBrowser.CoreWebView2InitializationCompleted += (s, e) =>
+                {
+                    if (e.IsSuccess)
+                    {
+                        browser.InnerBrowser.CoreWebView2.ContainsFullScreenElementChanged += (c, a) => ((SSBProMainWindow)View).SetFullScreen(((CoreWebView2)c).ContainsFullScreenElement);
+                    }
+                };
                 app = browser;
             }
             app.ParentWindow = (Window)View;
@@ -600,6 +606,12 @@ namespace FenvaNia
             if (e.PageUrl.StartsWith("http", StringComparison.OrdinalIgnoreCase))
             {
                 AddHistory(e.PageTitle, e.PageUrl);
+            }
+            // クイックアクセスのページは読み込むたびにタイルを並べ直す（ssbp: コマンドはタイルから来る）
+            else if (Uri.TryCreate(e.PageUrl, UriKind.Absolute, out Uri qaUri) && qaUri.IsFile
+                && qaUri.LocalPath.StartsWith(GrobalInfo.QuickAccessDirPath, StringComparison.OrdinalIgnoreCase))
+            {
+                SetQuickAccessItems(browser);
             }
             // Form auto-fill: the portal sites of the policy, SmartOn sites and the user's own sites.
             var sso = FindSsoItem(e.PageUrl);
@@ -670,7 +682,7 @@ namespace FenvaNia
         }
 
         /// <summary>
-        /// タブを閉じる要求。ウィンドウ終了中（BROWSER_CLOSE_ALL_URL）はタブを外してウィンドウの Close をやり直す。
+        /// タブを閉じる要求。ウィンドウ終了中（BROWSER_CLOSE_ALL_URL）はタブを外し、残りのタブも閉じてからウィンドウの Close をやり直す。
         /// </summary>
         private void Browser_CloseRequested(object sender, WebpageEventArgs e)
         {
@@ -684,6 +696,17 @@ namespace FenvaNia
             if (e.PageUrl == BrowserControl.BROWSER_CLOSE_ALL_URL)
             {
                 RemoveTabWindow(tab, false, true);
+                // 残りのタブも順に閉じ、全部閉じたら確認をやり直さずに（IsFinal）ウィンドウを閉じ直す
+                DragTabHeaderedItemViewModel next;
+                while (ClosingWindowQueue.TryDequeue(out next))
+                {
+                    if (Items.Contains(next))
+                    {
+                        ((AppContainerBase)next.Content).NavigateUrlDirect(BrowserControl.BROWSER_CLOSE_ALL_URL);
+                        return;
+                    }
+                }
+                ((SSBProMainWindow)View).IsFinal = true;
                 View.Dispatcher.BeginInvoke(new Action(() => ((Window)View).Close()));
             }
             else if (Items.Count == 1)
@@ -1225,6 +1248,12 @@ namespace FenvaNia
                 win.Closed -= win_Closed;
             }
             DlFileMgrWin = null;
+            // 一覧で「開く」が選ばれたファイル（OpenExec が選んで閉じた）をビューアタブで開く
+            var vm = win?.DataContext as DownloadedFileViewModel;
+            if (vm != null && vm.IsOpen)
+            {
+                ShowDownloadFile(vm.SelectedFile);
+            }
         }
 
         /// <summary>

@@ -668,10 +668,10 @@ namespace FenvaNia
                         }
                     }
 
-                    // Tabs are closed one at a time. Each pass takes one tab from the queue, sends
-                    // it to the close-all URL and cancels this close, so Close is expected to be
-                    // called again for each remaining tab. Only once the queue is empty does the
-                    // code go on to save settings.
+                    // Tabs are closed one at a time. This pass sends the first tab of the queue to
+                    // the close-all URL and cancels this close; the view model sends the rest in
+                    // turn and, once the queue is empty, closes again with IsFinal set, so the
+                    // code goes on to save settings without asking again.
                     if (viewModel.Items.Count > 0)
                     {
                         viewModel.SetClosingWindowQueue();
@@ -744,6 +744,7 @@ namespace FenvaNia
             }
             ((MainWindowViewModel)this.DataContext).RemoveHook();
             ((MainWindowViewModel)this.DataContext).RemoveSecureProxyInfo();
+            ((MainWindowViewModel)this.DataContext).StopNpss();
         }
 
         private void winProMain_Closed(object sender, EventArgs e)
@@ -869,11 +870,12 @@ namespace FenvaNia
                 {
                     popFileOpen.Visibility = Visibility.Visible;
                     popFileOpen.Content = Properties.Resources.btnOpen;
+                    popFileOpenApp.Visibility = Visibility.Visible;
                 }
                 else
                 {
                     popFileOpen.Visibility = Visibility.Collapsed;
-                    popFileOpen.Visibility = Visibility.Collapsed;
+                    popFileOpenApp.Visibility = Visibility.Collapsed;
                 }
 
                 if (showUpload)
@@ -1337,6 +1339,7 @@ namespace FenvaNia
                     vm.SetSSDApp(true);
                 }
             }
+            ViewModel?.MainViewActivated(sender, e);//再アクティブ時はタブにフォーカス
         }
 
         #endregion ウィンドウイベント
@@ -1673,6 +1676,7 @@ namespace FenvaNia
         private void Balloon_OkButtonClick(object sender, RoutedEventArgs e)
         {
             var viewModel = this.DataContext as MainWindowViewModel;
+            this.popSaveUserDataNotify.IsOpen = false;//確認したので通知を閉じる
         }
 
         private void popCloseSaveUserDataNotify_Click(object sender, RoutedEventArgs e)
@@ -1698,6 +1702,11 @@ namespace FenvaNia
                     e.Handled = true;
                     return;
                 }
+            }
+            if (e.Key == Key.Enter && GetAddresbarFocus() && !this.txtAddress.IsReadOnly)
+            {//アドレスバーで確定：入力されたURLへ遷移
+                ViewModel?.NavigateUrl(this.txtAddress.Text);
+                e.Handled = true;
             }
         }
 

@@ -640,6 +640,14 @@ namespace FenvaNia
         /// </summary>
         private void OkProc()
         {
+            //エイリアスのみ編集されたサーバーのフォルダを新しいディレクトリ名へ移す（削除指定より先に）
+            foreach (var editDir in EditSsgDictionary)
+            {
+                if (Directory.Exists(editDir.Key) == true)
+                {
+                    SysUtil.RenameDirectory(editDir.Key, editDir.Value);
+                }
+            }
             //独自構成ファイルが削除を指定した場合
             foreach (string deleteDir in DeleteSsgDirList)
             {

@@ -172,6 +172,8 @@ namespace FenvaNia
                     sw.Flush();
                     sw.Close();
                 }
+                // 他のウィンドウにクイックアクセスファイルを読み直させる
+                SysUtil.NotifySameExeMainWindows((uint)SSBProUserDataMsgs.WM_APP_LOCAL_QA_UPDATE);
             }
             catch (Exception ex)
             {

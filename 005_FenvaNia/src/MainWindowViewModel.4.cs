@@ -136,6 +136,15 @@ namespace FenvaNia
             ViewerAllowExtList.Add(".xbd");
             ViewerAllowExtList.Add(".xdw");
 
+            // Word/Excel/PowerPoint の起動メニュー：インストールされている（App Paths に登録がある）ものだけ有効
+            Func<string, string> appPath = exe => Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\" + exe, "", "") as string ?? "";
+            WordPath = appPath("WINWORD.EXE");
+            ExcelPath = appPath("EXCEL.EXE");
+            PowerPointPath = appPath("POWERPNT.EXE");
+            LaunchWordEnabled = File.Exists(WordPath);
+            LaunchExcelEnabled = File.Exists(ExcelPath);
+            LaunchPowerPointEnabled = File.Exists(PowerPointPath);
+
             HookMouseProc = HookMouseCallback;
             HookKeyboardProc = HookKeyboardCallback;
             HookDlgProc = HookDlgCallback;
@@ -172,6 +181,8 @@ namespace FenvaNia
             m_CheckLaunchUrlWorker.RunWorkerAsync();
 #endif
             GrobalInfo = GrobalSettingInfo.GetInstance();
+            // SSB2Pipe（ログアウト要求・URL）の受信
+            System.Threading.Tasks.Task.Run(() => StartNpss());
             NavigateDomainList = new List<string>();
 
             GrobalInfo.ComatibleSiteList = FenvaNia.Properties.Settings.Default.CompatiSiteList;

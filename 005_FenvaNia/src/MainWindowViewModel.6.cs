@@ -280,6 +280,8 @@ namespace FenvaNia
             }
             // サーバ設置型ブックマークと個人用ブックマークの保存
             SaveLocalBookmark();
+            // ブックマークバーを並べ替え後の順で作り直す
+            ((SSBProMainWindow)View).ResetBookmarkBarItem(this.PersonalBookmarkData[0].Nodes.FirstOrDefault(p => p.ItemUid == GrobalInfo.QaBarGUID));
 
             // お気に入り(個人用登録情報)の更新
             if (GrobalInfo.UserInfoServiceEnabled)

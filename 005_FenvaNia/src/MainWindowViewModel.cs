@@ -23,6 +23,14 @@ namespace FenvaNia
     {
         public void SetSSDApp(bool isAddQA = true)
         {
+            // 接続先があればアプリメニューに出す（クイックアクセスのタイルは Visible を見て作られる）
+            if (this.SecureDesktopApp.DataList.Count > 0 && !this.m_AppList.Contains(this.SecureDesktopApp))
+            {
+                this.SecureDesktopApp.Visible = Visibility.Visible;
+                this.SecureDesktopApp.AppClick += this.SecureDesktopApp_AppClick;
+                this.m_AppList.Add(this.SecureDesktopApp);
+                OnPropertyChanged("AppMenuVisibility");
+            }
         }
 
         /// <summary>

@@ -272,16 +272,17 @@ namespace FenvaNia
 
                 string url = string.Format("{0}://{1}:{2}/", scheme, GrobalInfo.HostName, GrobalInfo.m_MarsPort);
                 // The session cookie is set on the server root URL before "subcode/" is appended,
-                // so it applies to the whole host and port.
+                // so it applies to the whole host. The new tab's WebView2 takes it before it navigates.
+                List<Webview2Cookie> cookies = null;
                 if (GrobalInfo.AutoLogintToMars)
                 {
-                    InternetSetCookie(url, "_mars_session", marsSession);
+                    cookies = new List<Webview2Cookie>() { new Webview2Cookie(url, "_mars_session", marsSession) };
                 }
 
                 url += "subcode/";
                 (View as SSBProMainWindow).InitialTabablzControl.Dispatcher.Invoke(new Action(() =>
                 {
-                    AddNewTabWindow(url, true);
+                    AddNewTabWindow(url, true, cookies);
                 }));
             }
             else
@@ -506,6 +507,10 @@ namespace FenvaNia
                         data.Parent = vm.SelectedData;
                         data.ItemUid = Guid.NewGuid().ToString();
                         vm.SelectedData.Nodes.Add(data);
+                        if (vm.SelectedData.ItemUid == GrobalInfo.QaBarGUID)
+                        {//ブックマークバーへの追加
+                            ((SSBProMainWindow)View).SetBookmarkBarItem(data);
+                        }
                         if (vm.IsShowQuickAccess)
                         {
                             string stPath = "";
