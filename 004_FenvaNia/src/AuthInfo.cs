@@ -5,8 +5,5 @@ namespace FenvaNia
     /// </summary>
     public class AuthInfo
     {
-        public string Host { get; set; }
-        public string UserId { get; set; }
-        public string Password { get; set; }
     }
 }

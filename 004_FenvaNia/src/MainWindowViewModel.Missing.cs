@@ -57,8 +57,6 @@ namespace FenvaNia
         private const int WM_SYSKEYDOWN = 0x0104;
         private const int WM_SYSCOMMAND = 0x0112;
         private const int SC_CLOSE = 0xF060;
-        // 005 では保存ダイアログの文字列長として使う
-        private const int WM_MOUSEMOVE = 0x0200;
 
         /// <summary>
         /// ブックマークの種別
@@ -156,8 +154,6 @@ namespace FenvaNia
         private static extern uint ssbauth_getmarssetting(string server, ushort port, uint flag, string certName,
             string userId, string password, uint tlsVersion, string serialNo, ref ushort marsPort, [MarshalAs(UnmanagedType.U1)] ref bool marsTls);
 
-        [DllImport("user32.dll")]
-        private static extern IntPtr SetWindowsHookEx(int idHook, HookProc lpfn, IntPtr hMod, uint dwThreadId);
         [DllImport("user32.dll")]
         private static extern IntPtr SetWindowsHookEx(int idHook, GetMsgProc lpfn, IntPtr hMod, uint dwThreadId);
         [DllImport("user32.dll")]

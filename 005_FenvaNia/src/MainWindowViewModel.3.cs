@@ -100,8 +100,7 @@ namespace FenvaNia
             //[SSB_BTS#18027] 「ポータルサイト候補」が有効になりません
             if(string.Compare(url, "about:blank") != 0 && this.SelectedItem != null)
             {
-                // The indexer is assumed to return an entry for the selected item; the null check
-                // only covers a stored null value.
+                // The null check covers a tab whose content is not an AppContainerBase.
                 AppContainerBase appWin = this.SelectedItem.Content as AppContainerBase;
                 // A BLANK container is left as it is and is never redirected.
                 if (appWin != null && appWin.AppTye != AppType.BLANK)

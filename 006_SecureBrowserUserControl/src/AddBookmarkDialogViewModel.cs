@@ -34,8 +34,6 @@ namespace SecureBrowserUserControl
         {
             this.Title = title ?? "";
             this.Url = url ?? "";
-            this.Icon = icon;
-            this.EditData = data;
             this.Folders = new ObservableCollection<TreeDataViewModel>();
             AddFolders(root);
             this.SelectedData = root;
@@ -45,13 +43,6 @@ namespace SecureBrowserUserControl
         /// 保存先に選べるフォルダ（ルートから順に、階層をたどった並び）
         /// </summary>
         public ObservableCollection<TreeDataViewModel> Folders { get; private set; }
-
-        /// <summary>
-        /// 編集対象のデータ（新規追加は null）
-        /// </summary>
-        public TreeDataViewModel EditData { get; private set; }
-
-        public ImageSource Icon { get; private set; }
 
         public string Title
         {

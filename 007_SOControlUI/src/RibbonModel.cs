@@ -93,12 +93,10 @@ namespace SOControlUI
     /// <summary>A tab of a tab bar and the ribbon it opens.</summary>
     public class TabItem : ControlDesc
     {
-        public readonly string text;
         public readonly List<ControlDesc> ribbon;
         public TabItem(string text, List<ControlDesc> ribbon, HiddenTester hiddenTester)
             : base(0, hiddenTester)
         {
-            this.text = text;
             this.ribbon = ribbon;
         }
     }
@@ -106,14 +104,8 @@ namespace SOControlUI
     /// <summary>Large button: icon above its text. Icons are PNGs under icons/ named as given.</summary>
     public class IconOverTextButtonDesc : ControlDesc
     {
-        public readonly string text;
-        public readonly string icon;
         public IconOverTextButtonDesc(string text, string icon, int command, HiddenTester hiddenTester = null)
-            : base(command, hiddenTester)
-        {
-            this.text = text;
-            this.icon = icon;
-        }
+            : base(command, hiddenTester) { }
     }
 
     /// <summary>Large button drawn in the second (review) style.</summary>
@@ -126,12 +118,8 @@ namespace SOControlUI
     /// <summary>Large button whose text switches to text2 in its second state (merge/unmerge).</summary>
     public class IconOverTextButton3Desc : IconOverTextButtonDesc
     {
-        public readonly string text2;
         public IconOverTextButton3Desc(string text, string text2, string icon, int command)
-            : base(text, icon, command)
-        {
-            this.text2 = text2;
-        }
+            : base(text, icon, command) { }
     }
 
     /// <summary>Large toggle button with one icon.</summary>
@@ -144,25 +132,15 @@ namespace SOControlUI
     /// <summary>Large toggle button showing icon when off and iconOn when on.</summary>
     public class TwoIconToggleOverTextButtonDesc : IconOverTextButtonDesc
     {
-        public readonly string iconOn;
         public TwoIconToggleOverTextButtonDesc(string text, string icon, string iconOn, int command, HiddenTester hiddenTester = null)
-            : base(text, icon, command, hiddenTester)
-        {
-            this.iconOn = iconOn;
-        }
+            : base(text, icon, command, hiddenTester) { }
     }
 
     /// <summary>Small icon button; tooltipId is the string id of its tooltip.</summary>
     public class IconButtonDesc : ControlDesc
     {
-        public readonly string icon;
-        public readonly uint tooltipId;
         public IconButtonDesc(string icon, uint tooltipId, int command, HiddenTester hiddenTester = null)
-            : base(command, hiddenTester)
-        {
-            this.icon = icon;
-            this.tooltipId = tooltipId;
-        }
+            : base(command, hiddenTester) { }
     }
 
     /// <summary>Small icon toggle button.</summary>
@@ -175,12 +153,8 @@ namespace SOControlUI
     /// <summary>A text label heading the items after it.</summary>
     public class LabelDesc : ControlDesc
     {
-        public readonly string text;
         public LabelDesc(string text, int command)
-            : base(command, null)
-        {
-            this.text = text;
-        }
+            : base(command, null) { }
     }
 
     /// <summary>Spin box for a cell width or height; command tells which.</summary>
@@ -193,12 +167,8 @@ namespace SOControlUI
     /// <summary>Ink annotation (pen) control with its caption.</summary>
     public class InkAnnotationControl : ControlDesc
     {
-        public readonly string text;
         public InkAnnotationControl(string text)
-            : base(0, null)
-        {
-            this.text = text;
-        }
+            : base(0, null) { }
     }
 
     /// <summary>Font name and size boxes.</summary>

@@ -152,7 +152,6 @@ namespace WpfCommonLib
         /// </summary>
         public enum EventId : uint
         {
-            WEBACCESS = LOGCLIENT_WEB_WEBACCESS,
             RENAMEDIRECTORY = LOGCLIENT_FOLDER_RENAME,
             DELETEDIRECTORY = LOGCLIENT_FOLDER_DELETE
         }

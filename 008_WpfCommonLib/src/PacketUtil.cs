@@ -32,8 +32,6 @@ namespace WpfCommonLib
 
         /// <summary>認証指示 0:IDPW</summary>
         public const byte AUTH_INDICATE_IDPW = 0;
-        /// <summary>認証指示 1:認証不要</summary>
-        public const byte AUTH_INDICATE_NONE = 1;
         public const byte AUTH_RESULT_OK = 0;
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
@@ -312,14 +311,6 @@ namespace WpfCommonLib
                 }
             }
             return sb.ToString();
-        }
-
-        /// <summary>
-        /// StringCollectionを区切り文字で連結する
-        /// </summary>
-        public static string JoinStringCollection(StringCollection collection, string separator)
-        {
-            return collection == null ? string.Empty : string.Join(separator, collection.Cast<string>());
         }
 
         /// <summary>

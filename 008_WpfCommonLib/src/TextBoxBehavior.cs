@@ -20,11 +20,6 @@ namespace WpfCommonLib
       return (bool)textBox.GetValue(LengthAsByteProperty);
     }
 
-    public static void SetLengthAsByte(TextBox textBox, bool value)
-    {
-      textBox.SetValue(LengthAsByteProperty, value);
-    }
-
     private static void OnLengthAsByteChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       var textBox = d as TextBox;

@@ -106,8 +106,7 @@ namespace WpfCommonLib
             // The SDK header names no such status; it takes the first value after urlmon's
             // reserved range (57-77), so it never matches a status urlmon reports.
             BINDSTATUS_ABORTING_DUE_TO_CONTENTLENGTH_LIMIT = 78,
-            // Short names used by the download list for the states it sets itself.
-            BEGINDOWNLOADDATA = BINDSTATUS_BEGINDOWNLOADDATA,
+            // Short name used by the download list for the state it sets itself.
             ENDDOWNLOADDATA = BINDSTATUS_ENDDOWNLOADDATA,
         }
 

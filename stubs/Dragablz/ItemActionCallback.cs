@@ -12,14 +12,10 @@ namespace Dragablz
 
     public class ItemActionCallbackArgs<TOwner> where TOwner : FrameworkElement
     {
-        public ItemActionCallbackArgs(TOwner owner, DragablzItem dragablzItem)
+        public ItemActionCallbackArgs(DragablzItem dragablzItem)
         {
-            Owner = owner;
             DragablzItem = dragablzItem;
         }
-
-        /// <summary>The control that holds the tab.</summary>
-        public TOwner Owner { get; private set; }
 
         /// <summary>The tab header container; its DataContext is the tab's item.</summary>
         public DragablzItem DragablzItem { get; private set; }

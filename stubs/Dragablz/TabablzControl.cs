@@ -110,7 +110,7 @@ namespace Dragablz
             var callback = ClosingItemCallback;
             if (callback != null)
             {
-                var args = new ItemActionCallbackArgs<TabablzControl>(this, container);
+                var args = new ItemActionCallbackArgs<TabablzControl>(container);
                 callback(args);
                 if (args.IsCancelled)
                 {

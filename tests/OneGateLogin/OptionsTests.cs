@@ -13,16 +13,12 @@ namespace SecureBrowser.Tests.OneGateLogin
             Assert.True(options.ClearCert);
             Assert.Equal(@"C:\cache=1\dir", options.CacheDir);
             Assert.True(options.IsDebugMode);
-        }
 
-        [Fact]
-        public void ParseAndLoadIgnoresUnknownArgumentsAndCacheDirWithoutValue()
-        {
-            var options = Options.ParseAndLoad(new[] { "https://example.invalid/", "/cachedir", "/clearcerts" });
-
-            Assert.False(options.ClearCert);
-            Assert.Null(options.CacheDir);
-            Assert.False(options.IsDebugMode);
+            // Unknown arguments and a cachedir without value are ignored.
+            var ignored = Options.ParseAndLoad(new[] { "https://example.invalid/", "/cachedir", "/clearcerts" });
+            Assert.False(ignored.ClearCert);
+            Assert.Null(ignored.CacheDir);
+            Assert.False(ignored.IsDebugMode);
         }
     }
 }

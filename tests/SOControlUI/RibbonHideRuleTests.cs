@@ -44,17 +44,6 @@ namespace SecureBrowser.Tests.SOControlUI
         }
 
         [Fact]
-        public void ReviewTabShowsOnlyForEditableDocxWithTrackChanges()
-        {
-            Options noTracking = AllOn();
-            noTracking.trackChangesFeatureEnabled = false;
-
-            Assert.Contains(Ribbons.docReviewRibbon, ShownTabs(TabBars.docTabBar, AllOn(), DocType.DocType_DOCX));
-            Assert.DoesNotContain(Ribbons.docReviewRibbon, ShownTabs(TabBars.docTabBar, AllOn(), DocType.DocType_DOC));
-            Assert.DoesNotContain(Ribbons.docReviewRibbon, ShownTabs(TabBars.docTabBar, noTracking, DocType.DocType_DOCX));
-        }
-
-        [Fact]
         public void XlsDocumentTradesAlignButtonsListsAndIndentsForTheAlignDialog()
         {
             List<int> xls = ShownCommands(Ribbons.docEditRibbon, AllOn(), DocType.DocType_XLSX);
@@ -66,27 +55,6 @@ namespace SecureBrowser.Tests.SOControlUI
                 Commands.ALIGNMENTDIALOG, Commands.CUT, Commands.COPY, Commands.PASTE }, xls);
             Assert.All(wordOnly, command => Assert.Contains(command, docx));
             Assert.DoesNotContain(Commands.ALIGNMENTDIALOG, docx);
-        }
-
-        [Fact]
-        public void PdfFileRibbonOffersExportInsteadOfSaveAsPdfAndOpenIn()
-        {
-            Assert.Equal(new[] { Commands.SAVE, Commands.SAVEAS, Commands.EXPORT_PDF, Commands.PRINT, Commands.SHARE },
-                ShownCommands(Ribbons.docFileRibbon, AllOn(), DocType.DocType_PDF));
-        }
-
-        [Fact]
-        public void WordInsertTabHidesWhenNoInsertButtonRemains()
-        {
-            Options noInsert = AllOn();
-            noInsert.imageInsertEnabled = false;
-            noInsert.photoInsertEnabled = false;
-            Options photoOnly = AllOn();
-            photoOnly.imageInsertEnabled = false;
-
-            Assert.DoesNotContain(Ribbons.docInsertRibbon, ShownTabs(TabBars.docTabBar, noInsert, DocType.DocType_DOCX));
-            Assert.Contains(Ribbons.docInsertRibbon, ShownTabs(TabBars.docTabBar, photoOnly, DocType.DocType_DOCX));
-            Assert.Equal(new[] { Commands.INSERTPHOTO }, ShownCommands(Ribbons.docInsertRibbon, photoOnly, DocType.DocType_DOCX));
         }
     }
 }

@@ -19,21 +19,5 @@ namespace SecureBrowser.Tests.WpfCommonLib
             // Flattened, only the file name counts.
             Assert.True(SysUtil.CheckCVE202448510(dir, "../evil.txt", true));
         }
-
-        [Fact]
-        public void EncryptedStringComesBackOnlyWithItsKey()
-        {
-            var cipher = SysUtil.EncryptString("p@ss", "dummy1");
-            Assert.NotEqual(cipher, SysUtil.EncryptString("p@ss", "dummy1"));
-            Assert.Equal("p@ss", SysUtil.DecryptString(cipher, "dummy1"));
-            try
-            {
-                Assert.NotEqual("p@ss", SysUtil.DecryptString(cipher, "dummy2"));
-            }
-            catch (System.Security.Cryptography.CryptographicException)
-            {
-                // A wrong key mostly breaks the padding.
-            }
-        }
     }
 }

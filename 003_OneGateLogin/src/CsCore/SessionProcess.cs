@@ -1,22 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Runtime.InteropServices;
+using WpfCommonLib;
 
 namespace CsCore {
   /// <summary>
   /// Finds another process of this Windows session by name and brings its main window to the front.
   /// </summary>
   internal static class SessionProcess {
-    private const int SW_RESTORE = 9;
-
-    [DllImport("user32.dll")]
-    private static extern bool SetForegroundWindow(IntPtr hWnd);
-    [DllImport("user32.dll")]
-    private static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
-    [DllImport("user32.dll")]
-    private static extern bool IsIconic(IntPtr hWnd);
-
     /// <summary>
     /// Processes of that name in the current session, the current process left out.
     /// </summary>
@@ -36,11 +27,7 @@ namespace CsCore {
       if (target == null) {
         return;
       }
-      IntPtr hWnd = target.MainWindowHandle;
-      if (IsIconic(hWnd)) {
-        ShowWindow(hWnd, SW_RESTORE);
-      }
-      SetForegroundWindow(hWnd);
+      SysUtil.ActiveWindow(target.MainWindowHandle);
     }
   }
 }

@@ -68,18 +68,6 @@ namespace FenvaNia.Properties {
 
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("Download")]
-        public string DownloadDir {
-            get {
-                return ((string)(this["DownloadDir"]));
-            }
-            set {
-                this["DownloadDir"] = value;
-            }
-        }
-
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string SecureProxyAddress {
             get {
@@ -231,42 +219,6 @@ namespace FenvaNia.Properties {
             }
             set {
                 this["SsoDelayMsec"] = value;
-            }
-        }
-
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("60")]
-        public int DelBackgroudSec {
-            get {
-                return ((int)(this["DelBackgroudSec"]));
-            }
-            set {
-                this["DelBackgroudSec"] = value;
-            }
-        }
-
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("False")]
-        public bool IsArrowMailTo {
-            get {
-                return ((bool)(this["IsArrowMailTo"]));
-            }
-            set {
-                this["IsArrowMailTo"] = value;
-            }
-        }
-
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("False")]
-        public bool IsInit {
-            get {
-                return ((bool)(this["IsInit"]));
-            }
-            set {
-                this["IsInit"] = value;
             }
         }
 
