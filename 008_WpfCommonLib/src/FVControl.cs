@@ -1,11 +1,9 @@
+// Stand-in for the Artifex document viewer control (an outside renderer, not rebuilt here).
+// FileViewerViewModel only keeps a reference to it; no member of it is called.
 using System.Windows.Controls;
 
 namespace WpfCommonLib
 {
-    /// <summary>
-    /// Stand-in for the Artifex document viewer control (an outside renderer, not rebuilt here).
-    /// FileViewerViewModel only keeps a reference to it; no member of it is called.
-    /// </summary>
     public class FVControl : UserControl
     {
     }
