@@ -6,29 +6,11 @@ namespace WpfCommonLib
     /// <summary>
     /// ICommand that runs the given action; it can always execute.
     /// </summary>
-    public class DelegateCommand : ICommand
+    public class DelegateCommand : DelegateCommand<object>
     {
-        private readonly Action execute;
-
         public DelegateCommand(Action execute)
+            : base(parameter => execute())
         {
-            this.execute = execute;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        public void Execute(object parameter)
-        {
-            this.execute();
         }
     }
 
