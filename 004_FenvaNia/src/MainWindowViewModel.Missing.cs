@@ -1169,6 +1169,22 @@ namespace FenvaNia
         }
 
         /// <summary>
+        /// SmartOn のクイックアクセスタイル (ssbp: コマンド)
+        /// </summary>
+        private QuickAccessDataViewModel NewSmartOnTile(string uid, string name, string imagePath, string imageKey, string command)
+        {
+            var tile = new QuickAccessDataViewModel();
+            tile.Uid = uid;
+            tile.Name = name;
+            tile.ImagePath = imagePath;
+            tile.ImageData = (BitmapImage)View.TryFindResource(imageKey);
+            tile.Command = "ClickItem('" + command + "');";
+            tile.IsBoomarkLink = false;
+            tile.Visible = true;
+            return tile;
+        }
+
+        /// <summary>
         /// SmartOn 認証の結果でクイックアクセスのブラウザ認証・代用コードのタイルを出し入れする
         /// </summary>
         private void SetSmartOnQaData(bool isSuccess)
@@ -1179,15 +1195,7 @@ namespace FenvaNia
             var subCode = list.FirstOrDefault(p => p.Uid == GrobalInfo.QaSubcodeGUID);
             if (isSuccess && SmartOnBookmarkData.Count > 0 && brAuth == null)
             {
-                brAuth = new QuickAccessDataViewModel();
-                brAuth.Uid = GrobalInfo.QaBrowserAuthGUID;
-                brAuth.Name = Resources.miBrowserAuth;
-                brAuth.ImagePath = "image/qa_smarton_256px.png";
-                brAuth.ImageData = (BitmapImage)View.TryFindResource("QABrowserAuthImage");
-                brAuth.Command = "ClickItem('ssbp:brauth');";
-                brAuth.IsBoomarkLink = false;
-                brAuth.Visible = true;
-                list.Add(brAuth);
+                list.Add(NewSmartOnTile(GrobalInfo.QaBrowserAuthGUID, Resources.miBrowserAuth, "image/qa_smarton_256px.png", "QABrowserAuthImage", "ssbp:brauth"));
             }
             else if (!isSuccess && brAuth != null)
             {
@@ -1195,15 +1203,7 @@ namespace FenvaNia
             }
             if (isSuccess && subCode == null)
             {
-                subCode = new QuickAccessDataViewModel();
-                subCode.Uid = GrobalInfo.QaSubcodeGUID;
-                subCode.Name = Resources.miSubCode;
-                subCode.ImagePath = "image/qa_smarton-code_256px.png";
-                subCode.ImageData = (BitmapImage)View.TryFindResource("QASubcodeImage");
-                subCode.Command = "ClickItem('ssbp:subcode');";
-                subCode.IsBoomarkLink = false;
-                subCode.Visible = true;
-                list.Add(subCode);
+                list.Add(NewSmartOnTile(GrobalInfo.QaSubcodeGUID, Resources.miSubCode, "image/qa_smarton-code_256px.png", "QASubcodeImage", "ssbp:subcode"));
             }
             ResetOrder();
             SaveQuickAccessData();
