@@ -411,7 +411,8 @@ namespace FenvaNia
 
 				// Web2認証で出るDesktop追加確認ダイアログを回避するための対応
 				// default以下ディレクトリが無いと自動登録ができないため、自動登録用ファイルをダミー作成
-				var webView2EnvUserDataPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Talvora\\SecureBrowser Pro\\User Data\\EBWebView\\Default";
+				GrobalInfo.Webview2UserDataDirPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Talvora\\SecureBrowser Pro\\User Data";
+				var webView2EnvUserDataPath = GrobalInfo.Webview2UserDataDirPath + "\\EBWebView\\Default";
 				EnsureDirectory(webView2EnvUserDataPath);
 				logger.WriteInfoLog("WebView2 environment directory ensured.");
 				var prefPath = Path.Combine(webView2EnvUserDataPath, "Preferences");
@@ -477,6 +478,7 @@ namespace FenvaNia
 			var ua = FenvaNia.Properties.Settings.Default.PreUserAgent;
 			GrobalInfo.DefaultUserAgent = ua;
 			GrobalInfo.MouseMiddleClickOpenActive = FenvaNia.Properties.Settings.Default.MouseMiddleClickOpenActive;
+			GrobalInfo.IsWinIntegAuthEnabled = FenvaNia.Properties.Settings.Default.DisabledWinIntegAuth;
 			GrobalInfo.IsOpenAppOffice = FenvaNia.Properties.Settings.Default.IsOpenAppOffice;
 			GrobalInfo.IsOpenAppPdf = FenvaNia.Properties.Settings.Default.IsOpenAppPdf;
 			GrobalInfo.IsDirectOpenApp = FenvaNia.Properties.Settings.Default.IsDirectOpenApp;

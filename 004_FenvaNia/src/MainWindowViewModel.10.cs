@@ -796,7 +796,7 @@ namespace FenvaNia
                                 {
                                     logger.WriteInfoLog("Custom Uri Scheme Recieved.");
                                 }
-                                if (View != null && (Visibility)View.Visibility == Visibility.Visible)
+                                if (View != null && ((DispatcherObject)View).Dispatcher.Invoke(() => (Visibility)View.Visibility) == Visibility.Visible)
                                 {
                                     ((DispatcherObject)View).Dispatcher.BeginInvoke(new Action(() =>
                                     {

@@ -202,9 +202,9 @@ namespace FenvaNia
         private int _AuthFormStyle;
         private int _InstallMode;
         private bool _IsOverflowOpen;
-        private bool _ShowBookmarkBar;
+        private bool _ShowBookmarkBar = Settings.Default.BookmarkBarEnabled;
         private bool _IsBrowserFullScreen;
-        private bool _ShowStatusBar;
+        private bool _ShowStatusBar = Settings.Default.StatusBarEnabled;
         private bool _CanSSBPUsable;
         private DelegateCommand _SaveSupportInfoComand;
         private DelegateCommand _XButton1Command;
@@ -521,11 +521,9 @@ namespace FenvaNia
                 browser.WebpageLoaded += Browser_WebpageLoaded;
                 browser.TitleChanged += Browser_TitleChanged;
                 browser.StatusTextChanged += Browser_StatusTextChanged;
-                browser.NewWindowRequested += Browser_NewWindowRequested;
                 browser.OpenNewTab += Browser_OpenNewTab;
                 browser.OpenNewWindow += Browser_OpenNewWindow;
                 browser.CloseRequested += Browser_CloseRequested;
-                browser.RequestControlFocus += Browser_RequestControlFocus;
                 // ページの全画面表示（動画など）に合わせてウィンドウを全画面にする・戻す
                 browser.InnerBrowser.CoreWebView2InitializationCompleted += (s, e) =>
                 {
@@ -649,26 +647,17 @@ namespace FenvaNia
             }
         }
 
-        private void Browser_RequestControlFocus(object sender, RequestControlFocusEventArgs e)
-        {
-            OnRequestControlFocus(e.FocusedControlType);
-        }
-
         /// <summary>
-        /// ページが新しいウィンドウを要求したら、要求を保留したまま新しいタブで受ける
-        /// </summary>
-        private void Browser_NewWindowRequested(object sender, CoreWebView2NewWindowRequestedEventArgs e)
-        {
-            var deferral = e.GetDeferral();
-            CreateTabWindow(AppType.Browser, e.Uri, true, e.IsUserInitiated, null, deferral, e);
-            ((SSBProMainWindow)View).ResizeTabWidth();
-        }
-
-        /// <summary>
-        /// リンクのコンテキストメニュー「新しいタブで開く」
+        /// リンクのコンテキストメニュー「新しいタブで開く」。ページの新しいウィンドウ要求は、要求を保留したまま新しいタブで受ける。
         /// </summary>
         private void Browser_OpenNewTab(object sender, OpenNewTabEventArgs e)
         {
+            if (e.IsCreatedByNewWindowEvent)
+            {
+                CreateTabWindow(AppType.Browser, e.Url, e.IsActive, e.IsUserAction, null, e.Deferral, e.Args);
+                ((SSBProMainWindow)View).ResizeTabWidth();
+                return;
+            }
             AddNewTabWindow(e.Url, e.IsActive);
         }
 
@@ -764,11 +753,9 @@ namespace FenvaNia
                 browser.WebpageLoaded -= Browser_WebpageLoaded;
                 browser.TitleChanged -= Browser_TitleChanged;
                 browser.StatusTextChanged -= Browser_StatusTextChanged;
-                browser.NewWindowRequested -= Browser_NewWindowRequested;
                 browser.OpenNewTab -= Browser_OpenNewTab;
                 browser.OpenNewWindow -= Browser_OpenNewWindow;
                 browser.CloseRequested -= Browser_CloseRequested;
-                browser.RequestControlFocus -= Browser_RequestControlFocus;
             }
             app.CloseApp(isClose);
         }
@@ -817,7 +804,8 @@ namespace FenvaNia
                     }
                 }
             }
-            DeleteBrowserCache(false, isCookie, isHistory);
+            // 閲覧履歴の選択はキャッシュも消す
+            DeleteBrowserCache(isHistory, isCookie, isHistory);
             if (isProxyAuth)
             {
                 m_AuthInfoList.Clear();
@@ -862,12 +850,12 @@ namespace FenvaNia
         /// <param name="isCache">キャッシュ</param>
         /// <param name="isCookie">クッキー（他のウィンドウと共有のため最後のウィンドウのみ）</param>
         /// <param name="isHistory">閲覧履歴</param>
-        public void DeleteBrowserCache(bool isCache, bool isCookie, bool isHistory)
+        public Task DeleteBrowserCache(bool isCache, bool isCookie, bool isHistory)
         {
             var core = GetBrowserCore();
             if (core == null)
             {
-                return;
+                return Task.CompletedTask;
             }
             var kinds = (CoreWebView2BrowsingDataKinds)0;
             if (isCache)
@@ -884,8 +872,20 @@ namespace FenvaNia
             }
             if (kinds != 0)
             {
-                _ = core.Profile.ClearBrowsingDataAsync(kinds);
+                return core.Profile.ClearBrowsingDataAsync(kinds);
             }
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// 閲覧データを残さない終了。クッキーを消し終わってからウィンドウを閉じ直す。
+        /// </summary>
+        public async void DeleteBrowserCookieAndClose(bool isCookie)
+        {
+            await DeleteBrowserCache(false, isCookie, false);
+            BrowserControl.BrowserCookieSaved = true;
+            logger.WriteInfoLog("Browser cookie deleted.");
+            View.Dispatcher.BeginInvoke(new Action(() => ((Window)View).Close()));
         }
 
         /// <summary>
@@ -1114,9 +1114,9 @@ namespace FenvaNia
                         var form = entry.from_v1;
                         var site = new PortalSite.Item();
                         site.URL = form.url;
-                        site.ssoaccid = form.element_account;
-                        site.ssopwdid = form.element_password;
-                        site.ssobtnid = form.element_button;
+                        // "tag@value", as the form-auth registration builds them: the pass data names the elements by id
+                        site.ssoaccid = "id@" + form.element_account;
+                        site.ssopwdid = "id@" + form.element_password;
                         if (string.IsNullOrEmpty(form.element_button))
                         {
                             site.ssoformsubmit = true;
@@ -1125,7 +1125,7 @@ namespace FenvaNia
                         {
                             site.ssobtnenable = true;
                             site.ssobtntag = "input";
-                            site.ssobtnid = form.element_button;
+                            site.ssobtnid = "id@" + form.element_button;
                         }
                         site.ssourlcomptype = 1;
                         site.IsSSOEnable = true;
@@ -1277,9 +1277,9 @@ namespace FenvaNia
             var args = e as SecureDesktopAppEventArgs;
             if (args != null && args.DataList != null && args.DataList.Count > 0)
             {
-                // The client is started through its URI scheme ("ssg+" is this browser's own prefix).
+                // The client is started through the URI scheme it registers (ssg+splashtop).
                 var server = args.DataList[0];
-                string uri = string.Format("{0}://{1}:{2}", SecureDesktopApp.Scheme.Replace("ssg+", ""), server.Host, server.Port);
+                string uri = string.Format("{0}://{1}:{2}", SecureDesktopApp.Scheme, server.Host, server.Port);
                 System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(uri) { UseShellExecute = true });
             }
         }

@@ -730,8 +730,11 @@ namespace FenvaNia
                     {
                         //履歴削除Flagが未チェック時は履歴削除
                         viewModel.DeleteHistoryFile();
-                        //クッキー削除
-                        ((MainWindowViewModel)this.DataContext).DeleteBrowserCache(false,(wins.Count<2),false);
+                        //クッキー削除（消し終わってから閉じ直す）
+                        ((MainWindowViewModel)this.DataContext).DeleteBrowserCookieAndClose(wins.Count<2);
+                        logger.WriteInfoLog("Close cancel.[delete browser cookie]");
+                        e.Cancel = true;
+                        return;
                     }
                     else
                     {
@@ -1270,7 +1273,7 @@ namespace FenvaNia
 
             this.miBookmark.IsSubmenuOpen = !this.miBookmark.IsSubmenuOpen;
 
-            Popup pop = this.miMenu.Template.FindName("PART_Popup", this.miBookmark) as Popup;
+            Popup pop = this.miBookmark.Template.FindName("PART_Popup", this.miBookmark) as Popup;
             if (pop != null)
             {
                 pop.PopupAnimation = PopupAnimation.Fade;

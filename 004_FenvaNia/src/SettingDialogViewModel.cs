@@ -1109,6 +1109,7 @@ namespace FenvaNia
             Ginfo.IeRenderingVersion = Properties.Settings.Default.IeRenderingVersion;
             Ginfo.EnabledMimeHendling = EnabledMimeHandling;
             Ginfo.MouseMiddleClickOpenActive = MouseMiddleClickOpenActive;
+            Ginfo.IsWinIntegAuthEnabled = DisabledWinIntegAuth;
             Ginfo.IsOpenAppOffice = IsOpenAppOffice;
             Ginfo.IsOpenAppPdf = IsOpenAppPdf;
             Ginfo.IsDirectOpenApp = IsDirectOpenApp;

@@ -137,7 +137,7 @@ namespace FenvaNia
             ViewerAllowExtList.Add(".xdw");
 
             // Word/Excel/PowerPoint の起動メニュー：インストールされている（App Paths に登録がある）ものだけ有効
-            Func<string, string> appPath = exe => Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\" + exe, "", "") as string ?? "";
+            Func<string, string> appPath = exe => { string path = ""; BST.Utils.RegGetAppPath(exe, ref path); return path; };
             WordPath = appPath("WINWORD.EXE");
             ExcelPath = appPath("EXCEL.EXE");
             PowerPointPath = appPath("POWERPNT.EXE");

@@ -381,12 +381,16 @@ namespace FenvaNia
                 logger.WriteInfoLog("QuickAccessDropComplete:{0}, {1}", e.StartIndex, e.EndIndex);
                 if ((e.StartIndex >= 0) && (e.EndIndex >= 0))
                 {
+                    // The page numbers only the shown tiles; the list also holds the hidden items.
+                    var visibleList = QaDataList.QuickAccessDataList.Where(p => p.Visible).ToList();
+                    int startIndex = QaDataList.QuickAccessDataList.IndexOf(visibleList[e.StartIndex]);
+                    int endIndex = QaDataList.QuickAccessDataList.IndexOf(visibleList[e.EndIndex]);
                     //参照を入れ替える
-                    QuickAccessDataViewModel moveQaData = QaDataList.QuickAccessDataList[e.StartIndex];
+                    QuickAccessDataViewModel moveQaData = QaDataList.QuickAccessDataList[startIndex];
                     // Removing first shifts later items down by one, so EndIndex counts positions
                     // in the list without the moved item.
-                    QaDataList.QuickAccessDataList.RemoveAt(e.StartIndex);
-                    QaDataList.QuickAccessDataList.Insert(e.EndIndex, moveQaData);
+                    QaDataList.QuickAccessDataList.RemoveAt(startIndex);
+                    QaDataList.QuickAccessDataList.Insert(endIndex, moveQaData);
                     ResetOrder();
                     SaveQuickAccessData();
 

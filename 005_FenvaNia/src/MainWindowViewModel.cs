@@ -268,6 +268,7 @@ namespace FenvaNia
             GrobalInfo.m_MarsPort = marsPort;
             GrobalInfo.m_MarsIsTsl = marsTls;
             logger.WriteInfoLog("MarsPort:[{0}] MarsTls:[{1}]", GrobalInfo.m_MarsPort.ToString(), GrobalInfo.m_MarsIsTsl.ToString());
+            OnPropertyChanged("SmartOnMenuVisibility");
 
             AuthFormEnabled = (GrobalInfo.AllowAuthForm && GrobalInfo.UserInfoServiceEnabled);
 

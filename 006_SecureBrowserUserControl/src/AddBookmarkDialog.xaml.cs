@@ -21,15 +21,13 @@ namespace SecureBrowserUserControl
             if (!string.IsNullOrEmpty(txtTitle.Text)) txtTitle.SelectAll();
         }
 
-        // The buttons and keys go to the view model, which checks the input and closes the dialog.
+        // The buttons go to the view model, which closes the dialog.
         private void OkClick(object sender, RoutedEventArgs e) => (DataContext as AddBookmarkDialogViewModel)?.OkClick(sender, e);
 
         private void CancelClick(object sender, RoutedEventArgs e) => (DataContext as AddBookmarkDialogViewModel)?.CancelClick(sender, e);
 
-        private void WindowBase_KeyDown(object sender, System.Windows.Input.KeyEventArgs e) => (DataContext as AddBookmarkDialogViewModel)?.KeyDown(sender, e);
-
         /// <summary>
-        /// Reports whether OK is enabled (bound to the view model's IsOkEnabled).
+        /// Reports whether OK is enabled; nothing shown here changes it after construction.
         /// </summary>
         public bool GetOkButtonEnabled()
         {

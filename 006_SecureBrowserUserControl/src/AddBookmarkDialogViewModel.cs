@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Windows;
-using System.Windows.Input;
 using System.Windows.Media;
 using WpfCommonLib;
 
@@ -8,9 +7,9 @@ namespace SecureBrowserUserControl
 {
     /// <summary>
     /// ブックマーク（またはフォルダ）の追加・編集ダイアログのViewModel
-    /// Holds the title, URL and target folder the dialog edits. OK closes the dialog with true
-    /// only when a title is given, a URL too for a bookmark, and a folder is chosen; the caller
-    /// then reads Title, Url, SelectedData and IsShowQuickAccess.
+    /// Holds the title, URL and target folder the dialog edits, with the item's icon (the dialog's
+    /// icon) and the edited item (not offered as its own folder). OK closes the dialog with true;
+    /// the caller then reads Title, Url, SelectedData and IsShowQuickAccess.
     /// </summary>
     public class AddBookmarkDialogViewModel : ViewModelBase
     {
@@ -34,6 +33,8 @@ namespace SecureBrowserUserControl
         {
             this.Title = title ?? "";
             this.Url = url ?? "";
+            this.Icon = icon;
+            this.Data = data;
             this.Folders = new ObservableCollection<TreeDataViewModel>();
             AddFolders(root);
             this.SelectedData = root;
@@ -44,6 +45,16 @@ namespace SecureBrowserUserControl
         /// </summary>
         public ObservableCollection<TreeDataViewModel> Folders { get; private set; }
 
+        /// <summary>
+        /// アイコン
+        /// </summary>
+        public ImageSource Icon { get; private set; }
+
+        /// <summary>
+        /// 編集対象（新規追加は null）
+        /// </summary>
+        public TreeDataViewModel Data { get; private set; }
+
         public string Title
         {
             get { return _Title; }
@@ -53,7 +64,6 @@ namespace SecureBrowserUserControl
                 {
                     _Title = value;
                     OnPropertyChanged("Title");
-                    OnPropertyChanged("IsOkEnabled");
                 }
             }
         }
@@ -67,7 +77,6 @@ namespace SecureBrowserUserControl
                 {
                     _Url = value;
                     OnPropertyChanged("Url");
-                    OnPropertyChanged("IsOkEnabled");
                 }
             }
         }
@@ -96,7 +105,6 @@ namespace SecureBrowserUserControl
                 _IsBookmark = value;
                 OnPropertyChanged("IsBookmark");
                 OnPropertyChanged("UrlVisible");
-                OnPropertyChanged("IsOkEnabled");
             }
         }
 
@@ -141,26 +149,13 @@ namespace SecureBrowserUserControl
             {
                 _SelectedData = value;
                 OnPropertyChanged("SelectedData");
-                OnPropertyChanged("IsOkEnabled");
-            }
-        }
-
-        /// <summary>
-        /// OKできるか：タイトルがあり、ブックマークならURLもあり、保存先が選ばれている
-        /// </summary>
-        public bool IsOkEnabled
-        {
-            get
-            {
-                return !string.IsNullOrWhiteSpace(_Title)
-                    && (!_IsBookmark || !string.IsNullOrWhiteSpace(_Url))
-                    && _SelectedData != null;
             }
         }
 
         private void AddFolders(TreeDataViewModel data)
         {
-            if (data == null || !data.IsDirectory)
+            // 編集するフォルダ自身とその下は保存先にできない
+            if (data == null || !data.IsDirectory || data == Data)
             {
                 return;
             }
@@ -173,27 +168,12 @@ namespace SecureBrowserUserControl
 
         public void OkClick(object sender, RoutedEventArgs e)
         {
-            if (IsOkEnabled)
-            {
-                OnRequestClose(true);
-            }
+            OnRequestClose(true);
         }
 
         public void CancelClick(object sender, RoutedEventArgs e)
         {
             OnRequestClose(false);
-        }
-
-        public void KeyDown(object sender, KeyEventArgs e)
-        {
-            if (e.Key == Key.Return)
-            {
-                OkClick(sender, e);
-            }
-            else if (e.Key == Key.Escape)
-            {
-                CancelClick(sender, e);
-            }
         }
     }
 }

@@ -23,7 +23,7 @@ namespace SecureBrowserUserControl
     /// NavigateUrl. All tabs of the process share one WebView2 environment built from the common
     /// settings (data folder, proxy, HTTP/2, extra arguments). Downloads go to DownloadManager.
     /// </summary>
-    public class BrowserControl : AppContainerBase, IRequestControlFocusViewModel
+    public class BrowserControl : AppContainerBase
     {
         /// <summary>
         /// タブを閉じる前に遷移するURL。遷移でページの beforeunload を通し、完了したら
@@ -61,6 +61,7 @@ namespace SecureBrowserUserControl
         private bool m_CertError;
         private ContextMenu m_ContextMenu;
         private IntPtr m_OwnerHandle;
+        private bool m_MiddleClicked;
 
         /// <summary>
         /// 内包する WebView2 コントロール
@@ -109,8 +110,6 @@ namespace SecureBrowserUserControl
         public event EventHandler<QuickAccessExecEventArgs> QuickAccessExec;
         /// <summary>クイックアクセスの並べ替えが終わった（ScriptInterface.DropComplete）</summary>
         public event EventHandler<QuickAccessDropCompleteEventArgs> QuickAccessDropComplete;
-        /// <summary>アドレス欄へのフォーカス要求（Ctrl+L、Alt+D、F6）</summary>
-        public event EventHandler<RequestControlFocusEventArgs> RequestControlFocus;
         /// <summary>トップレベルの遷移が始まった</summary>
         public event EventHandler<WebpageLoadingEventArgs> WebpageLoading;
         /// <summary>トップレベルの遷移が終わった</summary>
@@ -120,11 +119,9 @@ namespace SecureBrowserUserControl
         /// <summary>ステータスバーの文字列が変わった</summary>
         public event EventHandler<StatusTextChangedEventArgs> StatusTextChanged;
         /// <summary>
-        /// ページの新しいウィンドウ要求。受け手は Deferral を取り、新しいタブ（このクラスに args と Deferral を
-        /// 渡す）を作る。受け手がいなければこのタブで開く。
+        /// コンテキストメニューで新しいタブで開くが選ばれた。ページの新しいウィンドウ要求も
+        /// IsCreatedByNewWindowEvent、Args、Deferral 付きでここに来る（受け手は新しいタブに Args と Deferral を渡す）。
         /// </summary>
-        public event EventHandler<CoreWebView2NewWindowRequestedEventArgs> NewWindowRequested;
-        /// <summary>コンテキストメニューで新しいタブで開くが選ばれた</summary>
         public event EventHandler<OpenNewTabEventArgs> OpenNewTab;
         /// <summary>新しいウィンドウで開く要求（PageUrl が開くURL）</summary>
         public event EventHandler<WebpageLoadingEventArgs> OpenNewWindow;
@@ -186,12 +183,17 @@ namespace SecureBrowserUserControl
                 {
                     args.Add("--disable-http2");
                 }
+                if (info.IsWinIntegAuthEnabled)
+                {
+                    // 統合Windows認証を使うサーバーを無しにする（設定の「統合Windows認証を使わない」）
+                    args.Add("--auth-server-allowlist=_");
+                }
                 if (info.AdditionalBrowserArgList != null)
                 {
                     args.AddRange(info.AdditionalBrowserArgList.Where(p => !string.IsNullOrWhiteSpace(p)));
                 }
                 var options = new CoreWebView2EnvironmentOptions(string.Join(" ", args));
-                string dataDir = string.IsNullOrEmpty(info.Webview2DirPath) ? null : info.Webview2DirPath;
+                string dataDir = string.IsNullOrEmpty(info.Webview2UserDataDirPath) ? null : info.Webview2UserDataDirPath;
                 s_Environment = CoreWebView2Environment.CreateAsync(null, dataDir, options);
             }
             return s_Environment;
@@ -244,13 +246,15 @@ namespace SecureBrowserUserControl
             core.ServerCertificateErrorDetected += CoreWebView2_ServerCertificateErrorDetected;
             core.BasicAuthenticationRequested += CoreWebView2_BasicAuthenticationRequested;
             core.ProcessFailed += CoreWebView2_ProcessFailed;
+            core.WebMessageReceived += CoreWebView2_WebMessageReceived;
 
             // クイックアクセスのページから window.external.ClickItem / DropComplete を呼べるようにする
             core.AddHostObjectToScript("external", m_ScriptInterface);
             try
             {
                 await core.AddScriptToExecuteOnDocumentCreatedAsync(
-                    "try { if (chrome.webview.hostObjects) { window.external = chrome.webview.hostObjects.sync.external; } } catch (e) { }");
+                    "try { if (chrome.webview.hostObjects) { window.external = chrome.webview.hostObjects.sync.external; } } catch (e) { } "
+                    + "document.addEventListener('mousedown', function (e) { chrome.webview.postMessage('ssb:mousedown' + e.button); }, true);");
             }
             catch (Exception ex)
             {
@@ -304,8 +308,14 @@ namespace SecureBrowserUserControl
             Uri uri;
             if (!Uri.TryCreate(url, UriKind.Absolute, out uri) && !Uri.TryCreate("http://" + url, UriKind.Absolute, out uri))
             {
-                logger.WriteWarnLog("invalid url.[{0}]", url);
-                return;
+                // URLでない文字列は選択中の検索エンジンで検索する
+                int index = GrobalInfo.SearchEngineSelectedIndex;
+                if (index < 0 || index >= GrobalInfo.SearchEngineList.Count)
+                {
+                    logger.WriteWarnLog("invalid url.[{0}]", url);
+                    return;
+                }
+                uri = new Uri(string.Format(GrobalInfo.SearchEngineList[index].Url, Uri.EscapeDataString(url)));
             }
             this.BackupUrlText = uri.AbsoluteUri;
             NavigateUrlDirect(uri.AbsoluteUri);
@@ -443,6 +453,7 @@ namespace SecureBrowserUserControl
                 core.ServerCertificateErrorDetected -= CoreWebView2_ServerCertificateErrorDetected;
                 core.BasicAuthenticationRequested -= CoreWebView2_BasicAuthenticationRequested;
                 core.ProcessFailed -= CoreWebView2_ProcessFailed;
+                core.WebMessageReceived -= CoreWebView2_WebMessageReceived;
             }
             if (isDipose)
             {
@@ -458,19 +469,6 @@ namespace SecureBrowserUserControl
         #endregion
 
         #region ページ情報
-
-        /// <summary>
-        /// 表示中のページのホスト名
-        /// </summary>
-        public string GetDomain()
-        {
-            Uri uri;
-            if (Uri.TryCreate(this.PageUrl, UriKind.Absolute, out uri))
-            {
-                return uri.Host;
-            }
-            return "";
-        }
 
         /// <summary>
         /// 表示中のページの文字コード（document.characterSet、読み込み完了時に取得）
@@ -870,14 +868,28 @@ namespace SecureBrowserUserControl
 
         private void CoreWebView2_NewWindowRequested(object sender, CoreWebView2NewWindowRequestedEventArgs e)
         {
-            var handler = NewWindowRequested;
-            if (handler == null)
+            // 中クリックのリンクは設定（MouseMiddleClickOpenActive）に従って前面か背面のタブで開く
+            var args = new OpenNewTabEventArgs(AppType.Browser, e.Uri, !m_MiddleClicked || GrobalInfo.MouseMiddleClickOpenActive, e.IsUserInitiated);
+            args.IsCreatedByNewWindowEvent = true;
+            // 受け手がいなければこのタブで開く
+            args.ShowSameBrowser = OpenNewTab == null;
+            if (args.ShowSameBrowser)
             {
                 e.Handled = true;
                 NavigateUrlDirect(e.Uri);
                 return;
             }
-            handler(this, e);
+            args.Args = e;
+            args.Deferral = e.GetDeferral();
+            OnOpenNewTab(args);
+        }
+
+        /// <summary>
+        /// ページで押されたマウスボタン（ドキュメント作成時のスクリプトが送る）。中ボタンなら次の新しいウィンドウ要求は中クリック。
+        /// </summary>
+        private void CoreWebView2_WebMessageReceived(object sender, CoreWebView2WebMessageReceivedEventArgs e)
+        {
+            m_MiddleClicked = e.TryGetWebMessageAsString() == "ssb:mousedown1";
         }
 
         private void CoreWebView2_WindowCloseRequested(object sender, object e)
@@ -1021,7 +1033,7 @@ namespace SecureBrowserUserControl
         }
 
         /// <summary>
-        /// 表示プロセスが落ちた場合は再読み込み、ブラウザプロセスが終了した場合はタブを閉じる要求
+        /// ブラウザプロセスが終了した場合はタブを閉じる要求
         /// </summary>
         private void CoreWebView2_ProcessFailed(object sender, CoreWebView2ProcessFailedEventArgs e)
         {
@@ -1032,23 +1044,11 @@ namespace SecureBrowserUserControl
                 args.IsProcessFailed = true;
                 RaiseClose(args);
             }
-            else if (e.ProcessFailedKind == CoreWebView2ProcessFailedKind.RenderProcessExited
-                || e.ProcessFailedKind == CoreWebView2ProcessFailedKind.RenderProcessUnresponsive)
-            {
-                InnerBrowser.CoreWebView2?.Reload();
-            }
         }
 
         private void InnerBrowser_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            var key = e.Key == Key.System ? e.SystemKey : e.Key;
-            var mod = Keyboard.Modifiers;
-            if ((mod == ModifierKeys.Control && key == Key.L) || (mod == ModifierKeys.Alt && key == Key.D) || (mod == ModifierKeys.None && key == Key.F6))
-            {
-                e.Handled = true;
-                OnRequestControlFocus(new RequestControlFocusEventArgs(typeof(CustomAddressTextbox)));
-            }
-            else if (mod == ModifierKeys.Control && key == Key.O)
+            if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.O)
             {
                 isPressCtrl = true;
             }
@@ -1084,11 +1084,6 @@ namespace SecureBrowserUserControl
         {
             this.PrepareClosing = true;
             CloseRequested?.Invoke(this, e);
-        }
-
-        protected virtual void OnRequestControlFocus(RequestControlFocusEventArgs e)
-        {
-            RequestControlFocus?.Invoke(this, e);
         }
 
         protected virtual void OnWebpageLoading(WebpageLoadingEventArgs e)

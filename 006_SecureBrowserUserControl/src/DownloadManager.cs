@@ -25,11 +25,6 @@ namespace SecureBrowserUserControl
         /// </summary>
         public string DownloadDirPath { get; set; }
 
-        /// <summary>
-        /// 運用ユーティリティ向けのファイルを開く事を許可するか
-        /// </summary>
-        public bool AllowOpenDocWorksFile { get; set; }
-
         public event EventHandler<DownloadItemEventArgs> DownloadItemCreataed;
         public event EventHandler<DownloadItemEventArgs> DownloadItemFinished;
         public event EventHandler<DownloadItemEventArgs> DownloadItemCanceled;
@@ -40,18 +35,11 @@ namespace SecureBrowserUserControl
         }
 
         /// <summary>
-        /// Called by a browser tab for each download it starts. Without a manager the download is
-        /// cancelled, so nothing is saved outside the download folder.
+        /// Called by a browser tab for each download it starts.
         /// </summary>
         internal static void StartDownload(BrowserControl browser, CoreWebView2DownloadStartingEventArgs e)
         {
-            var manager = s_Current;
-            if (manager == null)
-            {
-                e.Cancel = true;
-                return;
-            }
-            manager.OnDownloadStarting(browser, e);
+            s_Current.OnDownloadStarting(browser, e);
         }
 
         private void OnDownloadStarting(BrowserControl browser, CoreWebView2DownloadStartingEventArgs e)

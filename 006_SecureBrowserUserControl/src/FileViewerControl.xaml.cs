@@ -229,6 +229,7 @@ namespace SecureBrowserUserControl
             this.AppTye = AppType.APP_VIEWER;
 
             this.IsOpened = false;
+            this.FilePath = path;
 
             this.InitializeComponent();
 
@@ -265,6 +266,7 @@ namespace SecureBrowserUserControl
                 // The Windows Forms panel is only the drawing surface for the Artifex engine;
                 // DocuWorks is hosted as the host's child instead, so the panel is hidden.
                 wfPanel.Visible = false;
+                CreateDViewerCtrl();
             }
         }
 

@@ -633,7 +633,7 @@ namespace BST
         /// Per-user App Paths is checked first, then machine-wide, both in the 64-bit view. The
         /// unnamed default value holds the executable path.
         /// </summary>
-        private static bool RegGetAppPath(string exeName, ref string path)
+        public static bool RegGetAppPath(string exeName, ref string path)
         {
             const bool Result = true;
 
