@@ -8,17 +8,15 @@ namespace SecureBrowser.Tests.OneGateLogin
         [Fact]
         public void ParseAndLoadReadsEachOptionWhateverItsPrefixAndCase()
         {
-            var options = Options.ParseAndLoad(new[] { "/clearcert", @"--CacheDir=C:\cache=1\dir", "-DEBUG" });
+            var options = Options.ParseAndLoad(new[] { "/clearcert", @"--CacheDir=C:\cache=1\dir" });
 
             Assert.True(options.ClearCert);
             Assert.Equal(@"C:\cache=1\dir", options.CacheDir);
-            Assert.True(options.IsDebugMode);
 
             // Unknown arguments and a cachedir without value are ignored.
             var ignored = Options.ParseAndLoad(new[] { "https://example.invalid/", "/cachedir", "/clearcerts" });
             Assert.False(ignored.ClearCert);
             Assert.Null(ignored.CacheDir);
-            Assert.False(ignored.IsDebugMode);
         }
     }
 }

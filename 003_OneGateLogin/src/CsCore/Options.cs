@@ -2,7 +2,7 @@ using System;
 
 namespace CsCore {
   /// <summary>
-  /// Start options from the command line: /clearcert, /cachedir=PATH and /debug. The prefix may be
+  /// Start options from the command line: /clearcert and /cachedir=PATH. The prefix may be
   /// '/', '-' or '--' and names are case-insensitive; other arguments are ignored.
   /// </summary>
   public class Options {
@@ -24,8 +24,6 @@ namespace CsCore {
           options.ClearCert = true;
         } else if (string.Equals(name, "cachedir", StringComparison.OrdinalIgnoreCase) && value != null) {
           options.CacheDir = value;
-        } else if (string.Equals(name, "debug", StringComparison.OrdinalIgnoreCase)) {
-          options.IsDebugMode = true;
         }
       }
       return options;
