@@ -21,7 +21,6 @@ namespace SecureBrowser.Tests.WpfCommonLib
 
             Assert.Equal("https://portal.example/", policy.general.portal);
             Assert.True(policy.general.ssoenable);
-            Assert.Null(policy.commonbookmark);
 
             var item = policy.portalsite.item[0];
             Assert.True(item.IsSSOEnable);

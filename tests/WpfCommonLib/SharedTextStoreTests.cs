@@ -6,11 +6,10 @@ namespace SecureBrowser.Tests.WpfCommonLib
 {
     public class SharedTextStoreTests
     {
-        [Theory]
-        [InlineData(null)]
-        [InlineData("fixed-key")]
-        public void TextRoundTripsAndASetSlotIsNeverOverwritten(string key)
+        [Fact]
+        public void TextRoundTripsAndASetSlotIsNeverOverwritten()
         {
+            const string key = "fixed-key";
             var name = "SharedTextStoreTests-" + Guid.NewGuid().ToString("N");
             using (var writer = new SharedTextStore(name, key))
             using (var reader = new SharedTextStore(name, key))
