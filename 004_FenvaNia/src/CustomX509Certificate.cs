@@ -16,10 +16,5 @@ namespace FenvaNia
         public X509Certificate2 SrcCert { get; private set; }
 
         public string CertName { get; private set; }
-
-        public override string ToString()
-        {
-            return CertName;
-        }
     }
 }

@@ -20,10 +20,10 @@ namespace SecureBrowserUserControl
         /// <summary>
         /// Names the apps use for the values above.
         /// </summary>
-        Browser = APP_BROWSER, WebBrowser = APP_BROWSER, Web = APP_BROWSER, web = APP_BROWSER, WebPage = APP_BROWSER,
+        Browser = APP_BROWSER, WebBrowser = APP_BROWSER, Web = APP_BROWSER, web = APP_BROWSER,
         Windows = APP_BROWSER, Pdf = APP_BROWSER,
         History = APP_HISTORY,
-        FileView = APP_VIEWER, FileViewer = APP_VIEWER, file_viewer = APP_VIEWER, VirtualLocalFile = APP_VIEWER,
+        FileView = APP_VIEWER, FileViewer = APP_VIEWER, file_viewer = APP_VIEWER,
         Placeholder = APP_BLANK, BLANK = APP_BLANK
     }
 }

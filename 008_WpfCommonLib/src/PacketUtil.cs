@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
-using Microsoft.Win32;
 
 namespace WpfCommonLib
 {
@@ -209,29 +208,6 @@ namespace WpfCommonLib
             else if (version == 51) osVersion = 2;
             else if (version == 50) osVersion = 1;
             else osVersion = 0;
-        }
-
-        /// <summary>
-        /// IEのメジャーバージョンを取得する (svcVersion for IE10 and later, else Version); 0 when not installed.
-        /// </summary>
-        public static void GetIeVersion(out byte ieVersion)
-        {
-            ieVersion = 0;
-            try
-            {
-                using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Internet Explorer"))
-                {
-                    var value = (key?.GetValue("svcVersion") ?? key?.GetValue("Version")) as string;
-                    if (!string.IsNullOrEmpty(value) && byte.TryParse(value.Split('.')[0], out byte major))
-                    {
-                        ieVersion = major;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.Instance.WriteErrorLog(ex.Message);
-            }
         }
     }
 }

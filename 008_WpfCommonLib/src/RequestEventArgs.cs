@@ -19,12 +19,6 @@ namespace WpfCommonLib
 
     public class RequestErrorEventArgs : EventArgs
     {
-        public Exception Error { get; private set; }
-
-        public RequestErrorEventArgs(Exception error)
-        {
-            Error = error;
-        }
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ namespace WpfCommonLib
 {
     /// <summary>
     /// 共通ユーティリティ: files and folders, text and encodings, hashes and AES, compression,
-    /// HTTP headers, clipboard, visual tree and the windows of the other browser processes.
+    /// clipboard, visual tree and the windows of the other browser processes.
     /// </summary>
     public static class SysUtil
     {
@@ -27,45 +27,6 @@ namespace WpfCommonLib
         /// 年からミリ秒までの日時書式 (unique folder and file names)
         /// </summary>
         public const string FORMAT_YEARtoMILISEC = "yyyyMMddHHmmssfff";
-
-        /// <summary>
-        /// Separators inside an HTTP header value: "text/html; charset=UTF-8" gives "text/html" and
-        /// "charset=UTF-8".
-        /// </summary>
-        public static readonly char[] HeaderValueSplitter = { ';', ',', ' ' };
-
-        /// <summary>
-        /// Content types that may be downloaded while the download limit is off (the same kinds as
-        /// the allowed extensions).
-        /// </summary>
-        public static readonly HashSet<string> AllowContentTypeList = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
-        {
-            "application/msword",
-            "application/vnd.openxmlformats-officedocument.wordprocessingml.document",
-            "application/vnd.ms-excel",
-            "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet",
-            "application/vnd.ms-powerpoint",
-            "application/vnd.openxmlformats-officedocument.presentationml.presentation",
-            "application/pdf",
-            "image/png",
-            "image/gif",
-            "image/jpeg",
-            "image/pjpeg",
-            "image/bmp",
-            "image/tiff",
-            "image/x-wmf",
-            "image/x-emf",
-            "text/html",
-            "text/xml",
-            "application/xml",
-            "text/plain",
-            "text/csv",
-            "application/zip",
-            "application/x-zip-compressed",
-            "application/vnd.fujixerox.docuworks",
-            "application/vnd.fujixerox.docuworks.binder",
-            "application/vnd.fujixerox.docuworks.container",
-        };
 
         /// <summary>
         /// Shift_JIS: a half-width character counts 1 byte, a full-width one 2.
@@ -410,50 +371,6 @@ namespace WpfCommonLib
         {
             var raw = Encoding.UTF8.GetBytes(url ?? "");
             return GetCode(WebUtility.UrlDecodeToBytes(raw, 0, raw.Length)) ?? Encoding.UTF8;
-        }
-
-        /// <summary>
-        /// Quoted-Printable (RFC 2047 "Q") decoding: =XX is a byte, "_" a space.
-        /// </summary>
-        public static string DecodeQuotedPrintable(string input, string charset)
-        {
-            var bytes = new List<byte>();
-            for (int i = 0; i < input.Length; i++)
-            {
-                if (input[i] == '=' && i + 2 < input.Length
-                    && byte.TryParse(input.Substring(i + 1, 2), System.Globalization.NumberStyles.HexNumber, null, out byte b))
-                {
-                    bytes.Add(b);
-                    i += 2;
-                }
-                else
-                {
-                    bytes.Add(input[i] == '_' ? (byte)' ' : (byte)input[i]);
-                }
-            }
-            return Encoding.GetEncoding(charset).GetString(bytes.ToArray());
-        }
-
-        /// <summary>
-        /// Raw response headers ("Name: value" lines) as (lower-case name, value) pairs in order; the
-        /// status line and other lines without a colon are left out.
-        /// </summary>
-        public static List<KeyValuePair<string, string>> GetResponceHeaderDic(string header)
-        {
-            var list = new List<KeyValuePair<string, string>>();
-            if (string.IsNullOrEmpty(header))
-            {
-                return list;
-            }
-            foreach (var line in header.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                var idx = line.IndexOf(':');
-                if (idx > 0)
-                {
-                    list.Add(new KeyValuePair<string, string>(line.Substring(0, idx).Trim().ToLowerInvariant(), line.Substring(idx + 1).Trim()));
-                }
-            }
-            return list;
         }
 
         #endregion
