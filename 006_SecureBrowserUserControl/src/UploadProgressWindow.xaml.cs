@@ -14,18 +14,16 @@ namespace SecureBrowserUserControl
 {
     /// <summary>
     /// UploadProgressWindow.xaml の相互作用ロジック
-    /// Uploads the given files to the chosen site (FileZen, FileZen S, or the newer FileZen S API
-    /// also named MyBox) with the sign-in data of the common settings, showing the bytes sent.
+    /// Uploads the given files to the chosen site (FileZen, or the FileZen S API also named MyBox)
+    /// with the sign-in data of the common settings, showing the bytes sent.
     /// The caller marks the upload as running (GrobalInfo.SetFileZenMemory); the window clears
     /// the mark when it ends.
     /// </summary>
     public partial class UploadProgressWindow : WindowBase
     {
-        // サーバーAPIのパス（設定のURLからの相対）
-        private const string API_LOGIN = "api/login";
-        private const string API_UPLOAD = "api/upload";
-        private const string API_CREATE_FOLDER = "api/folder";
-        private const string API_COMPLETE = "api/complete";
+        // FileZen S のAPI（設定のURL .../api/v1/ からの相対）、FileZen では index.cgi の action
+        private const string API_LOGIN = "login";
+        private const string API_UPLOAD = "upload";
 
         private const int BUFFER_SIZE = 64 * 1024;
 
@@ -138,9 +136,6 @@ namespace SecureBrowserUserControl
                 case UploadSite.FileZen:
                     UploadFileZen();
                     break;
-                case UploadSite.FileZenS:
-                    UploadFileZenS();
-                    break;
                 default:
                     UploadFileZenSN();
                     break;
@@ -153,8 +148,8 @@ namespace SecureBrowserUserControl
         private void UploadFileZen()
         {
             var cookies = new CookieContainer();
-            var fields = new Dictionary<string, string> { { "user", GrobalInfo.FileZenUser }, { "pass", GrobalInfo.FileZenPass } };
-            var login = Send(ApiUrl(GrobalInfo.FileZenUrl, API_LOGIN), fields, new List<string>(), null, cookies);
+            var fields = new Dictionary<string, string> { { "action", API_LOGIN }, { "user", GrobalInfo.FileZenUser }, { "pass", GrobalInfo.FileZenPass } };
+            var login = Send(GrobalInfo.FileZenUrl, fields, new List<string>(), cookies);
             var loginRes = ReadXml(login.Body);
             if (login.Status != HttpStatusCode.OK || loginRes == null || loginRes.SessionParam == null)
             {
@@ -162,61 +157,14 @@ namespace SecureBrowserUserControl
             }
             foreach (var file in m_Files)
             {
-                var upFields = new Dictionary<string, string> { { "project", GrobalInfo.FileZenProjectName }, { "folder", GrobalInfo.FileZenFolderName } };
-                var res = Send(ApiUrl(GrobalInfo.FileZenUrl, API_UPLOAD), upFields, new List<string> { file }, null, cookies);
+                var upFields = new Dictionary<string, string> { { "action", API_UPLOAD }, { "project", GrobalInfo.FileZenProjectName }, { "folder", GrobalInfo.FileZenFolderName } };
+                var res = Send(GrobalInfo.FileZenUrl, upFields, new List<string> { file }, cookies);
                 var upRes = ReadXml(res.Body);
                 string state = (upRes != null && upRes.Lastop != null) ? upRes.Lastop.Res : null;
                 if (res.Status != HttpStatusCode.OK || !string.Equals(state, "OK", StringComparison.OrdinalIgnoreCase))
                 {
                     throw new InvalidOperationException(string.Format("{0} ({1})", Path.GetFileName(file), string.IsNullOrEmpty(state) ? ((int)res.Status).ToString() : state));
                 }
-            }
-        }
-
-        /// <summary>
-        /// FileZen S：サインイン（JWT）、送付フォルダの作成、ファイルの送信、送付の完了の順（応答はJSON）
-        /// </summary>
-        private void UploadFileZenS()
-        {
-            var login = SignInFileZenS<FileZenSResponse>();
-            string token = (login.extra != null && login.extra.can_login != false) ? login.extra.jwt : null;
-            if (string.IsNullOrEmpty(token))
-            {
-                throw new InvalidOperationException(Properties.Resources.msgFileZenSLoginFailed);
-            }
-
-            var folder = Send(ApiUrl(GrobalInfo.FileZenSUrl, API_CREATE_FOLDER), new Dictionary<string, string>(), new List<string>(), token, null);
-            var folderRes = JsonText.FromJson<FileZenSResponse>(folder.Body);
-            if (folder.Status != HttpStatusCode.OK || folderRes == null || folderRes.extra == null || string.IsNullOrEmpty(folderRes.extra.folder_name))
-            {
-                throw new InvalidOperationException(Properties.Resources.msgFileZenSCreateFolderFailed);
-            }
-
-            var list = new List<List_File>();
-            foreach (var file in m_Files)
-            {
-                var res = Send(ApiUrl(GrobalInfo.FileZenSUrl, API_UPLOAD), new Dictionary<string, string> { { "folder_name", folderRes.extra.folder_name } }, new List<string> { file }, token, null);
-                CheckFileZenSStatus(res);
-                var upRes = JsonText.FromJson<FileZenSResponse>(res.Body);
-                if (upRes == null || upRes.extra == null)
-                {
-                    throw new InvalidOperationException(GetFileZenSMessage(res.Body, Properties.Resources.msgFileZenSUploadFailed));
-                }
-                list.Add(new List_File() { file_name = Path.GetFileName(file), filename_guid = upRes.extra.filename_guid });
-            }
-
-            // 承認が必要なフォルダは承認依頼のコメントを付けて完了する
-            var complete = new FileZenSFileList();
-            complete.folder_name = folderRes.extra.folder_name;
-            complete.list_file = list.ToArray();
-            if (folderRes.extra.approval_policy != null && folderRes.extra.approval_policy.status)
-            {
-                complete.comment_request = Properties.Resources.msgDefApprovalCommnet;
-            }
-            var done = SendJson(ApiUrl(GrobalInfo.FileZenSUrl, API_COMPLETE), JsonText.ToJson(complete), token);
-            if (done.Status != HttpStatusCode.OK)
-            {
-                throw new InvalidOperationException(GetFileZenSMessage(done.Body, Properties.Resources.msgFileZenSMissionCompFailed));
             }
         }
 
@@ -239,7 +187,7 @@ namespace SecureBrowserUserControl
             }
             CheckFileZenSNPolicy(extra);
 
-            var res = Send(ApiUrl(GrobalInfo.FileZenSUrl, API_UPLOAD), new Dictionary<string, string>(), m_Files, null, m_Cookies);
+            var res = Send(ApiUrl(GrobalInfo.FileZenSUrl, API_UPLOAD), new Dictionary<string, string>(), m_Files, m_Cookies);
             CheckFileZenSStatus(res);
             var upRes = JsonText.FromJson<FileZenSNResponse>(res.Body);
             if (upRes == null)
@@ -270,7 +218,7 @@ namespace SecureBrowserUserControl
         {
             m_Cookies = new CookieContainer();
             string body = "{\"username\":" + JsonText.ToJson(GrobalInfo.FileZenSUser ?? "") + ",\"password\":" + JsonText.ToJson(GrobalInfo.FileZenSPass ?? "") + "}";
-            var login = SendJson(ApiUrl(GrobalInfo.FileZenSUrl, API_LOGIN), body, null, m_Cookies);
+            var login = SendJson(ApiUrl(GrobalInfo.FileZenSUrl, API_LOGIN), body, m_Cookies);
             var res = login.Status == HttpStatusCode.OK ? JsonText.FromJson<T>(login.Body) : null;
             if (res == null)
             {
@@ -399,7 +347,7 @@ namespace SecureBrowserUserControl
             return (baseUrl ?? "").TrimEnd('/') + "/" + path;
         }
 
-        private HttpWebRequest CreateRequest(string url, string token, CookieContainer cookies)
+        private HttpWebRequest CreateRequest(string url, CookieContainer cookies)
         {
             var req = (HttpWebRequest)WebRequest.Create(url);
             req.Method = "POST";
@@ -411,17 +359,13 @@ namespace SecureBrowserUserControl
             {
                 req.UserAgent = GrobalInfo.DefaultUserAgent;
             }
-            if (!string.IsNullOrEmpty(token))
-            {
-                req.Headers[HttpRequestHeader.Authorization] = "Bearer " + token;
-            }
             req.CookieContainer = cookies;
             return req;
         }
 
-        private Response SendJson(string url, string json, string token, CookieContainer cookies = null)
+        private Response SendJson(string url, string json, CookieContainer cookies)
         {
-            var req = CreateRequest(url, token, cookies);
+            var req = CreateRequest(url, cookies);
             req.ContentType = "application/json; charset=utf-8";
             var data = Encoding.UTF8.GetBytes(json);
             req.ContentLength = data.Length;
@@ -436,7 +380,7 @@ namespace SecureBrowserUserControl
         /// <summary>
         /// multipart/form-data で項目とファイルを送る。送ったバイト数を進捗に出す。
         /// </summary>
-        private Response Send(string url, Dictionary<string, string> fields, List<string> files, string token, CookieContainer cookies)
+        private Response Send(string url, Dictionary<string, string> fields, List<string> files, CookieContainer cookies)
         {
             string boundary = "----SSBUpload" + Guid.NewGuid().ToString("N");
             var parts = new List<byte[]>();
@@ -450,7 +394,7 @@ namespace SecureBrowserUserControl
             var newLine = Encoding.UTF8.GetBytes("\r\n");
             var trailer = Encoding.UTF8.GetBytes("--" + boundary + "--\r\n");
 
-            var req = CreateRequest(url, token, cookies);
+            var req = CreateRequest(url, cookies);
             req.ContentType = "multipart/form-data; boundary=" + boundary;
             req.AllowWriteStreamBuffering = false;
             req.ContentLength = parts.Sum(p => (long)p.Length) + fileHeaders.Sum(p => (long)p.Length)
