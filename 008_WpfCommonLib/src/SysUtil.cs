@@ -470,11 +470,12 @@ namespace WpfCommonLib
         }
 
         /// <summary>
-        /// 文字列暗号化 (Base64); DecryptString with the same key gives the text back.
+        /// 文字列暗号化 (URL-safe Base64: no '/', so it also serves as a file or zip entry name);
+        /// DecryptString with the same key gives the text back.
         /// </summary>
         public static string EncryptString(string plainText, string key)
         {
-            return EncryptAesData2Base64withoutIV(key, plainText);
+            return EncryptAesData2Base64withoutIV(key, plainText).Replace('+', '-').Replace('/', '_');
         }
 
         /// <summary>
@@ -482,7 +483,7 @@ namespace WpfCommonLib
         /// </summary>
         public static string DecryptString(string cipherText, string key)
         {
-            return DecryptAesData4Base64withoutIV(key, cipherText);
+            return DecryptAesData4Base64withoutIV(key, cipherText.Replace('-', '+').Replace('_', '/'));
         }
 
         /// <summary>

@@ -19,5 +19,17 @@ namespace SecureBrowser.Tests.WpfCommonLib
             // Flattened, only the file name counts.
             Assert.True(SysUtil.CheckCVE202448510(dir, "../evil.txt", true));
         }
+
+        [Fact]
+        public void EncryptedTextServesAsAZipEntryNameAndDecryptsBack()
+        {
+            // The random IV makes each cipher text differ; with plain Base64 some hold a '/'.
+            for (int i = 0; i < 64; i++)
+            {
+                var name = SysUtil.EncryptString("docs/report.xdw", "20240101120000");
+                Assert.DoesNotContain("/", name);
+                Assert.Equal("docs/report.xdw", SysUtil.DecryptString(name, "20240101120000"));
+            }
+        }
     }
 }
