@@ -101,16 +101,14 @@ namespace WpfCommonLib
         [DllImport("TrayPlugin.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true, CharSet = CharSet.Unicode)]
         static extern uint TRAYPLUGIN_RunProgram(bool isLogon, bool isAdmin, [MarshalAs(UnmanagedType.LPWStr)] string path);
 
-        // The two checks return true on failure; the answer is in the out parameter.
-        [DllImport("TrayPlugin.dll", EntryPoint = "TRAYPLUGIN_IsBuiltInAccount", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-        public static extern bool IsBuiltInAccount(uint SessionID, out bool pIsBuiltIn);
+        [DllImport("TrayPlugin.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+        static extern bool TRAYPLUGIN_IsBuiltInAccount(uint SessionID, out bool pIsBuiltIn);
 
-        [DllImport("TrayPlugin.dll", EntryPoint = "TRAYPLUGIN_ILIsHigh", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-        public static extern bool ILIsHigh(uint ProcessID, out bool pIsHigh);
+        [DllImport("TrayPlugin.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+        static extern bool TRAYPLUGIN_ILIsHigh(uint ProcessID, out bool pIsHigh);
 
-        // Starts the command line at medium integrity; returns 0 or a Win32 error code.
-        [DllImport("TrayPlugin.dll", EntryPoint = "TRAYPLUGIN_RunProgram_Medium", CallingConvention = CallingConvention.StdCall, SetLastError = true, CharSet = CharSet.Unicode)]
-        public static extern uint RunProgram_Medium([MarshalAs(UnmanagedType.LPWStr)] string commandLine);
+        [DllImport("TrayPlugin.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true, CharSet = CharSet.Unicode)]
+        static extern uint TRAYPLUGIN_RunProgram_Medium([MarshalAs(UnmanagedType.LPWStr)] string commandLine);
 
         [DllImport("TrayPlugin.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true, CharSet = CharSet.Unicode)]
         static extern bool TRAYPLUGIN_GetStartProgramViewNameLength(string path, out uint length);
@@ -505,6 +503,23 @@ namespace WpfCommonLib
             // The uint result is reinterpreted, so values above int.MaxValue come back negative,
             // e.g. 0xFFFFFFFF becomes -1.
             return (int)TRAYPLUGIN_RunProgram(isLogon, isAdmin, path);
+        }
+
+        // The two checks return true on failure; the answer is in the out parameter.
+        public static bool IsBuiltInAccount(uint SessionID, out bool pIsBuiltIn)
+        {
+            return TRAYPLUGIN_IsBuiltInAccount(SessionID, out pIsBuiltIn);
+        }
+
+        public static bool ILIsHigh(uint ProcessID, out bool pIsHigh)
+        {
+            return TRAYPLUGIN_ILIsHigh(ProcessID, out pIsHigh);
+        }
+
+        // Starts the command line at medium integrity; returns 0 or a Win32 error code.
+        public static uint RunProgram_Medium(string commandLine)
+        {
+            return TRAYPLUGIN_RunProgram_Medium(commandLine);
         }
 
         public static bool ExistsAssociatedProgram(string path)
