@@ -77,7 +77,6 @@ namespace FenvaNia
         private ObservableCollection<DragTabHeaderedItemViewModel> _items = new ObservableCollection<DragTabHeaderedItemViewModel>();
 
 #if IE_ENGINE
-        // IE engine only (per-tab AppWindow threads): out of the build, see README.
         //タブごとのAppWindow
         Dictionary<DragTabHeaderedItemViewModel, AppWindow> AppWindows = new Dictionary<DragTabHeaderedItemViewModel, AppWindow>();
 

@@ -400,8 +400,6 @@ namespace FenvaNia
         }
 
 #if IE_ENGINE
-        // IE engine only (image save through the IE cookie store and the save dialog of the
-        // interception library): out of the build, see README.
         /// <summary>
         /// Cookie and domain are read here on the event's thread, because the browser control is
         /// not touched from the worker task.
