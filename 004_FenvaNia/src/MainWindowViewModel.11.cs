@@ -27,8 +27,9 @@ using static WpfCommonLib.SSGPolicy;
 namespace FenvaNia
 {
     /// <summary>
-    /// MainWindowViewModel の各ピースが参照しているが、どのピースにも無いメンバー
-    /// （フィールド、定数、列挙、P/Invoke 宣言、起動処理、タブの中身の生成など）
+    /// MainWindowViewModel：定数・P/Invoke 宣言・フィールド、表示後の初期化（ポリシー読み込み、SSG 設定・検索エンジン一覧）、
+    /// タブの中身（ブラウザ・ビューワー・履歴）の生成とそのイベント、閲覧データの削除と終了時のクッキー処理、
+    /// ユーザーデータの保存、MARS / SmartOn（チケット、フォーム認証情報、クイックアクセスのタイル）、連携アプリとメニューのイベントハンドラ
     /// </summary>
     public partial class MainWindowViewModel
     {
@@ -122,10 +123,7 @@ namespace FenvaNia
 
         private enum HookProcType
         {
-            WH_KEYBOARD = 2,
-            WH_GETMESSAGE = 3,
-            WH_CBT = 5,
-            WH_MOUSE = 7
+            WH_GETMESSAGE = 3
         }
 
         private enum INTERNETFEATURELIST
