@@ -411,8 +411,7 @@ namespace FenvaNia
 
 				// Web2認証で出るDesktop追加確認ダイアログを回避するための対応
 				// default以下ディレクトリが無いと自動登録ができないため、自動登録用ファイルをダミー作成
-				GrobalInfo.Webview2UserDataDirPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Talvora\\SecureBrowser Pro\\User Data";
-				var webView2EnvUserDataPath = GrobalInfo.Webview2UserDataDirPath + "\\EBWebView\\Default";
+				var webView2EnvUserDataPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Talvora\\SecureBrowser Pro\\User Data\\EBWebView\\Default";
 				EnsureDirectory(webView2EnvUserDataPath);
 				logger.WriteInfoLog("WebView2 environment directory ensured.");
 				var prefPath = Path.Combine(webView2EnvUserDataPath, "Preferences");

@@ -193,7 +193,7 @@ namespace SecureBrowserUserControl
                     args.AddRange(info.AdditionalBrowserArgList.Where(p => !string.IsNullOrWhiteSpace(p)));
                 }
                 var options = new CoreWebView2EnvironmentOptions(string.Join(" ", args));
-                string dataDir = string.IsNullOrEmpty(info.Webview2UserDataDirPath) ? null : info.Webview2UserDataDirPath;
+                string dataDir = string.IsNullOrEmpty(info.Webview2DirPath) ? null : info.Webview2DirPath;
                 s_Environment = CoreWebView2Environment.CreateAsync(null, dataDir, options);
             }
             return s_Environment;

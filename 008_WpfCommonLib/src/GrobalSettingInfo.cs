@@ -605,10 +605,6 @@ namespace WpfCommonLib
         /// Webview2データパス
         /// </summary>
         public string Webview2DirPath { get; set; }
-        /// <summary>
-        /// WebView2のユーザーデータフォルダ
-        /// </summary>
-        public string Webview2UserDataDirPath { get; set; }
 
         /// <summary>
         /// プロキシ接続のを設定画面で行うことを選択した際のフラグ
