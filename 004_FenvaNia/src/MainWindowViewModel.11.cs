@@ -600,8 +600,7 @@ namespace FenvaNia
                 AddHistory(e.PageTitle, e.PageUrl);
             }
             // クイックアクセスのページは読み込むたびにタイルを並べ直す（ssbp: コマンドはタイルから来る）
-            else if (Uri.TryCreate(e.PageUrl, UriKind.Absolute, out Uri qaUri) && qaUri.IsFile
-                && qaUri.LocalPath.StartsWith(GrobalInfo.QuickAccessDirPath, StringComparison.OrdinalIgnoreCase))
+            else if (BrowserControl.IsQuickAccessUrl(e.PageUrl))
             {
                 SetQuickAccessItems(browser);
             }

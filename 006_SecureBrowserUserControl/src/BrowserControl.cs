@@ -1068,7 +1068,10 @@ namespace SecureBrowserUserControl
             QuickAccessDropComplete?.Invoke(this, new QuickAccessDropCompleteEventArgs(st, ed));
         }
 
-        private static bool IsQuickAccessUrl(string url)
+        /// <summary>
+        /// クイックアクセスのページ（QuickAccessDirPath の下のファイル）か
+        /// </summary>
+        public static bool IsQuickAccessUrl(string url)
         {
             Uri uri;
             string dir = GrobalSettingInfo.GetInstance().QuickAccessDirPath;

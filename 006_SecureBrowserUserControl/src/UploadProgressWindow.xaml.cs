@@ -36,7 +36,6 @@ namespace SecureBrowserUserControl
         private volatile bool m_IsCanceled;
         private HttpWebRequest m_Request;
         private long m_SentBytes;
-        private CookieContainer m_Cookies;
 
         /// <summary>
         /// true の時はアップロード中でも確認なしで閉じる（アップロードは中止する）
@@ -175,7 +174,8 @@ namespace SecureBrowserUserControl
         private void UploadFileZenSN()
         {
             // 新APIはサインインの応答の Cookie で認証する
-            var login = SignInFileZenS<FileZenSNResponse>();
+            var cookies = new CookieContainer();
+            var login = SignInFileZenS(cookies);
             if (login.code != 0 || login.extra == null || login.extra.error != null)
             {
                 throw new InvalidOperationException(Properties.Resources.msgFileZenSLoginFailed);
@@ -187,7 +187,7 @@ namespace SecureBrowserUserControl
             }
             CheckFileZenSNPolicy(extra);
 
-            var res = Send(ApiUrl(GrobalInfo.FileZenSUrl, API_UPLOAD), new Dictionary<string, string>(), m_Files, m_Cookies);
+            var res = Send(ApiUrl(GrobalInfo.FileZenSUrl, API_UPLOAD), new Dictionary<string, string>(), m_Files, cookies);
             CheckFileZenSStatus(res);
             var upRes = JsonText.FromJson<FileZenSNResponse>(res.Body);
             if (upRes == null)
@@ -212,14 +212,13 @@ namespace SecureBrowserUserControl
         }
 
         /// <summary>
-        /// FileZen S のサインイン。応答（T）を返す。応答の Cookie は m_Cookies に残る。
+        /// FileZen S のサインイン。応答を返す。応答の Cookie は cookies に残る。
         /// </summary>
-        private T SignInFileZenS<T>() where T : class
+        private FileZenSNResponse SignInFileZenS(CookieContainer cookies)
         {
-            m_Cookies = new CookieContainer();
             string body = "{\"username\":" + JsonText.ToJson(GrobalInfo.FileZenSUser ?? "") + ",\"password\":" + JsonText.ToJson(GrobalInfo.FileZenSPass ?? "") + "}";
-            var login = SendJson(ApiUrl(GrobalInfo.FileZenSUrl, API_LOGIN), body, m_Cookies);
-            var res = login.Status == HttpStatusCode.OK ? JsonText.FromJson<T>(login.Body) : null;
+            var login = SendJson(ApiUrl(GrobalInfo.FileZenSUrl, API_LOGIN), body, cookies);
+            var res = login.Status == HttpStatusCode.OK ? JsonText.FromJson<FileZenSNResponse>(login.Body) : null;
             if (res == null)
             {
                 throw new InvalidOperationException(Properties.Resources.msgFileZenSLoginFailed);

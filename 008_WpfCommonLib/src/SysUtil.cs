@@ -600,21 +600,27 @@ namespace WpfCommonLib
             {
                 return null;
             }
-            int count = VisualTreeHelper.GetChildrenCount(parent);
+            return parent.Descendants<T>().FirstOrDefault(p => string.IsNullOrEmpty(childName) || (p as FrameworkElement)?.Name == childName);
+        }
+
+        /// <summary>
+        /// ビジュアルツリー上の子孫のうち型Tのものを上から順に返す
+        /// </summary>
+        public static IEnumerable<T> Descendants<T>(this DependencyObject element) where T : DependencyObject
+        {
+            int count = VisualTreeHelper.GetChildrenCount(element);
             for (int i = 0; i < count; i++)
             {
-                var child = VisualTreeHelper.GetChild(parent, i);
-                if (child is T found && (string.IsNullOrEmpty(childName) || (child as FrameworkElement)?.Name == childName))
+                var child = VisualTreeHelper.GetChild(element, i);
+                if (child is T)
                 {
-                    return found;
+                    yield return (T)child;
                 }
-                var descendant = FindChild<T>(child, childName);
-                if (descendant != null)
+                foreach (var item in child.Descendants<T>())
                 {
-                    return descendant;
+                    yield return item;
                 }
             }
-            return null;
         }
 
         public static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject
