@@ -861,7 +861,7 @@ namespace FenvaNia
 					DownloadItemViewModel target = list[i] as DownloadItemViewModel;
 					if (target is not null && !target.IsDirectory)
 					{
-						if (i == 0)
+						if (multiSelectedPath.Length == 0)
 						{
 							multiSelectedPath.Append(System.IO.Path.GetDirectoryName(target.FilePath));
 						}
