@@ -1228,8 +1228,11 @@ namespace FenvaNia
 
             worker.ReportProgress(5, vm);
 
-            // ZipFile.CreateFromDirectory throws if zipFileName already exists. Such an exception,
-            // like any other thrown here, reaches CreateSupportInfo_RunWorkerCompleted as e.Error.
+            // ZipFile.CreateFromDirectory throws if zipFileName already exists, so a file the user
+            // chose to overwrite in the save dialog is deleted first. Any exception thrown here
+            // reaches CreateSupportInfo_RunWorkerCompleted as e.Error.
+            if (File.Exists(zipFileName))
+                File.Delete(zipFileName);
             System.IO.Compression.ZipFile.CreateFromDirectory(tempdirpath, zipFileName);
             logger.WriteInfoLog("Create Archive.");
 
