@@ -710,8 +710,8 @@ namespace FenvaNia
                 if (GrobalInfo.InstallMode == 1)
                 {
                     // In install mode 1, any extension outside the viewer list goes to the
-                    // associated program, except .exe, .ps1, .bat and .lnk.
-                    if (currentExt?.ToLower() != ".exe" && currentExt?.ToLower() != ".ps1" && currentExt?.ToLower() != ".bat" && currentExt?.ToLower() != ".lnk")
+                    // associated program, except executable, script and shortcut types.
+                    if (!new[] { ".exe", ".ps1", ".bat", ".lnk", ".cmd", ".com", ".scr", ".pif", ".msi", ".msp", ".vbs", ".vbe", ".js", ".jse", ".wsf", ".wsh", ".ws", ".hta", ".cpl", ".psm1", ".psd1", ".reg", ".jar", ".url", ".scf", ".msc", ".inf", ".application", ".appref-ms", ".gadget" }.Contains(currentExt?.ToLower()))
                     {
                         RunDownloadFile(item);
                         return;
