@@ -308,7 +308,7 @@ namespace FenvaNia
                 string dt = textRange.Text.Replace("\r", "").Replace("\n", "");
                 // If the address bar already holds the decoded text, it is left alone, which keeps
                 // the caret and scroll position when the page reports the same location again.
-                if (string.Compare(issecfile, dt, false) == 0)
+                if (string.Compare(string.IsNullOrEmpty(issecfile) ? e.Location : issecfile, dt, false) == 0)
                 {//同じなら終わり
                     return;
                 }
