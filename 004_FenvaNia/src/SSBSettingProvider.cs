@@ -123,6 +123,7 @@ namespace FenvaNia
                     catch (Exception)    //file load error
                     {
                         // Create new document
+                        _settingsXML = new XmlDocument();
                         XmlDeclaration dec = _settingsXML.CreateXmlDeclaration("1.0", "utf-8", string.Empty);
                         // The declaration has to come first; XmlDocument rejects a declaration
                         // placed after the root element.
@@ -224,9 +225,8 @@ namespace FenvaNia
 
             if (e != null)
             {
-                // SerializedValue must not be null here; a null throws out of SetPropertyValues
-                // before the file is saved.
-                e.InnerText = propVal.SerializedValue.ToString();
+                // A null SerializedValue is stored as an empty string.
+                e.InnerText = Convert.ToString(propVal.SerializedValue);
             }
             else
             {
@@ -236,7 +236,7 @@ namespace FenvaNia
                     // The element name is the property name, so each property name must be a valid
                     // XML name or CreateElement throws.
                     e = SettingsXML.CreateElement(propVal.Name);
-                    e.InnerText = propVal.SerializedValue.ToString();
+                    e.InnerText = Convert.ToString(propVal.SerializedValue);
                     SettingsXML.SelectSingleNode(SETTINGSROOT).AppendChild(e);
 
                 }
@@ -253,7 +253,7 @@ namespace FenvaNia
                     }
 
                     e = SettingsXML.CreateElement(propVal.Name);
-                    e.InnerText = propVal.SerializedValue.ToString();
+                    e.InnerText = Convert.ToString(propVal.SerializedValue);
                     settingElement.AppendChild(e);
 
                 }
