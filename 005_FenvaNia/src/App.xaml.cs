@@ -685,6 +685,12 @@ namespace FenvaNia
 					dirSecurity.SetAccessRule(rule);
 					Directory.SetAccessControl(GrobalInfo.AppFilePath, dirSecurity);
 				}
+				WindowsIdentity currentIdentity = WindowsIdentity.GetCurrent();
+				SecurityIdentifier folderOwner = (SecurityIdentifier)Directory.GetAccessControl(GrobalInfo.AppFilePath, AccessControlSections.Owner).GetOwner(typeof(SecurityIdentifier));
+				if (folderOwner != currentIdentity.User && folderOwner != currentIdentity.Owner)
+				{
+					throw new UnauthorizedAccessException(string.Format("The folder {0} is owned by another account.", GrobalInfo.AppFilePath));
+				}
 				string dirTmpPath = Path.Combine(GrobalInfo.AppFilePath, Settings.Default.TmpDir);
 				if (!Directory.Exists(dirTmpPath))
 				{
