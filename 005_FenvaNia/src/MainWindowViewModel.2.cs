@@ -254,8 +254,9 @@ namespace FenvaNia
                 bool isCreateBk = false;
                 bool isCreateQa = false;
                 bool isSuccess = GetUserData();
-                // In trace mode the fetched user data is logged as JSON that is compressed and
-                // then Base64 encoded. Logging failures are swallowed so they cannot stop startup.
+                // In trace mode the fetched user data, without the credential manager entries, is
+                // logged as JSON that is compressed and then Base64 encoded. Logging failures are
+                // swallowed so they cannot stop startup.
                 if (GrobalInfo.IsTraceMode && m_UserDataTemp != null)
                 {
                     try
@@ -263,7 +264,16 @@ namespace FenvaNia
                         using (var memStream = new MemoryStream())
                         {
                             var serializer = new DataContractJsonSerializer(m_UserDataTemp.GetType());
-                            serializer.WriteObject(memStream, m_UserDataTemp);
+                            var credmgrTemp = m_UserDataTemp.credmgr;
+                            m_UserDataTemp.credmgr = null;
+                            try
+                            {
+                                serializer.WriteObject(memStream, m_UserDataTemp);
+                            }
+                            finally
+                            {
+                                m_UserDataTemp.credmgr = credmgrTemp;
+                            }
 
                             string jsonString = Encoding.UTF8.GetString(memStream.ToArray());
                             byte[] compressed = SysUtil.CompressBytes(Encoding.UTF8.GetBytes(jsonString));
