@@ -324,7 +324,7 @@ namespace FenvaNia
             get
             {
                 Uri uri = null;
-                if (!string.IsNullOrEmpty(PortalUrl) && Uri.TryCreate(PortalUrl, UriKind.RelativeOrAbsolute, out uri))
+                if (!string.IsNullOrEmpty(PortalUrl) && Uri.TryCreate(PortalUrl, UriKind.RelativeOrAbsolute, out uri) && uri.IsAbsoluteUri)
                 {
                     return uri.Host;
                 }
@@ -450,7 +450,7 @@ namespace FenvaNia
             set
             {
                 _SsgConfigDataList = value;
-                OnPropertyChanged("SsgConfigData");
+                OnPropertyChanged("SsgConfigDataList");
             }
         }
         // Proxyの認証情報
