@@ -132,9 +132,12 @@ namespace FenvaNia
                     }
                 }
 
-                SetQuickAccessBookmarkDir(browser, CommonBookmarkData[0]);
-                string[] script1 = new string[] { string.Format("SetCurrentPage('{0}')", CommonBookmarkData[0].ItemUid) };
-                browser.InvokScript(script1);
+                if (CommonBookmarkData.Count > 0)
+                {
+                    SetQuickAccessBookmarkDir(browser, CommonBookmarkData[0]);
+                    string[] script1 = new string[] { string.Format("SetCurrentPage('{0}')", CommonBookmarkData[0].ItemUid) };
+                    browser.InvokScript(script1);
+                }
             }
             else if (e.Url == "ssbp:personal_bookmark")
             {
@@ -311,7 +314,7 @@ namespace FenvaNia
                             {
                                 // An entry that is a personal bookmark also gets its tree flag
                                 // cleared, and the bookmark file is saved below.
-                                TreeDataViewModel item = SearchBookmarkItem(PersonalBookmarkData[0], uid);
+                                TreeDataViewModel item = (PersonalBookmarkData.Count > 0) ? SearchBookmarkItem(PersonalBookmarkData[0], uid) : null;
                                 if (item != null)
                                 {
                                     item.IsShowQuickAccess = false;
@@ -480,6 +483,7 @@ namespace FenvaNia
                         {
                             fileName = uri.Segments[uri.Segments.Length - 1];
                         }
+                        isAutoGenFileName = true;
 
                         webRequest = (HttpWebRequest)CreateRequest(uri, cookie, domain);
 
@@ -506,8 +510,8 @@ namespace FenvaNia
                                     bool isFirst = true;
                                     AuthInfo find = null;
                                     // The loop only ends by a successful response (break) or a
-                                    // rethrown exception; every 401 or 407 answer sends it round
-                                    // again with freshly parsed challenge headers.
+                                    // rethrown exception; a 401 or 407 answer sends it round
+                                    // again only while stored credentials remain to be dropped.
                                     while (true)
                                     {
                                         // Each pass releases the previous request and response
@@ -529,6 +533,11 @@ namespace FenvaNia
                                         find = m_AuthInfoList.FirstOrDefault(x => x.Host == uri.Host);
                                         userId = "";
                                         passWord = "";
+                                        if (find != null)
+                                        {
+                                            userId = find.UserId;
+                                            passWord = find.Password;
+                                        }
 
                                         CredentialCache credentialCache = null;
 
@@ -614,9 +623,17 @@ namespace FenvaNia
                                                         {
                                                             m_AuthInfoList.Remove(find);
                                                         }
+                                                        else
+                                                        {
+                                                            throw wex1;
+                                                        }
                                                     }
                                                     else
                                                     {
+                                                        if (string.IsNullOrEmpty(GrobalInfo.ProxyId) && string.IsNullOrEmpty(GrobalInfo.ProxyPass))
+                                                        {
+                                                            throw wex1;
+                                                        }
                                                         GrobalInfo.ProxyId = "";
                                                         GrobalInfo.ProxyPass = "";
                                                     }
@@ -744,7 +761,7 @@ namespace FenvaNia
                         // Without a usable Content-Disposition name the name comes from the URL,
                         // and isAutoGenFileName lets the registry step below append an extension
                         // from the content type.
-                        if (string.IsNullOrEmpty(fileName) == true)
+                        if ((string.IsNullOrEmpty(fileName) == true) || (isAutoGenFileName == true))
                         {
                             if ((uri.Segments.Length == 1) && (uri.Segments[uri.Segments.Length - 1] == "/"))
                             {
