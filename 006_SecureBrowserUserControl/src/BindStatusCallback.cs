@@ -751,6 +751,7 @@ namespace SecureBrowserUserControl
                             // Read reports the byte count through native memory, so a 4-byte block
                             // is allocated on each pass and freed in the finally block.
                             readByteSize = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(UInt32)));
+                            Marshal.WriteInt32(readByteSize, 0);
                             try { 
                                 if (IsCancel) break;
                                 this.m_Stream.Read(buffer, (int)bufferSize, readByteSize);
