@@ -68,6 +68,8 @@ namespace SecureBrowserUserControl
 
             Task task = Task.Factory.StartNew(() =>
             {
+                try
+                {
                 for (int i = 0; i < FuncList.Count; i++)
                 {
                     var tuple = FuncList[i];
@@ -90,8 +92,12 @@ namespace SecureBrowserUserControl
                     }
                 }
 
+                }
+                finally
+                {
                 // The window closes after the last job or at the first failure, on the UI thread.
                 this.Dispatcher.Invoke(EndForm);
+                }
             }
             );
         }
