@@ -329,6 +329,10 @@ namespace SecureBrowserUserControl
 		            else if (value == WebBrowserAPI.BINDSTATUS.BINDSTATUS_ENDDOWNLOADDATA)
 		            {
                         m_ProgressTimer.Stop();
+                        if (m_ReadByte > _CuurentProgress)
+                        {
+                            _CuurentProgress = m_ReadByte;
+                        }
                         m_ReadByte = 0;
                     }
                     _Status = value;
