@@ -2752,6 +2752,7 @@ namespace SecureBrowserUserControl
                     DataGridRow row = SysUtil.FindParent<DataGridRow>(source);
                     if (row != null)
                     {
+                        this.dragStartPos = e.GetPosition(row);
                         if (dgFiles.SelectedItems != null && dgFiles.SelectedItems.Count > 1 && dgFiles.SelectedItems.Contains(row.Item))
                         {
                             _suppressSelectionChange = true;
