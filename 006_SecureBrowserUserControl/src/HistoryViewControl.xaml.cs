@@ -125,7 +125,7 @@ namespace SecureBrowserUserControl
                 // is disabled when its local path contains the quick access directory path.
                 if ( Uri.TryCreate( path, UriKind.RelativeOrAbsolute, out Uri uri ) )
                 {
-                    if (uri.LocalPath != null && uri.LocalPath.Contains( WpfCommonLib.GrobalSettingInfo.GetInstance().QuickAccessDirPath ))
+                    if (uri.IsAbsoluteUri && uri.LocalPath != null && uri.LocalPath.Contains( WpfCommonLib.GrobalSettingInfo.GetInstance().QuickAccessDirPath ))
                     {
                         if ( cm != null )
                         {
