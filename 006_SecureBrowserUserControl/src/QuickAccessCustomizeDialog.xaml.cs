@@ -121,7 +121,7 @@ namespace SecureBrowserUserControl
                     layer.Add(dragGhost);
 
                     //ドラッグ開始
-                    DragDrop.DoDragDrop(obj, obj, DragDropEffects.Move);
+                    DragDropEffects dropResult = DragDrop.DoDragDrop(obj, obj, DragDropEffects.Move);
 
                     // The finally block removes the ghost and line and clears all drag state,
                     // including on the early return when a row is dropped on itself.
@@ -129,7 +129,7 @@ namespace SecureBrowserUserControl
                     {
                         // Drag&Dropの操作順を取得する
                         QuickAccessCustomizeViewModel qvm = DataContext as QuickAccessCustomizeViewModel;
-                        if (qvm != null)
+                        if (qvm != null && dropResult != DragDropEffects.None)
                         {
                             int nNewIndex = -1;
                             if (DropState == DROP_UP)
