@@ -118,7 +118,7 @@ namespace SecureBrowserUserControl
                         if (AllowExtentionList.Count > 0)
                         {
                             var ext = System.IO.Path.GetExtension(info.FullName);
-                            if (!AllowExtentionList.Contains(ext))
+                            if (!AllowExtentionList.Contains(ext, StringComparer.OrdinalIgnoreCase))
                                 continue;
                         }
                         FileItemViewModel item = new FileItemViewModel()
@@ -596,7 +596,7 @@ namespace SecureBrowserUserControl
                 Uri result;
                 // A tag whose path contains the quick access folder shows "QuickAccess" as status
                 // text instead of the path; any other tag is shown as is, and a missing tag as "".
-                if (Uri.TryCreate(tag, UriKind.RelativeOrAbsolute, out result))
+                if (Uri.TryCreate(tag, UriKind.RelativeOrAbsolute, out result) && result.IsAbsoluteUri)
                 {
                     if (result.LocalPath != null && result.LocalPath.Contains(GrobalInfo.QuickAccessDirPath))
                         tag = "QuickAccess";
