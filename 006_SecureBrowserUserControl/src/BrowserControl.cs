@@ -269,7 +269,7 @@ namespace SecureBrowserUserControl
                     {
                         continue;
                     }
-                    var item = core.CookieManager.CreateCookie(cookie.Name, cookie.Value ?? "", cookie.Host, "/" + cookie.Path);
+                    var item = core.CookieManager.CreateCookie(cookie.Name, cookie.Value ?? "", cookie.Host, cookie.Path);
                     core.CookieManager.AddOrUpdateCookie(item);
                 }
                 m_Cookies = null;

@@ -68,7 +68,7 @@ namespace SecureBrowserUserControl
                 }
                 // Only the path is returned; the query and fragment are not included.
                 return Url.GetComponents(
-                    UriComponents.Path,
+                    UriComponents.Path | UriComponents.KeepDelimiter,
                     UriFormat.SafeUnescaped);
             }
         }
