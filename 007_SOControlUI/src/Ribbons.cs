@@ -31,7 +31,7 @@ namespace SOControlUI
 
 			new IconOverTextButtonDesc(_rscHandle.GetStringResource(746), "icon_print", Commands.PRINT, new HiddenTester((Options opts, DocType docType) => { return !opts.printingEnabled; })), // Print
 			new IconOverTextButtonDesc(_rscHandle.GetStringResource(774), "icon_share", Commands.SHARE, new HiddenTester((Options opts, DocType docType) => { return !opts.shareEnabled; })), // Share
-            new IconOverTextButtonDesc(_rscHandle.GetStringResource(734), "icon_open_pdf_in", Commands.OPENINWEBAPP, new HiddenTester((Options opts, DocType docType) => { return !opts.openPdfInEnabled || docType == DocType.DocType_PDF; })), // Open File In
+            new IconOverTextButtonDesc(_rscHandle.GetStringResource(734), "icon_open_pdf_in", Commands.OPENINWEBAPP, new HiddenTester((Options opts, DocType docType) => { return !opts.openPdfInEnabled || docType != DocType.DocType_PDF; })), // Open File In
 		};
 
 		/// <summary>

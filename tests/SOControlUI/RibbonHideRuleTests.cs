@@ -37,7 +37,7 @@ namespace SecureBrowser.Tests.SOControlUI
             Assert.Equal(new[] { Ribbons.docFileRibbon, Ribbons.docPagesRibbon },
                 ShownTabs(TabBars.docTabBar, readOnly, DocType.DocType_DOCX));
             Assert.Equal(5, ShownTabs(TabBars.docTabBar, AllOn(), DocType.DocType_DOCX).Count);
-            Assert.Equal(new[] { Commands.SAVEAS, Commands.SAVEASPDF, Commands.PRINT, Commands.SHARE, Commands.OPENINWEBAPP },
+            Assert.Equal(new[] { Commands.SAVEAS, Commands.SAVEASPDF, Commands.PRINT, Commands.SHARE },
                 ShownCommands(Ribbons.docFileRibbon, readOnly, DocType.DocType_DOCX));
             Assert.Equal(new[] { Commands.TOGGLECHANGETRACKING, Commands.NEXTCHANGE, Commands.PREVIOUSCHANGE },
                 ShownCommands(Ribbons.docReviewRibbon, readOnly, DocType.DocType_DOCX));
