@@ -11,8 +11,8 @@ namespace WpfCommonLib
 		private static extern void GetCursorPos(out POINT pt);
 		private struct POINT
 		{
-			public uint X;
-			public uint Y;
+			public int X;
+			public int Y;
 		}
 		[System.Runtime.InteropServices.DllImport("user32.dll")]
 		private static extern int ScreenToClient(IntPtr hwnd, ref POINT pt);
