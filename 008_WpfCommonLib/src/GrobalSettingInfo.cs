@@ -1994,14 +1994,17 @@ namespace WpfCommonLib
                 if (state == SharedTextStore.SharedState.Empty)
                 {
                     // TrySet can fail even though the store read as Empty, which happens when
-                    // another process sets it between Read and TrySet. Only then is the pid in
-                    // data checked. Note that data comes from the Read above, which returned
-                    // Empty, so it may hold no number.
+                    // another process sets it between Read and TrySet. The store is then read
+                    // again so that the pid in data can be checked.
                     if (FileZenStore.TrySet(Process.GetCurrentProcess().Id.ToString()))
                     {
                         return true;
                     }
-                    else
+                    // 他プロセスが先にセットした場合は読み直す
+                    (state, data) = FileZenStore.Read();
+                }
+                if (state != SharedTextStore.SharedState.Empty)
+                {
                     {
                         // 値があれば再確認
                         if (int.TryParse(data, out var pid))
