@@ -54,6 +54,8 @@ namespace WpfCommonLib
 
       var nowLen = SysUtil.GetByteLength(tbox.Text);
       var maxLen = tbox.MaxLength;
+      if (maxLen <= 0)
+        return;
       var addLen = SysUtil.GetByteLength(e.Text);
       var bakStr = tbox.Text;
       var selLen = SysUtil.GetByteLength(tbox.SelectedText);
@@ -155,6 +157,8 @@ namespace WpfCommonLib
           var maxLen = tbox.MaxLength - tbox.Text.Length + seltxt.Length;
           if (0 < maxLen)
             addStr = SysUtil.CutCharLength(addStr, maxLen);
+          else
+            addStr = string.Empty;
         }
 
         // The text is rebuilt here because this binding replaces the built-in paste. The caret
