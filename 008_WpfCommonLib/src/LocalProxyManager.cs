@@ -187,6 +187,10 @@ namespace WpfCommonLib
 					}
 
 					ret = tcpClient.RecvPacketNoCheck(out recvPacket, 500);
+					if (recvPacket == null || recvPacket.Length == 0)
+					{
+						return;
+					}
 				}
 
 				// Only the first reply on a connection loses its 8-byte header; a 20-byte reply
