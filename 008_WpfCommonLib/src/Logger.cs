@@ -102,7 +102,7 @@ namespace WpfCommonLib
 				return;
 			}
 
-			lock (logQueue)
+			lock (lockObj)
 			{
 				var StackTrace = new StackTrace(true);
 
@@ -176,8 +176,8 @@ namespace WpfCommonLib
 						logQueue.Enqueue(newLog);
 					}
 					// Flushes when the queue reaches queueSize, when maxLogAge seconds have
-					// passed, or for a warning or error.
-					if (logQueue.Count >= queueSize || DoPeriodicFlush() || level == WARN_LEVEL || level == ERROR_LEVEL)
+					// passed, or for a warning, error or fatal entry.
+					if (logQueue.Count >= queueSize || DoPeriodicFlush() || level == WARN_LEVEL || level == ERROR_LEVEL || level == FATAL_LEVEL)
 					{
 						FlushLog();
 					}
@@ -190,7 +190,7 @@ namespace WpfCommonLib
 					logQueue.Enqueue(newLog1);
 					Log newLog2 = new Log(levelName, Method, Line, message);
 					logQueue.Enqueue(newLog2);
-					if (logQueue.Count >= queueSize || DoPeriodicFlush() || level == WARN_LEVEL || level == ERROR_LEVEL)
+					if (logQueue.Count >= queueSize || DoPeriodicFlush() || level == WARN_LEVEL || level == ERROR_LEVEL || level == FATAL_LEVEL)
 					{
 						FlushLog();
 					}
@@ -211,11 +211,11 @@ namespace WpfCommonLib
 
 		public void FlushLog()
 		{
-			// The named lock keeps processes from interleaving writes; lockObj then guards the
+			// The named lock keeps processes from interleaving writes; lockObj guards the
 			// queue within this one.
-			using (IpcFileLock.Acquire("Log-007F4880-CB13-4D5F-B771-EED5EA2F27E0", 5000))
+			lock (lockObj)
 			{
-				lock (lockObj)
+				using (IpcFileLock.Acquire("Log-007F4880-CB13-4D5F-B771-EED5EA2F27E0", 5000))
 				{
 					try
 					{

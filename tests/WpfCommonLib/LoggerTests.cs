@@ -25,6 +25,10 @@ namespace SecureBrowser.Tests.WpfCommonLib
                 var text = File.ReadAllText(path);
                 Assert.Contains("[ERROR]", text);
                 Assert.Contains("disk C full", text);
+
+                // So is a fatal entry.
+                logger.WriteFatalLog("out of memory");
+                Assert.Contains("[FATAL]", File.ReadAllText(path));
             }
             finally
             {
