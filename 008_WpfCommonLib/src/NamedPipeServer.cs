@@ -133,12 +133,21 @@ namespace WpfCommonLib
         {
           continue;
         }
+        catch (ObjectDisposedException)
+        { // 強制切断
+          break;
+        }
+        catch (NullReferenceException)
+        { // 強制切断
+          break;
+        }
         finally
         {
           // The stream is disposed after each client, and the next pass creates a fresh one.
-          if (_ServerStream != null)
+          var stream = _ServerStream;
+          if (stream != null)
           {
-            _ServerStream.Dispose();
+            stream.Dispose();
           }
         }
       }
