@@ -68,6 +68,8 @@ namespace WpfCommonLib
             string columnName = GetColumnName(kind);
 
             m_connection.Open();
+            try
+            {
 
             var cmd = m_connection.CreateCommand();
             // Identifiers cannot be bound as parameters, so the column name is joined into the
@@ -88,9 +90,12 @@ namespace WpfCommonLib
                 }
             }
 
-            m_connection.Close();
-
             return state;
+            }
+            finally
+            {
+                m_connection.Close();
+            }
         }
 
         public bool SetPermission(string pageUrl, CoreWebView2PermissionKind kind, CoreWebView2PermissionState state)
@@ -103,6 +108,8 @@ namespace WpfCommonLib
             m_connection.Open();
 
             bool store_result = false;
+            try
+            {
             // There is one row per URL, not per kind. A row made for one kind turns a later set of
             // another kind into an update of that kind's column.
             if (PermissionExists(pageUrl, kind))
@@ -114,7 +121,11 @@ namespace WpfCommonLib
                 store_result = InsertPermission(pageUrl, kind, state);
             }
 
-            m_connection.Close();
+            }
+            finally
+            {
+                m_connection.Close();
+            }
 
             return store_result;
         }
@@ -124,14 +135,19 @@ namespace WpfCommonLib
             if (m_inited) return true;
 
             m_connection.Open();
+            try
+            {
 
             string createTableSql = "CREATE TABLE IF NOT EXISTS Permissions(Id INTEGER PRIMARY KEY,Url LONGVARCHAR NOT NULL,Unknown INTEGER DEFAULT 0,Microphone INTEGER DEFAULT 0,Camera INTEGER DEFAULT 0,Geolocation INTEGER DEFAULT 0,Notifications INTEGER DEFAULT 0,GenericSensors INTEGER DEFAULT 0,Clipboard INTEGER DEFAULT 0)";
 
             SQLiteCommand cmd = m_connection.CreateCommand();
             cmd.CommandText = createTableSql;
             cmd.ExecuteNonQuery();
-
-            m_connection.Close();
+            }
+            finally
+            {
+                m_connection.Close();
+            }
 
             m_inited = true;
 

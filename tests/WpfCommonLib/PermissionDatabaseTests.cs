@@ -27,6 +27,10 @@ namespace SecureBrowser.Tests.WpfCommonLib
                     Assert.Equal(CoreWebView2PermissionState.Deny, db.GetPermission(url, CoreWebView2PermissionKind.Microphone));
                     Assert.Equal(CoreWebView2PermissionState.Default, db.GetPermission(url, CoreWebView2PermissionKind.Geolocation));
                     Assert.Equal(CoreWebView2PermissionState.Default, db.GetPermission("https://other.example/", CoreWebView2PermissionKind.Camera));
+
+                    // A relative URL throws, and the connection is closed all the same.
+                    Assert.Throws<UriFormatException>(() => db.SetPermission("page", CoreWebView2PermissionKind.Camera, CoreWebView2PermissionState.Allow));
+                    Assert.Equal(CoreWebView2PermissionState.Deny, db.GetPermission(url, CoreWebView2PermissionKind.Camera));
                 }
             }
             finally
