@@ -277,7 +277,7 @@ namespace WpfCommonLib
                 }
                 else
                 {
-                    args.ErrorCodeDetail = e.Result;
+                    args.ErrorCodeDetail = e.Error.Message;
                 }
             }
             else
