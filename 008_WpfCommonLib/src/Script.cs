@@ -31,16 +31,17 @@ if (iframeCount > 0)
     var iframeList = document.getElementsByTagName('iframe');
     for (var i=0; i < iframeCount; i++)
     {
-        var contentDoc = iframeList[i].contentWindow.document;
+        var contentDoc = null;
+        try { contentDoc = iframeList[i].contentWindow.document; } catch (e) {}
         if (contentDoc)
         {
             embCount = contentDoc.getElementsByTagName('embed').length;
             if (embCount > 0)
             {
                 embList = contentDoc.getElementsByTagName('embed');
-                for (var i=0; i < embCount; i++)
+                for (var k=0; k < embCount; k++)
                 {
-                    var src = embList[i].getAttribute('src');
+                    var src = embList[k].getAttribute('src');
                     if (src)
                     {
                         var chk = contentDoc.getElementById(src);
@@ -52,7 +53,7 @@ if (iframeCount > 0)
                             var str = contentDoc.createTextNode('Please click here to download.');
                             elem.appendChild(str);
                             //contentDoc.body.insertBefore(elem, embList[i]);
-                            embList[i].parentNode.insertBefore(elem, embList[i]);
+                            embList[k].parentNode.insertBefore(elem, embList[k]);
                         }
                     }
                 }
@@ -79,7 +80,7 @@ if (formCount > 0)
     var passFound = false;
     var formList = document.getElementsByTagName('form');
     var passForm;
-    for (var i=0; i < formCount; i++)
+    for (var i=0; i < formCount && !passFound; i++)
     {
         var elemList = formList[i].getElementsByTagName('input');
         if (elemList.length > 0)
