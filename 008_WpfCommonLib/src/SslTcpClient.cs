@@ -276,8 +276,13 @@ namespace WpfCommonLib {
                             ms.Close();
                             break;
                         }
+                        else if (retVal == RECV_UNKNWON)
+                        {
+                            //受信データ異常
+                            return false;
+                        }
 
-                    } while (this.netwkStream.DataAvailable);
+                    } while (retVal == RECV_SHORTAGE);
                 }
 			}
 			catch
