@@ -89,9 +89,11 @@ namespace WpfCommonLib
                             }
                         }
                         // Run outside the lock so other workers can dequeue meanwhile. Any
-                        // exception other than an interrupt is not caught here and ends this
-                        // worker.
-                        t();
+                        // exception other than an interrupt is caught and dropped here, so this
+                        // worker goes on with the next task.
+                        try { t(); }
+                        catch (ThreadInterruptedException) { throw; }
+                        catch (Exception) { }
                     }
                 }
             }

@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 using WpfCommonLib;
@@ -13,6 +14,9 @@ namespace SecureBrowser.Tests.WpfCommonLib
             using (var done = new CountdownEvent(20))
             {
                 var queue = new TaskQueue(2);
+                // A task that throws ends neither its worker nor the process.
+                queue.AddTask(() => throw new InvalidOperationException());
+                queue.AddTask(() => throw new InvalidOperationException());
                 for (int i = 0; i < 20; i++)
                 {
                     queue.AddTask(() => done.Signal());
