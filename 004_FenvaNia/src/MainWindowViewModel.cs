@@ -325,8 +325,8 @@ namespace FenvaNia
 				//ユーザーデータ取得
 				bool result = GetUserData();
 
-				// In trace mode the user data is logged as JSON that is compressed and then
-				// Base64-encoded, which keeps the log line short.
+				// In trace mode the user data, without the credential manager entries, is logged as
+				// JSON that is compressed and then Base64-encoded, which keeps the log line short.
 				if (GrobalInfo.IsTraceMode && m_UserDataTemp != null)
 				{
 					//取得したユーザーデータをログ出力
@@ -335,7 +335,16 @@ namespace FenvaNia
 						using (var ms = new MemoryStream())
 						{
 							var json = new DataContractJsonSerializer(m_UserDataTemp.GetType());
-							json.WriteObject(ms, m_UserDataTemp);
+							var credmgrTemp = m_UserDataTemp.credmgr;
+							m_UserDataTemp.credmgr = null;
+							try
+							{
+								json.WriteObject(ms, m_UserDataTemp);
+							}
+							finally
+							{
+								m_UserDataTemp.credmgr = credmgrTemp;
+							}
 							string jsondata = Encoding.UTF8.GetString(ms.ToArray());
 							byte[] compByte = WpfCommonLib.SysUtil.CompressBytes(Encoding.UTF8.GetBytes(jsondata));
 							string logdata = WpfCommonLib.SysUtil.EncodeBase64(compByte);
