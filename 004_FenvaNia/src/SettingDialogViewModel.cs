@@ -2101,7 +2101,10 @@ namespace FenvaNia
             worker.ReportProgress(5, vm);
 
             // Entry names are encoded as Shift-JIS. includeBaseDirectory is true, so the archive's
-            // top folder is named after the temp folder.
+            // top folder is named after the temp folder. A file the user chose to overwrite in the
+            // save dialog is deleted first, as CreateFromDirectory throws if it exists.
+            if (File.Exists(archiveFileFullPath))
+                File.Delete(archiveFileFullPath);
             ZipFile.CreateFromDirectory(tmpPath, archiveFileFullPath, System.IO.Compression.CompressionLevel.Optimal, true, Encoding.GetEncoding("sjis"));
             logger.WriteInfoLog("Create Archive.");
 
