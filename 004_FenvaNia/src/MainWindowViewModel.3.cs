@@ -62,7 +62,7 @@ namespace FenvaNia
                         ClientCertName, buffer, needInfoSize,
                         ref getInfoSize, TlsVerson, SerialNo.ToLower());
 
-                    if (func_ret != 0x80000005u) break;
+                    if (func_ret != GrobalSettingInfo.SSBAUTH_INFO_BUFFER_SHORT) break;
 
                     logger.WriteWarnLog("INFO buffer is short.[{0}][{1}]", needInfoSize.ToString(), getInfoSize.ToString());
 
@@ -74,7 +74,7 @@ namespace FenvaNia
                 }
 
                 // SSG็ฎก็ฐๅค้จใฎCAใฎๅ ดๅใSSO้ใ่กใ
-                if (func_ret == 0x80000003u)
+                if (func_ret == GrobalSettingInfo.SSBAUTH_UNTRUSTED_ROOT_SRV)
                 {
                     logger.WriteInfoLog("Result SSBAUTH_UNTRUSTED_ROOT_SRV");
 

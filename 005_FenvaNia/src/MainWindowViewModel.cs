@@ -154,7 +154,7 @@ namespace FenvaNia
                     logger.WriteInfoLog("Get SSG Policy.{0}:{1}:{2}:{3}", ServerAddress, ServerPort, ClientCertName, SerialNo);
                     ret = ssbauth_getpolicyinfoonly(ServerAddress, UInt32.Parse(ServerPort), 0,
                         ClientCertName, info, size, ref needsize, TlsVerson, SerialNo.ToLower());
-                    if (ret == 0x80000005)
+                    if (ret == GrobalSettingInfo.SSBAUTH_INFO_BUFFER_SHORT)
                     {
                         logger.WriteWarnLog("INFO buffer is short.[{0}][{1}]", size.ToString(), needsize.ToString());
                         size = needsize + 1;
@@ -166,7 +166,7 @@ namespace FenvaNia
                         break;
                     }
                 }
-                if (ret == 0x80000003)
+                if (ret == GrobalSettingInfo.SSBAUTH_UNTRUSTED_ROOT_SRV)
                 {
                     logger.WriteInfoLog("Result SSBAUTH_UNTRUSTED_ROOT_SRV");
                     ret = 0;
