@@ -70,33 +70,32 @@ namespace SecureBrowserUserControl
             {
                 try
                 {
-                for (int i = 0; i < FuncList.Count; i++)
-                {
-                    var tuple = FuncList[i];
-
-                    if (!string.IsNullOrEmpty(tuple.Item3))
+                    for (int i = 0; i < FuncList.Count; i++)
                     {
-                        // Label updates must go through the Dispatcher because the loop runs off
-                        // the UI thread. Invoke waits until the text is applied.
-                        this.Dispatcher.Invoke(LabelChange, tuple.Item3);
+                        var tuple = FuncList[i];
+
+                        if (!string.IsNullOrEmpty(tuple.Item3))
+                        {
+                            // Label updates must go through the Dispatcher because the loop runs off
+                            // the UI thread. Invoke waits until the text is applied.
+                            this.Dispatcher.Invoke(LabelChange, tuple.Item3);
+                        }
+
+                        var suc = tuple.Item1.DynamicInvoke(tuple.Item2);
+
+                        // A job that returns null or 0 lets the next job run. Any other return must be
+                        // an int; it is stored in Result and the remaining jobs are skipped.
+                        if (suc != null && (int)suc != 0)
+                        {
+                            this.Result = (int)suc;
+                            break;
+                        }
                     }
-
-                    var suc = tuple.Item1.DynamicInvoke(tuple.Item2);
-
-                    // A job that returns null or 0 lets the next job run. Any other return must be
-                    // an int; it is stored in Result and the remaining jobs are skipped.
-                    if (suc != null && (int)suc != 0)
-                    {
-                        this.Result = (int)suc;
-                        break;
-                    }
-                }
-
                 }
                 finally
                 {
-                // The window closes after the last job or at the first failure, on the UI thread.
-                this.Dispatcher.Invoke(EndForm);
+                    // The window closes after the last job or at the first failure, on the UI thread.
+                    this.Dispatcher.Invoke(EndForm);
                 }
             }
             );

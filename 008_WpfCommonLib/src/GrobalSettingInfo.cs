@@ -2005,32 +2005,30 @@ namespace WpfCommonLib
                 }
                 if (state != SharedTextStore.SharedState.Empty)
                 {
+                    // 値があれば再確認
+                    if (int.TryParse(data, out var pid))
                     {
-                        // 値があれば再確認
-                        if (int.TryParse(data, out var pid))
+                        try
                         {
-                            try
+                            // GetProcessById throws when no process with that id exists. The
+                            // catch below relies on that to treat the stored pid as left over
+                            // from a process that has ended.
+                            var aliveCheck = Process.GetProcessById(pid);
+                            if (aliveCheck != null)
                             {
-                                // GetProcessById throws when no process with that id exists. The
-                                // catch below relies on that to treat the stored pid as left over
-                                // from a process that has ended.
-                                var aliveCheck = Process.GetProcessById(pid);
-                                if (aliveCheck != null)
-                                {
-                                    // 存在していた場合はそのまま
-                                    return false;
-                                }
+                                // 存在していた場合はそのまま
+                                return false;
                             }
-                            catch
+                        }
+                        catch
+                        {
+                            // 例外になったら事故でストアが生き残っていたと判断
+                            // クリアして自身をセット
+                            if (FileZenStore.TryClear())
                             {
-                                // 例外になったら事故でストアが生き残っていたと判断
-                                // クリアして自身をセット
-                                if (FileZenStore.TryClear())
+                                if (FileZenStore.TrySet(Process.GetCurrentProcess().Id.ToString()))
                                 {
-                                    if (FileZenStore.TrySet(Process.GetCurrentProcess().Id.ToString()))
-                                    {
-                                        return true;
-                                    }
+                                    return true;
                                 }
                             }
                         }

@@ -70,27 +70,26 @@ namespace WpfCommonLib
             m_connection.Open();
             try
             {
+                var cmd = m_connection.CreateCommand();
+                // Identifiers cannot be bound as parameters, so the column name is joined into the
+                // text. It only ever comes from the fixed names in GetColumnName.
+                cmd.CommandText = "SELECT " + columnName + " FROM Permissions WHERE Url=@url ";
+                cmd.Parameters.AddWithValue("@url", uri.ToString());
 
-            var cmd = m_connection.CreateCommand();
-            // Identifiers cannot be bound as parameters, so the column name is joined into the
-            // text. It only ever comes from the fixed names in GetColumnName.
-            cmd.CommandText = "SELECT " + columnName + " FROM Permissions WHERE Url=@url ";
-            cmd.Parameters.AddWithValue("@url", uri.ToString());
-
-            // 返回值
-            CoreWebView2PermissionState state = CoreWebView2PermissionState.Default;
-            using (SQLiteDataReader reader = cmd.ExecuteReader())
-            {
-                // With no row for the URL, Default is returned. Columns default to 0, which is
-                // Default, so kinds never set on an existing row also read as Default.
-                if (reader.Read())
+                // 返回值
+                CoreWebView2PermissionState state = CoreWebView2PermissionState.Default;
+                using (SQLiteDataReader reader = cmd.ExecuteReader())
                 {
-                    var value = reader[GetColumnName(kind)];
-                    state = (CoreWebView2PermissionState)Convert.ToInt32(value);
+                    // With no row for the URL, Default is returned. Columns default to 0, which is
+                    // Default, so kinds never set on an existing row also read as Default.
+                    if (reader.Read())
+                    {
+                        var value = reader[GetColumnName(kind)];
+                        state = (CoreWebView2PermissionState)Convert.ToInt32(value);
+                    }
                 }
-            }
 
-            return state;
+                return state;
             }
             finally
             {
@@ -110,17 +109,16 @@ namespace WpfCommonLib
             bool store_result = false;
             try
             {
-            // There is one row per URL, not per kind. A row made for one kind turns a later set of
-            // another kind into an update of that kind's column.
-            if (PermissionExists(pageUrl, kind))
-            {
-                store_result = UpdatePermission(pageUrl, kind, state);
-            }
-            else
-            {
-                store_result = InsertPermission(pageUrl, kind, state);
-            }
-
+                // There is one row per URL, not per kind. A row made for one kind turns a later set of
+                // another kind into an update of that kind's column.
+                if (PermissionExists(pageUrl, kind))
+                {
+                    store_result = UpdatePermission(pageUrl, kind, state);
+                }
+                else
+                {
+                    store_result = InsertPermission(pageUrl, kind, state);
+                }
             }
             finally
             {
@@ -137,12 +135,11 @@ namespace WpfCommonLib
             m_connection.Open();
             try
             {
+                string createTableSql = "CREATE TABLE IF NOT EXISTS Permissions(Id INTEGER PRIMARY KEY,Url LONGVARCHAR NOT NULL,Unknown INTEGER DEFAULT 0,Microphone INTEGER DEFAULT 0,Camera INTEGER DEFAULT 0,Geolocation INTEGER DEFAULT 0,Notifications INTEGER DEFAULT 0,GenericSensors INTEGER DEFAULT 0,Clipboard INTEGER DEFAULT 0)";
 
-            string createTableSql = "CREATE TABLE IF NOT EXISTS Permissions(Id INTEGER PRIMARY KEY,Url LONGVARCHAR NOT NULL,Unknown INTEGER DEFAULT 0,Microphone INTEGER DEFAULT 0,Camera INTEGER DEFAULT 0,Geolocation INTEGER DEFAULT 0,Notifications INTEGER DEFAULT 0,GenericSensors INTEGER DEFAULT 0,Clipboard INTEGER DEFAULT 0)";
-
-            SQLiteCommand cmd = m_connection.CreateCommand();
-            cmd.CommandText = createTableSql;
-            cmd.ExecuteNonQuery();
+                SQLiteCommand cmd = m_connection.CreateCommand();
+                cmd.CommandText = createTableSql;
+                cmd.ExecuteNonQuery();
             }
             finally
             {
