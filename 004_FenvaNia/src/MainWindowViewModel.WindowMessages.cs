@@ -524,7 +524,7 @@ namespace FenvaNia
                     uint pc = 0;
                     while (true)
                     {
-                        uint tres = 0;
+                        uint needSize = 0;
                         if (rt > 1)
                         {
                             break;
@@ -532,11 +532,11 @@ namespace FenvaNia
 
                         logger.WriteInfoLog("Get SSG Policy.{0}:{1}:{2}:{3}", ServerAddress, ServerPort, ClientCertName, SerialNo);
                         pc = ssbauth_getpolicyinfoonly(ServerAddress, uint.Parse(ServerPort), 0
-                            , ClientCertName, buffer, init_sz, ref tres, TlsVerson, SerialNo.ToLower());
+                            , ClientCertName, buffer, init_sz, ref needSize, TlsVerson, SerialNo.ToLower());
                         if (pc == (uint)TrayPluginWrapper.SSBERR.SSBAUTH_ERR_BUFFER_SHORT)
                         {
-                            logger.WriteWarnLog("INFO buffer is short.[{0}][{1}]", init_sz.ToString(), tres.ToString());
-                            init_sz = tres + 1;
+                            logger.WriteWarnLog("INFO buffer is short.[{0}][{1}]", init_sz.ToString(), needSize.ToString());
+                            init_sz = needSize + 1;
                             buffer = new byte[init_sz];
                             rt = rt + 1;
                         }

@@ -445,11 +445,11 @@ namespace FenvaNia
             // after the fourth are ignored.
             if (!string.IsNullOrEmpty(GrobalInfo.InitPos))
             {
-                string[] idct = GrobalInfo.InitPos.Split(',');
-                for (int i = 0; i < idct.Length; i++)
+                string[] initPosParts = GrobalInfo.InitPos.Split(',');
+                for (int i = 0; i < initPosParts.Length; i++)
                 {
                     int val = 0;
-                    if (int.TryParse(idct[i], out val))
+                    if (int.TryParse(initPosParts[i], out val))
                     {
                         switch (i)
                         {

@@ -727,17 +727,17 @@ namespace FenvaNia
                                         // "UTF-8''a%20b.png" the empty language is dropped, giving
                                         // ["UTF-8", "a%20b.png"], so charset becomes UTF-8 and the
                                         // name is the last part.
-                                        string[] vvv = match.Groups["filename"].Value.Split(new char[] { '\'' }, StringSplitOptions.RemoveEmptyEntries);
-                                        if (vvv.Length == 0)
+                                        string[] extValueParts = match.Groups["filename"].Value.Split(new char[] { '\'' }, StringSplitOptions.RemoveEmptyEntries);
+                                        if (extValueParts.Length == 0)
                                         {
                                             continue;
                                         }
 
-                                        if (vvv.Length > 1)
+                                        if (extValueParts.Length > 1)
                                         {
-                                            charset = vvv[0];
+                                            charset = extValueParts[0];
                                         }
-                                        targetFileName = vvv[vvv.Length - 1];
+                                        targetFileName = extValueParts[extValueParts.Length - 1];
 
                                         if (string.IsNullOrEmpty(targetFileName))
                                         {
@@ -783,23 +783,23 @@ namespace FenvaNia
                             try
                             {
                                 //"=?ISO-8859-1?Q?ddと個人=95情=95=8d=82=f0=95=?="
-                                string[] vvv = fileName.Split(new char[] { '?' });
-                                if (vvv.Length > 4)
+                                string[] encodedWordParts = fileName.Split(new char[] { '?' });
+                                if (encodedWordParts.Length > 4)
                                 {
-                                    string charName = vvv[1];
+                                    string charName = encodedWordParts[1];
                                     // B means base64 and Q means quoted-printable. A decoding
                                     // failure is only logged and the name keeps its encoded form.
-                                    if (vvv[2].ToLower() == "b")
+                                    if (encodedWordParts[2].ToLower() == "b")
                                     {
                                         System.Text.Encoding encbase64 = System.Text.Encoding.GetEncoding(charName);
                                         if (encbase64 != null)
                                         {
-                                            fileName = encbase64.GetString(System.Convert.FromBase64String(vvv[3]));
+                                            fileName = encbase64.GetString(System.Convert.FromBase64String(encodedWordParts[3]));
                                         }
                                     }
-                                    else if (vvv[2].ToLower() == "q")
+                                    else if (encodedWordParts[2].ToLower() == "q")
                                     {
-                                        fileName = SysUtil.DecodeQuotedPrintable(vvv[3], charName);
+                                        fileName = SysUtil.DecodeQuotedPrintable(encodedWordParts[3], charName);
                                     }
                                 }
                             }
@@ -924,8 +924,8 @@ namespace FenvaNia
                         {
                             if (GrobalInfo.AllowDownloadLimit == false)
                             {
-                                var mneds = contentType.Split(SysUtil.HeaderValueSplitter, StringSplitOptions.RemoveEmptyEntries);
-                                foreach (var item1 in mneds)
+                                var contentTypes = contentType.Split(SysUtil.HeaderValueSplitter, StringSplitOptions.RemoveEmptyEntries);
+                                foreach (var item1 in contentTypes)
                                 {
                                     if (SysUtil.AllowContentTypeList.Contains(item1) == true)
                                     {

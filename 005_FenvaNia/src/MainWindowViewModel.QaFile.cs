@@ -175,16 +175,16 @@ namespace FenvaNia
                         //プライベートブックマークの作成
                         if (item2 == null)
                         {
-                            QuickAccessDataViewModel aunib2 = new QuickAccessDataViewModel();
-                            aunib2.Uid = Properties.Settings.Default.QaPsBkGUID;
-                            aunib2.Name = Properties.Resources.sideBookmark;
-                            aunib2.ImagePath = "image/qa_my-folder_256px.png";
-                            aunib2.ImageData = (BitmapImage)View.TryFindResource("PrivateDirImage");
-                            aunib2.Command = "ClickItem('ssbp:personal_bookmark');";
-                            aunib2.IsBoomarkLink = false;
-                            aunib2.Visible = true;
+                            QuickAccessDataViewModel qaItem = new QuickAccessDataViewModel();
+                            qaItem.Uid = Properties.Settings.Default.QaPsBkGUID;
+                            qaItem.Name = Properties.Resources.sideBookmark;
+                            qaItem.ImagePath = "image/qa_my-folder_256px.png";
+                            qaItem.ImageData = (BitmapImage)View.TryFindResource("PrivateDirImage");
+                            qaItem.Command = "ClickItem('ssbp:personal_bookmark');";
+                            qaItem.IsBoomarkLink = false;
+                            qaItem.Visible = true;
 
-                            QaDataList.QuickAccessDataList.Add(aunib2);
+                            QaDataList.QuickAccessDataList.Add(qaItem);
                         }
 
                         //ローカルブックマークを取得して、プライベートブックマークと置き換える
@@ -321,16 +321,16 @@ namespace FenvaNia
                     item2 = QaDataList.QuickAccessDataList.FirstOrDefault(p => p.Uid == Properties.Settings.Default.QaHomeGUID);
                     if (item2 == null)
                     {
-                        QuickAccessDataViewModel aunib2 = new QuickAccessDataViewModel();
-                        aunib2.Uid = GrobalInfo.QaHomeGUID;
-                        aunib2.Name = Properties.Resources.lblHome;
-                        aunib2.ImagePath = "image/qa_home_256px.png";
-                        aunib2.ImageData = (BitmapImage)View.TryFindResource("QAHomeImage");
-                        aunib2.Command = "ClickItem('ssbp:home');";
-                        aunib2.IsBoomarkLink = false;
-                        aunib2.Visible = true;
+                        QuickAccessDataViewModel qaItem = new QuickAccessDataViewModel();
+                        qaItem.Uid = GrobalInfo.QaHomeGUID;
+                        qaItem.Name = Properties.Resources.lblHome;
+                        qaItem.ImagePath = "image/qa_home_256px.png";
+                        qaItem.ImageData = (BitmapImage)View.TryFindResource("QAHomeImage");
+                        qaItem.Command = "ClickItem('ssbp:home');";
+                        qaItem.IsBoomarkLink = false;
+                        qaItem.Visible = true;
 
-                        QaDataList.QuickAccessDataList.Add(aunib2);
+                        QaDataList.QuickAccessDataList.Add(qaItem);
                     }
 
                     //一般ブックマークは、いつ足しても一緒。ブックマークは消しても良いねお
@@ -338,16 +338,16 @@ namespace FenvaNia
                     item2 = QaDataList.QuickAccessDataList.FirstOrDefault(p => p.Uid == Properties.Settings.Default.QaCmBkGUID);
                     if (item2 == null)
                     {
-                        QuickAccessDataViewModel aunib2 = new QuickAccessDataViewModel();
-                        aunib2.Uid = GrobalInfo.QaCmBkGUID;
-                        aunib2.Name = Properties.Resources.sideCommonBookmark;
-                        aunib2.ImagePath = "image/qa_folder_256px.png";
-                        aunib2.ImageData = DefaultDirImage;
-                        aunib2.Command = "ClickItem('ssbp:common_bookmark');";
-                        aunib2.IsBoomarkLink = false;
-                        aunib2.Visible = true;
+                        QuickAccessDataViewModel qaItem = new QuickAccessDataViewModel();
+                        qaItem.Uid = GrobalInfo.QaCmBkGUID;
+                        qaItem.Name = Properties.Resources.sideCommonBookmark;
+                        qaItem.ImagePath = "image/qa_folder_256px.png";
+                        qaItem.ImageData = DefaultDirImage;
+                        qaItem.Command = "ClickItem('ssbp:common_bookmark');";
+                        qaItem.IsBoomarkLink = false;
+                        qaItem.Visible = true;
 
-                        QaDataList.QuickAccessDataList.Add(aunib2);
+                        QaDataList.QuickAccessDataList.Add(qaItem);
                     }
 
                     //ダウンロード
@@ -359,16 +359,16 @@ namespace FenvaNia
                     {
                         if (item2 == null)
                         {
-                            QuickAccessDataViewModel aunib2 = new QuickAccessDataViewModel();
-                            aunib2.Uid = Properties.Settings.Default.QaDlGUID;
-                            aunib2.Name = Properties.Resources.lblDownload;
-                            aunib2.ImagePath = "image/qa_dl_256px.png";
-                            aunib2.ImageData = (BitmapImage)View.TryFindResource("QADlImage");
-                            aunib2.Command = "ClickItem('ssbp:download');";
-                            aunib2.IsBoomarkLink = false;
-                            aunib2.Visible = true;
+                            QuickAccessDataViewModel qaItem = new QuickAccessDataViewModel();
+                            qaItem.Uid = Properties.Settings.Default.QaDlGUID;
+                            qaItem.Name = Properties.Resources.lblDownload;
+                            qaItem.ImagePath = "image/qa_dl_256px.png";
+                            qaItem.ImageData = (BitmapImage)View.TryFindResource("QADlImage");
+                            qaItem.Command = "ClickItem('ssbp:download');";
+                            qaItem.IsBoomarkLink = false;
+                            qaItem.Visible = true;
 
-                            QaDataList.QuickAccessDataList.Add(aunib2);
+                            QaDataList.QuickAccessDataList.Add(qaItem);
                         }
                     }
                     else
@@ -388,16 +388,16 @@ namespace FenvaNia
                     {
                         if (item2 == null)
                         {
-                            QuickAccessDataViewModel aunib2 = new QuickAccessDataViewModel();
-                            aunib2.Uid = Properties.Settings.Default.QaSsdGUID;
-                            aunib2.Name = "SecureDesktop";
-                            aunib2.ImagePath = "image/qa_ssd_256px.png";
-                            aunib2.ImageData = (BitmapImage)View.TryFindResource("QASsdImage");
-                            aunib2.Command = "ClickItem('ssbp:ssd');";
-                            aunib2.IsBoomarkLink = false;
-                            aunib2.Visible = true;
+                            QuickAccessDataViewModel qaItem = new QuickAccessDataViewModel();
+                            qaItem.Uid = Properties.Settings.Default.QaSsdGUID;
+                            qaItem.Name = "SecureDesktop";
+                            qaItem.ImagePath = "image/qa_ssd_256px.png";
+                            qaItem.ImageData = (BitmapImage)View.TryFindResource("QASsdImage");
+                            qaItem.Command = "ClickItem('ssbp:ssd');";
+                            qaItem.IsBoomarkLink = false;
+                            qaItem.Visible = true;
 
-                            QaDataList.QuickAccessDataList.Add(aunib2);
+                            QaDataList.QuickAccessDataList.Add(qaItem);
                         }
                     }
                     else
@@ -415,18 +415,18 @@ namespace FenvaNia
                     {
                         if(item2 == null)
                         {
-                            QuickAccessDataViewModel aunib2 = new QuickAccessDataViewModel();
-                            aunib2.Uid = Properties.Settings.Default.QaSsfGUID;
-                            aunib2.Name = "SecureFile";
-                            aunib2.ImagePath = "image/qa_ssf_256px.png";
-                            aunib2.ImageData = (BitmapImage)View.TryFindResource("QASsfImage");
+                            QuickAccessDataViewModel qaItem = new QuickAccessDataViewModel();
+                            qaItem.Uid = Properties.Settings.Default.QaSsfGUID;
+                            qaItem.Name = "SecureFile";
+                            qaItem.ImagePath = "image/qa_ssf_256px.png";
+                            qaItem.ImageData = (BitmapImage)View.TryFindResource("QASsfImage");
                             // The SecureFile tile is a bookmark link to the app's first host, not
                             // an in-app ClickItem command.
-                            aunib2.Command = SecureFileApp.DataList[0].Host;
-                            aunib2.IsBoomarkLink = true;
-                            aunib2.Visible = true;
+                            qaItem.Command = SecureFileApp.DataList[0].Host;
+                            qaItem.IsBoomarkLink = true;
+                            qaItem.Visible = true;
 
-                            QaDataList.QuickAccessDataList.Add(aunib2);
+                            QaDataList.QuickAccessDataList.Add(qaItem);
                         }
                     }
                     else
@@ -444,16 +444,16 @@ namespace FenvaNia
                     {
                         if (item2 == null)
                         {
-                            QuickAccessDataViewModel aunib2 = new QuickAccessDataViewModel();
-                            aunib2.Uid = Properties.Settings.Default.QaSsmGUID;
-                            aunib2.Name = "SecureMail";
-                            aunib2.ImagePath = "image/qa_ssm_256px.png";
-                            aunib2.ImageData = (BitmapImage)View.TryFindResource("QASsmImage");
-                            aunib2.Command = SecureMailApp.DataList[0].Host;
-                            aunib2.IsBoomarkLink = true;
-                            aunib2.Visible = true;
+                            QuickAccessDataViewModel qaItem = new QuickAccessDataViewModel();
+                            qaItem.Uid = Properties.Settings.Default.QaSsmGUID;
+                            qaItem.Name = "SecureMail";
+                            qaItem.ImagePath = "image/qa_ssm_256px.png";
+                            qaItem.ImageData = (BitmapImage)View.TryFindResource("QASsmImage");
+                            qaItem.Command = SecureMailApp.DataList[0].Host;
+                            qaItem.IsBoomarkLink = true;
+                            qaItem.Visible = true;
 
-                            QaDataList.QuickAccessDataList.Add(aunib2);
+                            QaDataList.QuickAccessDataList.Add(qaItem);
                         }
                     }
                     else
@@ -473,16 +473,16 @@ namespace FenvaNia
                     {
                         if (item2 == null)
                         {
-                            QuickAccessDataViewModel aunib2 = new QuickAccessDataViewModel();
-                            aunib2.Uid = GrobalInfo.QaBrowserAuthGUID;
-                            aunib2.Name = Properties.Resources.miBrowserAuth;
-                            aunib2.ImagePath = "image/qa_smarton_256px.png";
-                            aunib2.ImageData = (BitmapImage)View.TryFindResource("QABrowserAuthImage");
-                            aunib2.Command = "ClickItem('ssbp:brauth');";
-                            aunib2.IsBoomarkLink = false;
-                            aunib2.Visible = true;
+                            QuickAccessDataViewModel qaItem = new QuickAccessDataViewModel();
+                            qaItem.Uid = GrobalInfo.QaBrowserAuthGUID;
+                            qaItem.Name = Properties.Resources.miBrowserAuth;
+                            qaItem.ImagePath = "image/qa_smarton_256px.png";
+                            qaItem.ImageData = (BitmapImage)View.TryFindResource("QABrowserAuthImage");
+                            qaItem.Command = "ClickItem('ssbp:brauth');";
+                            qaItem.IsBoomarkLink = false;
+                            qaItem.Visible = true;
 
-                            QaDataList.QuickAccessDataList.Add(aunib2);
+                            QaDataList.QuickAccessDataList.Add(qaItem);
                         }
                     }
                     else
@@ -500,16 +500,16 @@ namespace FenvaNia
                     {
                         if (item2 == null)
                         {
-                            QuickAccessDataViewModel aunib2 = new QuickAccessDataViewModel();
-                            aunib2.Uid = GrobalInfo.QaSubcodeGUID;
-                            aunib2.Name = Properties.Resources.miSubCode;
-                            aunib2.ImagePath = "image/qa_smarton-code_256px.png";
-                            aunib2.ImageData = (BitmapImage)View.TryFindResource("QASubcodeImage");
-                            aunib2.Command = "ClickItem('ssbp:subcode');";
-                            aunib2.IsBoomarkLink = false;
-                            aunib2.Visible = true;
+                            QuickAccessDataViewModel qaItem = new QuickAccessDataViewModel();
+                            qaItem.Uid = GrobalInfo.QaSubcodeGUID;
+                            qaItem.Name = Properties.Resources.miSubCode;
+                            qaItem.ImagePath = "image/qa_smarton-code_256px.png";
+                            qaItem.ImageData = (BitmapImage)View.TryFindResource("QASubcodeImage");
+                            qaItem.Command = "ClickItem('ssbp:subcode');";
+                            qaItem.IsBoomarkLink = false;
+                            qaItem.Visible = true;
 
-                            QaDataList.QuickAccessDataList.Add(aunib2);
+                            QaDataList.QuickAccessDataList.Add(qaItem);
                         }
                     }
                     else

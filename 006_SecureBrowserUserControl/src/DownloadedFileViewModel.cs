@@ -1052,7 +1052,7 @@ namespace SecureBrowserUserControl {
 		//zipファイルの中身をリストに設定するメソッド
 		public List<DownloadItemViewModel> GetZipInnerFileList(string path) {
 			ZipFile zip = null;
-			List<DownloadItemViewModel> oprn_list = new List<DownloadItemViewModel>();
+			List<DownloadItemViewModel> zipEntries = new List<DownloadItemViewModel>();
 			try {
 				try {
 					zip = new ZipFile(path, System.Text.Encoding.GetEncoding("shift_jis"));
@@ -1068,7 +1068,7 @@ namespace SecureBrowserUserControl {
 						if (split.Length == 1) {
 							if (item.IsDirectory) {
 								//既に同じフォルダがないか
-								DownloadItemViewModel model1 = oprn_list.FirstOrDefault(p => p.FileName == split[0]);
+								DownloadItemViewModel model1 = zipEntries.FirstOrDefault(p => p.FileName == split[0]);
 								if (model1 == null) {
 									DownloadItemViewModel downloadFile = new DownloadItemViewModel();
 									downloadFile.IsZip = true;
@@ -1079,7 +1079,7 @@ namespace SecureBrowserUserControl {
 									downloadFile.Status = WebBrowserAPI.BINDSTATUS.ENDDOWNLOADDATA;
 									downloadFile.UpdateDate = item.LastModified;
 									downloadFile.SetIcon();
-									oprn_list.Add(downloadFile);
+									zipEntries.Add(downloadFile);
 								}
 							} else {
 								DownloadItemViewModel downloadFile = new DownloadItemViewModel();
@@ -1093,10 +1093,10 @@ namespace SecureBrowserUserControl {
 								downloadFile.CuurentProgress = (uint)item.UncompressedSize;
 								downloadFile.UpdateDate = item.LastModified;
 								downloadFile.SetIcon();
-								oprn_list.Add(downloadFile);
+								zipEntries.Add(downloadFile);
 							}
 						} else {
-							DownloadItemViewModel model1 = oprn_list.FirstOrDefault(p => p.FileName == split[0]);
+							DownloadItemViewModel model1 = zipEntries.FirstOrDefault(p => p.FileName == split[0]);
 							if (model1 == null) {
 								DownloadItemViewModel downloadFile = new DownloadItemViewModel();
 								downloadFile.IsZip = true;
@@ -1107,7 +1107,7 @@ namespace SecureBrowserUserControl {
 								downloadFile.Status = WebBrowserAPI.BINDSTATUS.ENDDOWNLOADDATA;
 								downloadFile.UpdateDate = item.LastModified;
 								downloadFile.SetIcon();
-								oprn_list.Add(downloadFile);
+								zipEntries.Add(downloadFile);
 							}
 						}
 					}
@@ -1121,7 +1121,7 @@ namespace SecureBrowserUserControl {
 					zip.Dispose();
 				}
 			}
-			return oprn_list;
+			return zipEntries;
 		}
 
 		//zipファイルのサブフォルダをリストに設定するメソッド

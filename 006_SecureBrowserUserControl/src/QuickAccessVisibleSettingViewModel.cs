@@ -250,11 +250,11 @@ namespace SecureBrowserUserControl
             HomeVisible = true;
             // A shortcut counts as shown only when an entry with the matching Uid exists and is
             // marked Visible; a missing entry reads as hidden.
-            var ccate = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaHomeGUID);
+            var qaEntry = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaHomeGUID);
             // Home and common bookmark are only ever set to false here, never back to true, so a
             // second call on the same instance cannot re-check them even if the data now says
             // shown.
-            if (ccate == null || ccate.Visible == false)
+            if (qaEntry == null || qaEntry.Visible == false)
             {
                 HomeChecked = false;
             }
@@ -263,8 +263,8 @@ namespace SecureBrowserUserControl
             #region 共通ブックマーク
             //表示状態
             CommonBookmarkVisible = true;
-            ccate = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaCmBkGUID);
-            if (ccate == null || ccate.Visible == false)
+            qaEntry = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaCmBkGUID);
+            if (qaEntry == null || qaEntry.Visible == false)
             {
                 CommonBookmarkChecked = false;
             }
@@ -276,8 +276,8 @@ namespace SecureBrowserUserControl
             if (GrobalInfo.AllowPrivateBookmark)
             {
                 PersonalBookmarkVisible = true;
-                ccate = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaPsBkGUID);
-                if (ccate == null || ccate.Visible == false)
+                qaEntry = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaPsBkGUID);
+                if (qaEntry == null || qaEntry.Visible == false)
                 {
                     PersonalBookmarkChecked = false;
                 }
@@ -299,8 +299,8 @@ namespace SecureBrowserUserControl
             {
                 //表示状態
                 DownloadVisible = true;
-                ccate = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaDlGUID);
-                if (ccate == null || ccate.Visible == false)
+                qaEntry = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaDlGUID);
+                if (qaEntry == null || qaEntry.Visible == false)
                 {
                     DownloadChecked = false;
                 }
@@ -322,8 +322,8 @@ namespace SecureBrowserUserControl
             {
                 //表示状態
                 SsdVisible = true;
-                ccate = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaSsdGUID);
-                if (ccate == null || ccate.Visible == false)
+                qaEntry = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaSsdGUID);
+                if (qaEntry == null || qaEntry.Visible == false)
                 {
                     SsdChecked = false;
                 }
@@ -343,8 +343,8 @@ namespace SecureBrowserUserControl
             {
                 //表示状態
                 SsfVisible = true;
-                ccate = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaSsfGUID);
-                if (ccate == null || ccate.Visible == false)
+                qaEntry = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaSsfGUID);
+                if (qaEntry == null || qaEntry.Visible == false)
                 {
                     SsfChecked = false;
                 }
@@ -364,8 +364,8 @@ namespace SecureBrowserUserControl
             {
                 //表示状態
                 SsmVisible = true;
-                ccate = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaSsmGUID);
-                if (ccate == null || ccate.Visible == false)
+                qaEntry = this.QuickAccessDataList.FirstOrDefault(p => p.Uid == GrobalInfo.QaSsmGUID);
+                if (qaEntry == null || qaEntry.Visible == false)
                 {
                     SsmChecked = false;
                 }
