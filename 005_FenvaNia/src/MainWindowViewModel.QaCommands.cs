@@ -761,7 +761,7 @@ namespace FenvaNia
                         // Without a usable Content-Disposition name the name comes from the URL,
                         // and isAutoGenFileName lets the registry step below append an extension
                         // from the content type.
-                        if ((string.IsNullOrEmpty(fileName) == true) || (isAutoGenFileName == true))
+                        if (string.IsNullOrEmpty(fileName) == true)
                         {
                             if ((uri.Segments.Length == 1) && (uri.Segments[uri.Segments.Length - 1] == "/"))
                             {
