@@ -478,7 +478,7 @@ namespace FenvaNia
                             {
                                 logger.WriteErrorLog("clear shared memory ok.");
 
-                                SysUtil.NotifySameExeMainWindows(32779u);
+                                SysUtil.NotifySameExeMainWindows(GrobalSettingInfo.WM_APP_SHARED_CHANGED);
                             }
                             else
                             {
@@ -564,7 +564,7 @@ namespace FenvaNia
                                 {
                                     logger.WriteErrorLog("write shared memory ok.");
 
-                                    SysUtil.NotifySameExeMainWindows(32779u);
+                                    SysUtil.NotifySameExeMainWindows(GrobalSettingInfo.WM_APP_SHARED_CHANGED);
                                 }
                                 else
                                 {

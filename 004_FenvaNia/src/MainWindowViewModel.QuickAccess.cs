@@ -40,10 +40,10 @@ namespace FenvaNia
                         // null before the window exists, and in that case nothing is closed.
                         if ( View != null && obj == View.WindowHandle)
                         {
-                            // 0x0112 is WM_SYSCOMMAND. With SC_CLOSE it asks the dialog to close
+                            // WM_SYSCOMMAND with SC_CLOSE asks the dialog to close
                             // as if the user chose Close. PostMessage does not wait, so the dialog
                             // may still exist when this method returns.
-                            PostMessage(ptr, 0x0112, SC_CLOSE, 0);
+                            PostMessage(ptr, WM_SYSCOMMAND, SC_CLOSE, 0);
                         }
                     }
                 }
@@ -339,7 +339,7 @@ namespace FenvaNia
             // A cross-process file lock (5 seconds) keeps two browser instances from rebuilding
             // the quick-access folder at the same time. The name must match in every process that
             // writes this folder.
-            using (IpcFileLock.LockLease lease = IpcFileLock.Acquire("QA-ED2DFCA0-27C2-45F4-AFD4-4F263525EBC4", 5000))
+            using (IpcFileLock.LockLease lease = IpcFileLock.Acquire(GateNames.QATEMPLATE, 5000))
             {
                 // Old files are deleted first, so no file from an earlier build is left behind,
                 // including images that are no longer shipped.

@@ -634,7 +634,7 @@ namespace FenvaNia
             // turns this off.
             if (sendNotify)
             {
-                SysUtil.NotifySameExeMainWindows(0x800C);
+                SysUtil.NotifySameExeMainWindows(GrobalSettingInfo.WM_APP_USERDATA_UPDATE);
             }
         }
 

@@ -2075,11 +2075,11 @@ namespace FenvaNia
 
                     // DoDragDrop blocks until the drop ends, so by this point DragOver has already
                     // set dragEnterItem and DropState. A DropState of -1 means Escape cancelled
-                    // the drag, and dropping an item onto itself is skipped. Only DropState 1
-                    // (line before the target) is passed as true; 2 means after the target.
+                    // the drag, and dropping an item onto itself is skipped. Only DROP_FRONT
+                    // (line before the target) is passed as true; DROP_BACK means after the target.
                     if (this.DropState >= 0 && this.dragItem != null && this.dragEnterItem != null && this.dragItem != this.dragEnterItem)
                     {
-                        viewModel.DropBookmarkData(this.dragItem.DataContext as TreeDataViewModel, this.dragEnterItem.DataContext as TreeDataViewModel, this.DropState == 1);
+                        viewModel.DropBookmarkData(this.dragItem.DataContext as TreeDataViewModel, this.dragEnterItem.DataContext as TreeDataViewModel, this.DropState == DROP_FRONT);
                     }
                     viewModel.IsBookBarDrag = false;
                     if (this.dragEnterItem != null)
@@ -2401,7 +2401,7 @@ namespace FenvaNia
                             Color = new SolidColorBrush(Color.FromArgb(255, 44, 165, 221))
                             ,Thickness = 2
                         };
-                        // DropState 2 places the item after the target and 1 places it before. On
+                        // DROP_BACK places the item after the target and DROP_FRONT before it. On
                         // the bar the split is by X, giving a vertical indicator line at the right
                         // or left edge. In the overflow panel the split is by Y, giving a
                         // horizontal line at the bottom or top edge.
@@ -2411,13 +2411,13 @@ namespace FenvaNia
                             {
                                 LineAdorner.StartPt = new Point(target.ActualWidth + 2, 2);
                                 LineAdorner.EndPt = new Point(target.ActualWidth + 2, target.ActualHeight);
-                                DropState = 2;
+                                DropState = DROP_BACK;
                             }
                             else
                             {
                                 LineAdorner.StartPt = new Point(2, 2);
                                 LineAdorner.EndPt = new Point(2, target.ActualHeight);
-                                DropState = 1;
+                                DropState = DROP_FRONT;
                             }
                         }
                         else
@@ -2426,13 +2426,13 @@ namespace FenvaNia
                             {
                                 LineAdorner.StartPt = new Point(0, target.ActualHeight);
                                 LineAdorner.EndPt = new Point(target.ActualWidth, target.ActualHeight);
-                                DropState = 2;
+                                DropState = DROP_BACK;
                             }
                             else
                             {
                                 LineAdorner.StartPt = new Point(0, 0);
                                 LineAdorner.EndPt = new Point(target.ActualWidth, 0);
-                                DropState = 1;
+                                DropState = DROP_FRONT;
                             }
                         }
                         LineAdornerLayer.Add(LineAdorner);

@@ -169,9 +169,9 @@ namespace FenvaNia
                 if (ret == GrobalSettingInfo.SSBAUTH_UNTRUSTED_ROOT_SRV)
                 {
                     logger.WriteInfoLog("Result SSBAUTH_UNTRUSTED_ROOT_SRV");
-                    ret = 0;
+                    ret = GrobalSettingInfo.SSBAUTH_SUCCESS;
                 }
-                if (ret != 0)
+                if (ret != GrobalSettingInfo.SSBAUTH_SUCCESS)
                 {
                     logger.WriteErrorLog("Default policy get failed.[{0}]", ret.ToString("X"));
                     return 1;

@@ -183,7 +183,7 @@ namespace SecureBrowserUserControl
                 {
                     // Every tab after the first overlaps the previous one by 35, matching
                     // TAB_MARGIN in SetTabWidth.
-                    tab.Margin = new Thickness(-35, 0, 0, 0);
+                    tab.Margin = new Thickness(-TAB_MARGIN, 0, 0, 0);
                 }
 
                 this.spList.Children.Add(tab);
@@ -244,7 +244,7 @@ namespace SecureBrowserUserControl
             tab.Width = 180;
             if (spList.Children.Count > 0)
             {
-                tab.Margin = new Thickness(-35, 0, 0, 0);
+                tab.Margin = new Thickness(-TAB_MARGIN, 0, 0, 0);
             }
 
             // Unlike OpenNewTab, the edit tab is inserted right after the active tab, or at the
@@ -423,7 +423,7 @@ namespace SecureBrowserUserControl
             tab.Width = 180;
             if (spList.Children.Count > 0)
             {
-                tab.Margin = new Thickness(-35, 0, 0, 0);
+                tab.Margin = new Thickness(-TAB_MARGIN, 0, 0, 0);
             }
 
             this.spList.Children.Insert(index, tab);

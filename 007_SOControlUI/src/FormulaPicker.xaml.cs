@@ -81,16 +81,16 @@ namespace SOControlUI
             switch (btnid)
             {
                 // Maps a button id to a category index from 0 to 8.
-                case 42044: return 0;
-                case 42045: return 1;
-                case 42046: return 2;
-                case 42047: return 3;
-                case 42058: return 4;
-                case 42059: return 5;
-                case 42060: return 6;
-                case 42061: return 7;
-                case 42062: return 8;
-                // Any id not listed falls into category 8, the same as 42062.
+                case Commands.GET_DATE_TIME_FORMULAS: return 0;
+                case Commands.GET_ENGINEERING_FORMULAS: return 1;
+                case Commands.GET_FINANCIAL_FORMULAS: return 2;
+                case Commands.GET_INFORMATION_FORMULAS: return 3;
+                case Commands.GET_LOGICAL_FORMULAS: return 4;
+                case Commands.GET_LOOKUP_FORMULAS: return 5;
+                case Commands.GET_MATH_FORMULAS: return 6;
+                case Commands.GET_STATISTICAL_FORMULAS: return 7;
+                case Commands.GET_TEXT_FORMULAS: return 8;
+                // Any id not listed falls into category 8, the same as GET_TEXT_FORMULAS.
                 default: return 8;
             }
         }

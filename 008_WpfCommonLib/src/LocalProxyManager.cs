@@ -152,7 +152,7 @@ namespace WpfCommonLib
 
 					ret = tcpClient.RecvPacket(out recvPacket, 5000);
 
-					if (PacketUtil.GetAuthIndicate(recvPacket) == 0)
+					if (PacketUtil.GetAuthIndicate(recvPacket) == PacketUtil.AUTH_INDICATE_IDPW)
 					{
 						//認証指示が0:IDPWの時は認証処理をする
 						ret = tcpClient.SendPacket(PacketUtil.CreateAuthInfo(recvPacket, Ginfo.ServerUserId, Ginfo.ServerUserPass), 5000);

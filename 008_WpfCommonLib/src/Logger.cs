@@ -215,7 +215,7 @@ namespace WpfCommonLib
 			// queue within this one.
 			lock (lockObj)
 			{
-				using (IpcFileLock.Acquire("Log-007F4880-CB13-4D5F-B771-EED5EA2F27E0", 5000))
+				using (IpcFileLock.Acquire(GateNames.Log, 5000))
 				{
 					try
 					{

@@ -99,14 +99,14 @@ namespace WpfCommonLib
               string str = new string(buf);
               str = str.Substring(0, size);
               msg.Append(str);
-              if (msg.ToString().EndsWith("[EOC]"))
+              if (msg.ToString().EndsWith(ServiceNotification.Message.END_OF_CONTENTS))
                 break;
             }
 
             // Without a ReceivedAction the client gets "PassThru" back.
-            var replyMessage = "PassThru";
+            var replyMessage = ServiceNotification.Result.PassThru;
             if (this.ReceivedAction != null)
-              replyMessage = this.ReceivedAction(msg.ToString().Replace("[EOC]", ""));
+              replyMessage = this.ReceivedAction(msg.ToString().Replace(ServiceNotification.Message.END_OF_CONTENTS, ""));
 
             if (_ServerStream.IsConnected)
             {

@@ -269,7 +269,7 @@ namespace WpfCommonLib {
 
                         ms.Write(buffer, 0, readLen);
                         retVal = CheckRecvBuffer(ms.ToArray());
-                        if (retVal == 0)
+                        if (retVal == RECV_OK)
                         {
                             //処理終了
                             retBuffer = ms.ToArray();
@@ -374,18 +374,18 @@ namespace WpfCommonLib {
             if (PacketUtil.CheckMagicNumber(buf) == false)
             {
                 //マジックナンバー不正
-                return -1;
+                return RECV_UNKNWON;
             }
 
             if (PacketUtil.CheckPacketLength(buf))
             {
                 //処理終了
-                return 0;
+                return RECV_OK;
             }
             else
             {
                 //まだデータ受信が必要
-                return 1;
+                return RECV_SHORTAGE;
             }
 
         }
