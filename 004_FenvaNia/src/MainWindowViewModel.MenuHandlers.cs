@@ -297,9 +297,7 @@ namespace FenvaNia
                 return "";
             }
 
-            string ret = Encoding.UTF8.GetString(param, 0, strSize);
-
-            return ret;
+            return Encoding.UTF8.GetString(param, 0, strSize);
         }
 
 #endregion

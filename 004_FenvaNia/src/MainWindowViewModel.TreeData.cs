@@ -218,9 +218,7 @@ namespace FenvaNia
         /// </summary>
         private ObservableCollection<TreeDataViewModel> CreateBookmarkData()
         {
-            ObservableCollection<TreeDataViewModel> retItems = new ObservableCollection<TreeDataViewModel>();
-
-            return retItems;
+            return new ObservableCollection<TreeDataViewModel>();
         }
 
         /// <summary>

@@ -1196,7 +1196,7 @@ namespace FenvaNia
                 }
 
 
-                MenuItem item = ((ItemContainerGenerator)target.ItemContainerGenerator).ContainerFromIndex(0) as MenuItem;
+                MenuItem item = target.ItemContainerGenerator.ContainerFromIndex(0) as MenuItem;
                 if (item != null)
                 {
                     item.Focus();
@@ -1281,7 +1281,7 @@ namespace FenvaNia
             if (this.miBookmark.IsSubmenuOpen)
             {
                 this.miBookmark.Focus();
-                var item = ((ItemContainerGenerator)this.miBookmark.ItemContainerGenerator).ContainerFromIndex(0) as MenuItem;
+                var item = this.miBookmark.ItemContainerGenerator.ContainerFromIndex(0) as MenuItem;
                 if (item != null)
                 {
                     item.Focus();

@@ -60,8 +60,7 @@ namespace FenvaNia
             // One folder per Windows account: user "user1" in domain "DOMAIN" gives the folder
             // "user1.DOMAIN".
             string userId = Environment.UserName + "." + Environment.UserDomainName;
-            string folderPath = Path.Combine(programDataFolderPath, brand, userId);
-            return Path.Combine(Path.Combine(folderPath));
+            return Path.Combine(programDataFolderPath, brand, userId);
         }
 
         public virtual string GetAppSettingsFilename()

@@ -291,10 +291,8 @@ namespace SecureBrowserUserControl
         }
 
       }
-      catch (Exception ex)
+      catch (Exception)
       {
-        var x = "";
-        x = ex.Message;
       }
       finally
       {
@@ -421,7 +419,6 @@ namespace SecureBrowserUserControl
 
           if (Document != null)
           {
-            TextRange text = new TextRange(Document.ContentStart, Document.ContentEnd);
             // Any other focus gain selects the whole address.
             Selection.Select(Document.ContentStart, Document.ContentEnd);
           }

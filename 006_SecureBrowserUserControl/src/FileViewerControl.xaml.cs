@@ -720,7 +720,7 @@ namespace SecureBrowserUserControl
                         {
                             try
                             {
-                                SocSizeChanged(this.m_SoCtrl, (int)this.wfPanel.Width, (int)this.wfPanel.Height);
+                                SocSizeChanged(this.m_SoCtrl, this.wfPanel.Width, this.wfPanel.Height);
                             }
                             catch (Exception ex)
                             {
@@ -737,7 +737,7 @@ namespace SecureBrowserUserControl
                 {
                     try
                     {
-                        SocSizeChanged(this.m_SoCtrl, (int)this.wfPanel.Width, (int)this.wfPanel.Height);
+                        SocSizeChanged(this.m_SoCtrl, this.wfPanel.Width, this.wfPanel.Height);
                     }
                     catch (Exception ex)
                     {

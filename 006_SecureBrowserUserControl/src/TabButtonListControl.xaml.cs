@@ -611,8 +611,7 @@ namespace SecureBrowserUserControl
             tab.IsSelected = true;
             Panel.SetZIndex(tab, spList.Children.Count + 1);
 
-            int index = this.spList.Children.IndexOf(tab);
-            return index;
+            return this.spList.Children.IndexOf(tab);
         }
         /// <summary>
         /// アクティブタブ取得

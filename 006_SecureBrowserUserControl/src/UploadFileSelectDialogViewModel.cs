@@ -240,7 +240,7 @@ namespace SecureBrowserUserControl
             {
                 // Each selection rebuilds the folder's children from disk, so the list shows what
                 // is there now, not what was cached.
-                var mytask = Task.Factory.StartNew(() =>
+                Task.Factory.StartNew(() =>
                 {
                     Action action = new Action(() =>
                    {

@@ -601,7 +601,7 @@ namespace SecureBrowserUserControl
                     if (result.LocalPath != null && result.LocalPath.Contains(GrobalInfo.QuickAccessDirPath))
                         tag = "QuickAccess";
                 }
-                this.OnHistoryDataStatusTextChanged(new StatusTextChangedEventArgs(tag.ToString()));
+                this.OnHistoryDataStatusTextChanged(new StatusTextChangedEventArgs(tag));
             }
         }
         public void TitleMouseLeave(object sender, MouseEventArgs e)

@@ -858,7 +858,6 @@ namespace SecureBrowserUserControl
         private void trViewData_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             TreeDataViewModel t = e.NewValue as TreeDataViewModel;
-            TreeDataViewModel t2 = e.OldValue as TreeDataViewModel;
 
             OnSelectedTreeItemChanged(new SelectedTreeDataChangedEventArgs(t));
         }

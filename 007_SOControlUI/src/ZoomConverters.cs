@@ -20,7 +20,7 @@ namespace SOControlUI
         {
             // The zoom must be positive, and the result is not clamped. For example, zoom 1.0
             // gives ln(6.67)/0.2996, about 6.33.
-            return (Double)Math.Log((double)value / minZoom) / coef;
+            return Math.Log((double)value / minZoom) / coef;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter,

@@ -18,7 +18,7 @@ namespace WpfCommonLib
 		/// </summary>
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			return new Thickness( 0, 0, -(double)((ContentPresenter)value).ActualHeight, 0);
+			return new Thickness( 0, 0, -((ContentPresenter)value).ActualHeight, 0);
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

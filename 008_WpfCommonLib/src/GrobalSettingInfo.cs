@@ -1663,7 +1663,7 @@ namespace WpfCommonLib
                 // Dictionary.Add or appearing twice in the list. The first index seen wins.
                 if (!this.InvalidFileCharDic.ContainsKey(invalidCharArray[i].ToString()))
                 {
-                    this.InvalidFileCharDic.Add(invalidCharArray[i].ToString(), ((Int32)i).ToString("X"));
+                    this.InvalidFileCharDic.Add(invalidCharArray[i].ToString(), i.ToString("X"));
                 }
                 if (!this.InvalidFileCharList.Contains(invalidCharArray[i]))
                 {

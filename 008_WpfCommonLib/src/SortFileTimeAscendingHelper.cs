@@ -21,6 +21,6 @@ public class SortFileTimeAscendingHelper : IComparer
     }
     public static IComparer SortFileTimeAscending()
     {
-        return (IComparer)new SortFileTimeAscendingHelper();
+        return new SortFileTimeAscendingHelper();
     }
 }

@@ -109,8 +109,7 @@ namespace WpfCommonLib {
                 Logger.Instance.WriteInfoLog("SSL Connect");
 
                 //クライアントからサーバーへのデータ送信に用いるネットワークストリームを返します。
-                NetworkStream strmNetwork = this.m_Client.GetStream();
-                netwkStream = strmNetwork;
+                netwkStream = this.m_Client.GetStream();
                 //暗号化通信用のストリームを作成し、認証
                 this.sslStream = new SslStream(netwkStream, false, new RemoteCertificateValidationCallback(ValidateServerCertificate), null);
 
