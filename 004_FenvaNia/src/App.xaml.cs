@@ -190,7 +190,7 @@ namespace FenvaNia
 
 			logger.WriteInfoLog("Start Talvora SecureBrowser II.");
 
-			bool trucatelog = false;
+			bool isSameTab = false;
 			bool isNewWindow = false;
 
 			// コマンドラインパラメータチェック
@@ -219,7 +219,7 @@ namespace FenvaNia
 					}
 					else if (string.Compare(item.TrimStart('/', '-'), "sametab", StringComparison.OrdinalIgnoreCase) == 0)
 					{
-						trucatelog = true;
+						isSameTab = true;
 					}
 					else if (string.Compare(item.TrimStart('/', '-'), "newwindow", StringComparison.OrdinalIgnoreCase) == 0)
 					{
@@ -231,7 +231,7 @@ namespace FenvaNia
 			// 既存プロセスが起動している場合はNamedPipeで通知して終了する
 			if (!string.IsNullOrEmpty(GrobalInfo.LaunchUrl) && !isNewWindow)
 			{
-				var msg = (trucatelog ? PipeMsgOpenSameTab : PipeMsgOpenNewTab) + GrobalInfo.LaunchUrl;
+				var msg = (isSameTab ? PipeMsgOpenSameTab : PipeMsgOpenNewTab) + GrobalInfo.LaunchUrl;
 				if (TrySendToLastProcess(msg))
 				{
 					logger.WriteInfoLog("Sent to existing process. exit. [{0}]", msg);
@@ -670,9 +670,9 @@ namespace FenvaNia
 
 			try
 			{
-				var path3 = await downloadDirTask;
-				GrobalInfo.RedirectDownloadDir = path3.Item1;
-				GrobalInfo.DownloadDir = path3.Item2;
+				var downloadDirs = await downloadDirTask;
+				GrobalInfo.RedirectDownloadDir = downloadDirs.Item1;
+				GrobalInfo.DownloadDir = downloadDirs.Item2;
 			}
 			catch (Exception ex)
 			{

@@ -211,7 +211,7 @@ namespace FenvaNia
         /// <summary>
         /// ベアラ認証用ドキュメントワークスタブ
         /// </summary>
-        private void bkWk_DoWork2(object sender, DoWorkEventArgs e)
+        private void SsmWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             var bc = e.Argument as BrowserControl;
             if (bc != null)
@@ -285,7 +285,7 @@ namespace FenvaNia
         /// <summary>
         /// ベアラ認証用情報ワークスタブ
         /// </summary>
-        private void bkWk_DoWork3(object sender, DoWorkEventArgs e)
+        private void SsfWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             var bc = e.Argument as BrowserControl;
             if (bc != null)

@@ -767,7 +767,7 @@ namespace FenvaNia
             {
                 return;
             }
-            lock (zoomOut)
+            lock (zoomLockObj)
             {
                 double ratio = browser.IsPdfView() ? browser.GetBrowserZoomRatio() : GrobalInfo.BrowserZoomRatio;
                 ratio = Math.Round(ratio + (isZoomIn ? 0.1 : -0.1), 2);
@@ -1214,7 +1214,7 @@ namespace FenvaNia
         /// <summary>
         /// SSO 実行ワーカー（引数は [BrowserControl, PortalSite.Item]）
         /// </summary>
-        private void bkWk_DoWork(object sender, DoWorkEventArgs e)
+        private void SsoWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             var param = e.Argument as List<object>;
             var bc = (param != null && param.Count > 0) ? param[0] as BrowserControl : null;

@@ -253,12 +253,12 @@ namespace FenvaNia
         /// Depth-first search over directories only; the ItemUid comparison ignores case. It
         /// returns the first match, or null when none is found or when source is not a directory.
         /// </summary>
-        private TreeDataViewModel SearchBookmarkDir(TreeDataViewModel source, string hash)
+        private TreeDataViewModel SearchBookmarkDir(TreeDataViewModel source, string uid)
         {
             TreeDataViewModel targetObj = null;
             if (source.IsDirectory)
             {
-                if (String.Compare(source.ItemUid, hash, true) == 0)
+                if (String.Compare(source.ItemUid, uid, true) == 0)
                 {
                     targetObj = source;
                     return targetObj;
@@ -267,7 +267,7 @@ namespace FenvaNia
                 {
                     if (data.IsDirectory)
                     {
-                        TreeDataViewModel obj =  SearchBookmarkDir(data, hash);
+                        TreeDataViewModel obj =  SearchBookmarkDir(data, uid);
                         if ( obj != null)
                         {
                             targetObj = obj;
@@ -283,10 +283,10 @@ namespace FenvaNia
         /// Like SearchBookmarkDir, but it also matches non-directory items. Direct children are
         /// compared before recursing into them. The comparison ignores case.
         /// </summary>
-        private TreeDataViewModel SearchBookmarkItem(TreeDataViewModel source, string hash)
+        private TreeDataViewModel SearchBookmarkItem(TreeDataViewModel source, string uid)
         {
             TreeDataViewModel targetObj = null;
-            if (String.Compare(source.ItemUid, hash, true) == 0)
+            if (String.Compare(source.ItemUid, uid, true) == 0)
             {
                 targetObj = source;
                 return targetObj;
@@ -295,7 +295,7 @@ namespace FenvaNia
             {
                 foreach (TreeDataViewModel data in source.Nodes)
                 {
-                    if (String.Compare(data.ItemUid, hash, true) == 0)
+                    if (String.Compare(data.ItemUid, uid, true) == 0)
                     {
                         targetObj = data;
                         return targetObj;
@@ -304,7 +304,7 @@ namespace FenvaNia
                     {
                         if (data.IsDirectory)
                         {
-                            TreeDataViewModel obj = SearchBookmarkItem(data, hash);
+                            TreeDataViewModel obj = SearchBookmarkItem(data, uid);
                             if (obj != null)
                             {
                                 targetObj = obj;

@@ -880,8 +880,8 @@ namespace FenvaNia
                 
             }
             
-            IntPtr procHandle = GetForegroundWindow();
-            if(procHandle == base.View.WindowHandle && Application.Current.MainWindow.IsActive)
+            IntPtr foregroundHwnd = GetForegroundWindow();
+            if(foregroundHwnd == base.View.WindowHandle && Application.Current.MainWindow.IsActive)
             {
                 bool isQuickAccessPath = false;
                 if (this.ActiveAppHost != null)

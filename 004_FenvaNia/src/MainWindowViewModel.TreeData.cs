@@ -48,14 +48,14 @@ namespace FenvaNia
                             MemoryStream ms = new MemoryStream(imageBytes);
 
                             // ビットマップイメージ作成
-                            BitmapImage base64Image = new BitmapImage();
-                            base64Image.BeginInit();
-                            base64Image.CacheOption = BitmapCacheOption.OnLoad;
-                            base64Image.CreateOptions = BitmapCreateOptions.None;
-                            base64Image.StreamSource = ms;
-                            base64Image.EndInit();
-                            base64Image.Freeze();
-                            model.ItemIcon = base64Image;
+                            BitmapImage iconImage = new BitmapImage();
+                            iconImage.BeginInit();
+                            iconImage.CacheOption = BitmapCacheOption.OnLoad;
+                            iconImage.CreateOptions = BitmapCreateOptions.None;
+                            iconImage.StreamSource = ms;
+                            iconImage.EndInit();
+                            iconImage.Freeze();
+                            model.ItemIcon = iconImage;
                             model.IsGetFavion = true;
                         }
                     }
@@ -111,7 +111,7 @@ namespace FenvaNia
         /// <param name="list">リスト</param>
         /// <param name="url">URL</param>
         /// <returns>-1: Not Found</returns>
-        private int IsContain(ObservableCollection<TreeDataViewModel> list ,String url)
+        private int IndexOfUrl(ObservableCollection<TreeDataViewModel> list ,String url)
         {
             // Bookmarkリスト参照
             int i = 0;
@@ -363,13 +363,13 @@ namespace FenvaNia
                 try
                 {
                     //AapList
-                    WpfCommonLib.SSGPolicy.Application m_application = null;
+                    WpfCommonLib.SSGPolicy.Application application = null;
 
                     if (this.m_PrivatePolicy != null && this.m_PrivatePolicy.application != null)
                     {
                         logger.WriteInfoLog("Set private profile:application");
 
-                        m_application = this.m_PrivatePolicy.application;
+                        application = this.m_PrivatePolicy.application;
                     }
                     else
                     {
@@ -377,13 +377,13 @@ namespace FenvaNia
 
                         if (this.m_DefaultPolicy != null)
                         {
-                            m_application = this.m_DefaultPolicy.application;
+                            application = this.m_DefaultPolicy.application;
                         }
                     }
 
-                    if (m_application != null)
+                    if (application != null)
                     {
-                        CreateOriginalAppList(m_application);
+                        CreateOriginalAppList(application);
                     }
                 }
                 catch (Exception ex)

@@ -338,9 +338,9 @@ namespace FenvaNia
                     ReadQuickAccessFile();
 
                     //QAリダイレクトページが開いていたら強制更新する
-                    foreach (DragTabHeaderedItemViewModel dummy in this.Items)
+                    foreach (DragTabHeaderedItemViewModel tab in this.Items)
                     {
-                        var control = dummy.Content as AppContainerBase;
+                        var control = tab.Content as AppContainerBase;
                         if (control != null && control.AppTye == AppType.Windows)
                         {
                             var bs = control as BrowserControl;

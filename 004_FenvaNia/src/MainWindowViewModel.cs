@@ -119,7 +119,7 @@ namespace FenvaNia
 
 			// WebView2フォルダ
 			string webview2DirPath = "";
-			bool isLoginService = false;
+			bool isNewWebview2Dir = false;
 			if (IsUseUserAuth)
 			{
 				try
@@ -139,12 +139,12 @@ namespace FenvaNia
 			{
 				webview2DirPath = System.IO.Path.Combine(ConnectSsgDirPath, "webview2");
 			}
-			// isLoginService is true only when the WebView2 folder did not exist yet and is
+			// isNewWebview2Dir is true only when the WebView2 folder did not exist yet and is
 			// created here. That blocks the old history copy further down, so a new folder starts
 			// with no copied history.
 			if (!Directory.Exists(webview2DirPath))
 			{
-				isLoginService = true;
+				isNewWebview2Dir = true;
 				Directory.CreateDirectory(webview2DirPath);
 				logger.WriteInfoLog("Create SSG user dir.[{0}]", webview2DirPath);
 			}
@@ -218,13 +218,13 @@ namespace FenvaNia
 			#region 旧履歴ファイルから履歴ファイル作成
 			if (GrobalInfo.AllowSaveBrowsingData)
 			{
-				bool equalsHistoryFile = File.Exists(HistoryFilePath);
+				bool existHistoryFile = File.Exists(HistoryFilePath);
 				bool existOldHistoryFile = File.Exists(oldHistoryFilePath);
 				// File.Copy does not overwrite, so the copy runs only when the new history file is
 				// absent and the old one exists.
-				if (!isLoginService && !equalsHistoryFile && existOldHistoryFile)
+				if (!isNewWebview2Dir && !existHistoryFile && existOldHistoryFile)
 				{
-					logger.WriteInfoLog("Copy old HistoryFile.[{0}][{1}][{2}]", isLoginService, equalsHistoryFile, existOldHistoryFile);
+					logger.WriteInfoLog("Copy old HistoryFile.[{0}][{1}][{2}]", isNewWebview2Dir, existHistoryFile, existOldHistoryFile);
 					File.Copy(oldHistoryFilePath, HistoryFilePath);
 				}
 			}

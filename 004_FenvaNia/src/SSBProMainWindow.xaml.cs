@@ -289,69 +289,69 @@ namespace FenvaNia
             var textRange = new TextRange(this.txtAddress.Document.ContentStart, this.txtAddress.Document.ContentEnd);
             if (textRange != null)
             {
-                string issecfile = "";
+                string displayUrl = "";
                 try
                 {
                     // Only locations without percent-encoded reserved characters are decoded. If
-                    // the location contains any of them, issecfile stays empty and the address bar
+                    // the location contains any of them, displayUrl stays empty and the address bar
                     // shows the raw location unchanged.
                     if (!Regex.IsMatch(e.Location, "%3A|%2F|%3F|%23|%5B|%5D|%40|%26|%21|%24|%26|%27|%28|%29|%2A|%2B|%2C|%3B|%3D"))
                     {
                         Encoding enc = SysUtil.GetEnc(e.Location);
-                        issecfile = HttpUtility.UrlDecode(e.Location, enc);
+                        displayUrl = HttpUtility.UrlDecode(e.Location, enc);
                     }
                 }
                 catch
                 {
                 }
 
-                string dt = textRange.Text.Replace("\r", "").Replace("\n", "");
+                string strLocation = textRange.Text.Replace("\r", "").Replace("\n", "");
                 // If the address bar already holds the decoded text, it is left alone, which keeps
                 // the caret and scroll position when the page reports the same location again.
-                if (string.Compare(string.IsNullOrEmpty(issecfile) ? e.Location : issecfile, dt, false) == 0)
+                if (string.Compare(string.IsNullOrEmpty(displayUrl) ? e.Location : displayUrl, strLocation, false) == 0)
                 {//同じなら終わり
                     return;
                 }
-                if (string.IsNullOrEmpty(issecfile))
+                if (string.IsNullOrEmpty(displayUrl))
                 {
                     //ローカルファイルでなければ、
                     textRange.Text = e.Location;
                 }
                 else
                 {
-                    if (issecfile.StartsWith("file://"))
+                    if (displayUrl.StartsWith("file://"))
                     {
                         //エクスプローラ上はファイル名のみ表示しておく
                         try
                         {
                             Uri path;
-                            if (Uri.TryCreate(issecfile, UriKind.RelativeOrAbsolute, out path))
+                            if (Uri.TryCreate(displayUrl, UriKind.RelativeOrAbsolute, out path))
                             {
                                 string localPath = System.IO.Path.GetFullPath(path.LocalPath);
                                 if (!string.IsNullOrEmpty(localPath)
                                     && localPath.Contains(GrobalInfo.QuickAccessDirPath))
                                 {//データフォルダネットワークパスへのアクセスは表示しない
-                                    issecfile = "";
+                                    displayUrl = "";
                                 }
                                 else
                                 {
-                                    issecfile = System.IO.Path.GetFileName(issecfile);
+                                    displayUrl = System.IO.Path.GetFileName(displayUrl);
                                 }
                             }
                             else
                             {
-                                issecfile = System.IO.Path.GetFileName(issecfile);
+                                displayUrl = System.IO.Path.GetFileName(displayUrl);
                             }
                         }
                         catch (Exception ex)
                         {
-                            logger.WriteWarnLog(issecfile);
+                            logger.WriteWarnLog(displayUrl);
                             logger.WriteWarnLog(ex.Message);
                             logger.WriteWarnLog(ex.StackTrace);
-                            issecfile = issecfile.Replace("file://", "");
+                            displayUrl = displayUrl.Replace("file://", "");
                         }
                     }
-                    textRange.Text = issecfile;
+                    textRange.Text = displayUrl;
                 }
                 // The worker pumps the dispatcher in ten 10 ms steps so the new text can lay out.
                 // Its completion then moves the caret and scroll position back to the start.

@@ -1385,43 +1385,43 @@ namespace FenvaNia
                             if (nDPVersion.StartsWith("v"))
                             {
                                 Microsoft.Win32.RegistryKey rk2 = regKey.OpenSubKey(nDPVersion);
-                                string version4 = (string)rk2.GetValue("Version", "");
+                                string installedVersion = (string)rk2.GetValue("Version", "");
                                 string servicePack = rk2.GetValue("SP", "").ToString();
                                 string install = rk2.GetValue("Install", "").ToString();
                                 if (install == "")
                                 {
-                                    appVersionSw.WriteLine("Version " + version4);
+                                    appVersionSw.WriteLine("Version " + installedVersion);
                                 }
                                 else if (servicePack != "" && install == "1")
                                 {
-                                    appVersionSw.WriteLine("Version " + version4 + " SP" + servicePack);
+                                    appVersionSw.WriteLine("Version " + installedVersion + " SP" + servicePack);
                                 }
 
                                 // A key that carries its own Version is complete. Keys without
                                 // one, for example a v4 key, hold their versions in subkeys listed
                                 // below.
-                                if (version4 != "")
+                                if (installedVersion != "")
                                 {
                                     continue;
                                 }
                                 foreach (string subKeyName in rk2.GetSubKeyNames())
                                 {
                                     Microsoft.Win32.RegistryKey ndpSubKey = rk2.OpenSubKey(subKeyName);
-                                    version4 = (string)ndpSubKey.GetValue("Version", "");
-                                    if (version4 != "")
+                                    installedVersion = (string)ndpSubKey.GetValue("Version", "");
+                                    if (installedVersion != "")
                                         servicePack = ndpSubKey.GetValue("SP", "").ToString();
                                     install = ndpSubKey.GetValue("Install", "").ToString();
                                     if (install == "")
                                     {
-                                        appVersionSw.WriteLine(nDPVersion + "  " + version4);
+                                        appVersionSw.WriteLine(nDPVersion + "  " + installedVersion);
                                     }
                                     else if (servicePack != "" && install == "1")
                                     {
-                                        appVersionSw.WriteLine("  " + subKeyName.PadRight(8, ' ') + version4 + " SP" + servicePack);
+                                        appVersionSw.WriteLine("  " + subKeyName.PadRight(8, ' ') + installedVersion + " SP" + servicePack);
                                     }
                                     else if (install == "1")
                                     {
-                                        appVersionSw.WriteLine("  " + subKeyName.PadRight(8, ' ') + version4);
+                                        appVersionSw.WriteLine("  " + subKeyName.PadRight(8, ' ') + installedVersion);
                                     }
                                 }
                             }

@@ -400,7 +400,7 @@ namespace FenvaNia
 				= SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
 			bool IsTrace = false;
-			var resdpi = 0;
+			var browserEmulationMode = 0;
 
 			byte ieVer = 0;
 			bool RenderingMode = false;
@@ -457,7 +457,7 @@ namespace FenvaNia
 			}
 
 			// IEレンダリングモード設定
-			resdpi = (int)GrobalInfo.IeRenderingVersion * 1000;
+			browserEmulationMode = (int)GrobalInfo.IeRenderingVersion * 1000;
 
 			// 起動アプリ取得
 			Assembly asmbly = Assembly.GetExecutingAssembly();
@@ -529,7 +529,7 @@ namespace FenvaNia
 
 				{
 					///// レンダリングモードを常時標準モードにする
-					keyregimd.SetValue(appName, resdpi, RegistryValueKind.DWord);					//// Javascriptタイマーを改善する
+					keyregimd.SetValue(appName, browserEmulationMode, RegistryValueKind.DWord);					//// Javascriptタイマーを改善する
 					// Each feature key below holds one DWORD named after this executable. Zero
 					// turns the feature off for this process and non-zero turns it on.
 					keyal.SetValue(appName, 0x00000001, RegistryValueKind.DWord);					//// Javascriptのセットタイムアウトの実行間に所定時間待たせる機能を無効にする
@@ -995,14 +995,14 @@ namespace FenvaNia
 			int i_result = UrlMkGetSessionOption(URLMON_OPTION_USERAGENT, szBuffer, szBuffer.Capacity, ref nLength, 0);
 
 			Version oVersion = asmbly.GetName().Version;
-			string Original_v_bvalue = szBuffer.ToString();
-			string UserAgent = Original_v_bvalue;
+			string originalUserAgent = szBuffer.ToString();
+			string UserAgent = originalUserAgent;
 
 			// The engine's own user agent is kept unchanged as the default before any rewriting
 			// below.
 			GrobalInfo.DefaultUserAgent = UserAgent;
 
-			string customUserAgent = Original_v_bvalue;
+			string customUserAgent = originalUserAgent;
 
 			////OSのバージョンを取得
 			byte osVersion;
@@ -1015,26 +1015,26 @@ namespace FenvaNia
 			if (ieVer < 11)
 			{
 				//// 偽装
-				if (Original_v_bvalue.Contains("Mozilla"))
+				if (originalUserAgent.Contains("Mozilla"))
 				{
-					int nChangeStartPos = Original_v_bvalue.IndexOf(@"Mozilla");
-					int nChangeEndPos = Original_v_bvalue.IndexOf(@" ", nChangeStartPos);
+					int nChangeStartPos = originalUserAgent.IndexOf(@"Mozilla");
+					int nChangeEndPos = originalUserAgent.IndexOf(@" ", nChangeStartPos);
 					// nChangeCount equals EndPos minus StartPos, so the token runs up to but not
 					// including the space. For example, "Mozilla/5.0 (…" becomes "Mozilla/4.0 (…".
-					int nChangeCount = Original_v_bvalue.Substring(0, nChangeEndPos + 1).Length - Original_v_bvalue.Substring(0, nChangeStartPos + 1).Length;
-					string strOldUserAgent = Original_v_bvalue.Substring(nChangeStartPos, nChangeCount);
+					int nChangeCount = originalUserAgent.Substring(0, nChangeEndPos + 1).Length - originalUserAgent.Substring(0, nChangeStartPos + 1).Length;
+					string strOldUserAgent = originalUserAgent.Substring(nChangeStartPos, nChangeCount);
 
 					customUserAgent = customUserAgent.Replace(strOldUserAgent, "Mozilla/4.0");
 				}
 
-				if (Original_v_bvalue.Contains("MSIE"))
+				if (originalUserAgent.Contains("MSIE"))
 				{
-					int nChangeStartPos = Original_v_bvalue.IndexOf(@"MSIE");
-					int nChangeEndPos = Original_v_bvalue.IndexOf(@";", nChangeStartPos);
+					int nChangeStartPos = originalUserAgent.IndexOf(@"MSIE");
+					int nChangeEndPos = originalUserAgent.IndexOf(@";", nChangeStartPos);
 					// Here the token ends before ';'. For example, "MSIE 9.0; Windows" becomes
 					// "MSIE 7.0; Windows".
-					int nChangeCount = Original_v_bvalue.Substring(0, nChangeEndPos + 1).Length - Original_v_bvalue.Substring(0, nChangeStartPos + 1).Length;
-					string strOldUserAgent = Original_v_bvalue.Substring(nChangeStartPos, nChangeCount);
+					int nChangeCount = originalUserAgent.Substring(0, nChangeEndPos + 1).Length - originalUserAgent.Substring(0, nChangeStartPos + 1).Length;
+					string strOldUserAgent = originalUserAgent.Substring(nChangeStartPos, nChangeCount);
 
 					customUserAgent = customUserAgent.Replace(strOldUserAgent, "MSIE 7.0");
 				}
@@ -1076,7 +1076,7 @@ namespace FenvaNia
 
 			// The library receives the real agent, the compatible agent, and a version suffix that
 			// starts with a space.
-			SetUserAgentString(Original_v_bvalue, customUserAgent, " SecureBrowserPro/" + oVersion.ToString());
+			SetUserAgentString(originalUserAgent, customUserAgent, " SecureBrowserPro/" + oVersion.ToString());
 
 			//// アプリバージョン
 			GrobalInfo.AppVersion = oVersion.ToString();
@@ -1196,10 +1196,9 @@ namespace FenvaNia
 		/// </summary>
 		private void DeleteLog()
 		{
-			// Despite the variable name, the value is a number of days.
-			var month = Settings.Default.StoreLogDays;
+			var storeLogDays = Settings.Default.StoreLogDays;
 
-			if (month <= 0)
+			if (storeLogDays <= 0)
 			{
 				Logger.isOutLog = false;
 				SysUtil.DeleteDirectory(GrobalInfo.LogDirPath);
@@ -1217,7 +1216,7 @@ namespace FenvaNia
 
 			// For example, with a value of 30, every folder named yyyyMMdd whose date is on or
 			// before the day 30 days ago is deleted, and the cutoff day itself is included.
-			delDate = nowDate.AddDays(-1 * month);
+			delDate = nowDate.AddDays(-1 * storeLogDays);
 			string[] logDates = Directory.GetDirectories(GrobalInfo.LogDirPath);
 
 			foreach (string logDate in logDates)

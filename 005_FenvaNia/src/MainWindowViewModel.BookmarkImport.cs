@@ -129,19 +129,19 @@ namespace FenvaNia
                                             else
                                             {
                                                 TreeDataViewModel dir = null;
-                                                ObservableCollection<TreeDataViewModel> tbp = new ObservableCollection<TreeDataViewModel>();
+                                                ObservableCollection<TreeDataViewModel> bookmarkRoots = new ObservableCollection<TreeDataViewModel>();
                                                 // Common bookmarks are searched before personal
                                                 // ones. The first folder matching the page name
                                                 // wins.
                                                 if (CommonBookmarkData.Count > 0)
                                                 {
-                                                    tbp.Add(CommonBookmarkData[0]);
+                                                    bookmarkRoots.Add(CommonBookmarkData[0]);
                                                 }
                                                 if (PersonalBookmarkData.Count > 0)
                                                 {
-                                                    tbp.Add(PersonalBookmarkData[0]);
+                                                    bookmarkRoots.Add(PersonalBookmarkData[0]);
                                                 }
-                                                foreach (TreeDataViewModel item in tbp)
+                                                foreach (TreeDataViewModel item in bookmarkRoots)
                                                 {
                                                     dir = SearchBookmarkDir(item, name1);
                                                     if (dir != null)
@@ -350,22 +350,22 @@ namespace FenvaNia
             logger.WriteInfoLog("Add Bookmark.");
             BitmapSource img = null;
             bool isTouch = true;
-            string stDir = "";
-            // The touch icon is preferred over the favicon. stDir stays empty when neither file
+            string iconPath = "";
+            // The touch icon is preferred over the favicon. iconPath stays empty when neither file
             // exists, and then the dialog opens without an image.
-            if (!SysUtil.IsExistsUrlIconFile(GrobalInfo.TouchIconDirPath, url, out stDir, true))
+            if (!SysUtil.IsExistsUrlIconFile(GrobalInfo.TouchIconDirPath, url, out iconPath, true))
             {
                 //タッチアイコン未取得時はfaviconを取得
-                SysUtil.IsExistsUrlIconFile(GrobalInfo.FaviconDirPath, url, out stDir, true);
+                SysUtil.IsExistsUrlIconFile(GrobalInfo.FaviconDirPath, url, out iconPath, true);
                 isTouch = false;
             }
 
-            if (!string.IsNullOrEmpty(stDir))
+            if (!string.IsNullOrEmpty(iconPath))
             {
                 //faviconパスが取得できていれば、favicon取得
                 try
                 {
-                    using (FileStream stream = new FileStream(stDir, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    using (FileStream stream = new FileStream(iconPath, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
                         // The file is copied into memory and the bitmap is built with OnLoad and
                         // then frozen. This way the icon file is not left open and the image can
@@ -453,21 +453,21 @@ namespace FenvaNia
                         try
                         {
                             isTouch = true;
-                            stDir = string.Empty;
+                            iconPath = string.Empty;
                             // isTouch records only whether a touch icon exists. The displayed icon
                             // below is always taken from the favicon directory.
-                            if (!SysUtil.IsExistsUrlIconFile(GrobalInfo.TouchIconDirPath, data.ItemUrl, out stDir, true))
+                            if (!SysUtil.IsExistsUrlIconFile(GrobalInfo.TouchIconDirPath, data.ItemUrl, out iconPath, true))
                             {
                                 //タッチアイコン未取得時はfaviconを取得
                                 isTouch = false;
                             }
 
-                            if (SysUtil.IsExistsUrlIconFile(GrobalInfo.FaviconDirPath, data.ItemUrl, out stDir, true))
+                            if (SysUtil.IsExistsUrlIconFile(GrobalInfo.FaviconDirPath, data.ItemUrl, out iconPath, true))
                             {
                                 try
                                 {
                                     //faviconパスが取得できていれば、favicon取得
-                                    using (FileStream stream = new FileStream(stDir, FileMode.Open, FileAccess.Read, FileShare.Read))
+                                    using (FileStream stream = new FileStream(iconPath, FileMode.Open, FileAccess.Read, FileShare.Read))
                                     {
                                         Byte[] bytes = new Byte[stream.Length];
                                         stream.Read(bytes, 0, bytes.Length);
@@ -803,7 +803,7 @@ namespace FenvaNia
 
                 // A repeated visit is moved to the top of today's folder and keeps its already
                 // fetched favicon. This means each URL appears at most once per day.
-                int hisindex = IsContain(HistoryData[0].Nodes, url);
+                int hisindex = IndexOfUrl(HistoryData[0].Nodes, url);
                 bool isGetFavion = false;
                 BitmapImage baseImage = DefaultFaviconImage;
                 if (hisindex >= 0)

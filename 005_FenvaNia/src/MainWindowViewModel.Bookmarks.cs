@@ -78,9 +78,9 @@ namespace FenvaNia
 
                     if (targets != null && targets.Length > 0)
                     {
-                        foreach (string ip in targets)
+                        foreach (string ssgDir in targets)
                         {
-                            string faviconDir = Path.Combine(ip, Properties.Settings.Default.FaviconDir);
+                            string faviconDir = Path.Combine(ssgDir, Properties.Settings.Default.FaviconDir);
                             // Favicon and touch-icon folders have separate try blocks so a locked
                             // folder in one does not stop the other or the remaining addresses.
                             try
@@ -100,7 +100,7 @@ namespace FenvaNia
                                 logger.WriteErrorLog(e1.StackTrace);
                             }
 
-                            string touchIconDir = Path.Combine(ip, Properties.Settings.Default.TouchIconDir);
+                            string touchIconDir = Path.Combine(ssgDir, Properties.Settings.Default.TouchIconDir);
                             try
                             {
                                 // Touchiconsディレクトリがある場合は、ディレクトリを削除して新規作成する

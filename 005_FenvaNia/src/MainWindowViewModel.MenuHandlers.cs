@@ -357,7 +357,7 @@ namespace FenvaNia
 
             uint blobsize = 1024 * 1024 * 1;
             byte[] blob = new byte[blobsize];
-            Int32 blobCount = 0;
+            Int32 retry = 0;
             Mouse.OverrideCursor = Cursors.Wait;
             try
             {
@@ -367,7 +367,7 @@ namespace FenvaNia
                 do
                 {
                     uint size = 0;
-                    if (blobCount > 1)
+                    if (retry > 1)
                     {
                         break;
                     }
@@ -378,7 +378,7 @@ namespace FenvaNia
                         logger.WriteWarnLog("INFO buffer is short.[{0}][{1}]", blobsize.ToString(), size.ToString());
                         blobsize = size + 1;
                         blob = new byte[blobsize];
-                        blobCount++;
+                        retry++;
                     }
                 }
                 while (ret == SSBAUTH_BUFFER_SHORT);

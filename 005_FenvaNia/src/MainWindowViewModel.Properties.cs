@@ -41,7 +41,7 @@ namespace FenvaNia
         nint DlgHookID = System.IntPtr.Zero;
         nint GetMsgHookID = System.IntPtr.Zero;
         private int ZoomRate = 100;
-        object zoomOut = new object();
+        object zoomLockObj = new object();
         private nint hFileDlAlert = System.IntPtr.Zero;
         private int CollectSysInfoProcId = -1;
         private object tabLockObj = new object();
@@ -151,11 +151,11 @@ namespace FenvaNia
             ServicePointManager.ServerCertificateValidationCallback = OnRemoteCertificateValidationCallback;
 
             SsoWorker = new BackgroundWorker();
-            SsoWorker.DoWork += new DoWorkEventHandler(bkWk_DoWork);
+            SsoWorker.DoWork += new DoWorkEventHandler(SsoWorker_DoWork);
             SsmWorker = new BackgroundWorker();
-            SsmWorker.DoWork += new DoWorkEventHandler(bkWk_DoWork2);
+            SsmWorker.DoWork += new DoWorkEventHandler(SsmWorker_DoWork);
             SsfWorker = new BackgroundWorker();
-            SsfWorker.DoWork += new DoWorkEventHandler(bkWk_DoWork3);
+            SsfWorker.DoWork += new DoWorkEventHandler(SsfWorker_DoWork);
 
             var uIPAddress = "127.0.0.1";
             var iPAddress = IPAddress.Parse(uIPAddress);

@@ -420,8 +420,8 @@ namespace FenvaNia
 						{
 							// A duplicate label is only logged. The item is still added, so the
 							// list can hold two entries with the same name.
-							var imageData = addList.FirstOrDefault(p => p.Name == qa.label);
-							if (imageData != null)
+							var sameNameItem = addList.FirstOrDefault(p => p.Name == qa.label);
+							if (sameNameItem != null)
 							{
 								// ポリシー情報からすでに追加済み
 								logger.WriteWarnLog("duplicate data.[{0}]", qa.label);
@@ -636,8 +636,8 @@ namespace FenvaNia
 					else if (qa.type == 0)
 					{
 						// ポリシー情報
-						var imageData = addList.FirstOrDefault(p => p.Name == qa.label);
-						if (imageData != null)
+						var sameNameItem = addList.FirstOrDefault(p => p.Name == qa.label);
+						if (sameNameItem != null)
 						{
 							// ポリシー情報からすでに追加済み
 							logger.WriteWarnLog("duplicate data.[{0}]", qa.label);

@@ -461,8 +461,8 @@ namespace FenvaNia
             {
                 // Only the extension is used to pick the icon; Freeze lets the image be used from
                 // other threads.
-                string filepath = Path.GetExtension(url);
-                var img = GrobalInfo.GetFileImage(filepath);
+                string fileExt = Path.GetExtension(url);
+                var img = GrobalInfo.GetFileImage(fileExt);
                 img.Freeze();
                 m_TabItem.Header = Path.GetFileName(url);
                 m_TabItem.HeaderIcon = img;

@@ -433,13 +433,13 @@ namespace SecureBrowserUserControl
                 }
                 // Set when the name comes from the URL and not from Content-Disposition. Only then
                 // can the registry lookup below replace the extension using Content-Type.
-                bool isFileNameOutputDateEnabled = false;
+                bool isAutoGenFileName = false;
                 if (string.IsNullOrEmpty(m_FileName))
                 {
                     // Fallback is the last URL path segment. For a URL ending in "/", that segment
                     // is "/", which becomes "_" after invalid characters are replaced.
                     m_FileName = this.Url.Segments[this.Url.Segments.Length - 1];
-                    isFileNameOutputDateEnabled = true;
+                    isAutoGenFileName = true;
                 }
                 // RFC 2047 encoded word: =?charset?B|Q?text?=. Splitting on '?' gives at least
                 // five parts, with charset at [1], mode at [2] and payload at [3]. A decode
@@ -503,7 +503,7 @@ namespace SecureBrowserUserControl
                 var kvContentType = dic.Find(p => p.Key == "content-type");
                 if (kvContentType.Value != null)
                 {
-                    if (isFileNameOutputDateEnabled)
+                    if (isAutoGenFileName)
                     {
                         var typeValue = kvContentType.Value.Split(SysUtil.HeaderValueSplitter, StringSplitOptions.RemoveEmptyEntries);
                         for (int j = 0; j < typeValue.Length; j++)

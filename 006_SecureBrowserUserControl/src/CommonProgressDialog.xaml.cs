@@ -81,13 +81,13 @@ namespace SecureBrowserUserControl
                             this.Dispatcher.Invoke(LabelChange, tuple.Item3);
                         }
 
-                        var suc = tuple.Item1.DynamicInvoke(tuple.Item2);
+                        var jobResult = tuple.Item1.DynamicInvoke(tuple.Item2);
 
                         // A job that returns null or 0 lets the next job run. Any other return must be
                         // an int; it is stored in Result and the remaining jobs are skipped.
-                        if (suc != null && (int)suc != 0)
+                        if (jobResult != null && (int)jobResult != 0)
                         {
-                            this.Result = (int)suc;
+                            this.Result = (int)jobResult;
                             break;
                         }
                     }

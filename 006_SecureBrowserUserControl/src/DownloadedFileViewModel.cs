@@ -535,7 +535,7 @@ namespace SecureBrowserUserControl {
 				}
 			}
 
-			bool ret2 = true;
+			bool allExtracted = true;
 			string fname = vm.FileName;
 			string path = "";
 			string pass = "";
@@ -546,7 +546,7 @@ namespace SecureBrowserUserControl {
 				if (model != null) {
 					if (!ExtractFile(model, fname, out path, out pass, inputPass)) {
 						sbFile.AppendLine(model.FileName);
-						ret2 = false;
+						allExtracted = false;
 					}
 
 					if (pass == null)
@@ -560,7 +560,7 @@ namespace SecureBrowserUserControl {
 				}
 			}
 
-			if (!ret2) {
+			if (!allExtracted) {
 				string msg = sbFile.ToString();
 				if (string.IsNullOrEmpty(fname))
 					msg = fname;
@@ -1287,7 +1287,7 @@ namespace SecureBrowserUserControl {
 				}
 
 				string fpass = "";
-				bool aesRetry = true;
+				bool passwordAccepted = true;
 				for (int i = 0; i < zip.Entries.Count; i++) {
 					//解凍先の外へ出るエントリは中止
 					if (!SysUtil.CheckCVE202448510(path, zip[i].FileName, zip.FlattenFoldersOnExtract)) {
@@ -1303,7 +1303,7 @@ namespace SecureBrowserUserControl {
 					}
 
 					do {
-						aesRetry = true;
+						passwordAccepted = true;
 						if (zip[i].UsesEncryption) {
 							if (string.IsNullOrEmpty(fpass)) {
 								//パスワード入力ダイアログ表示
@@ -1343,10 +1343,10 @@ namespace SecureBrowserUserControl {
 							CheckZipEntryTimestamp(zip[i]);
 							zip[i].Extract(path, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
 						} catch (Ionic.Zip.BadPasswordException) {
-							aesRetry = false;
+							passwordAccepted = false;
 							fpass = "";
 						}
-					} while (aesRetry == false);
+					} while (passwordAccepted == false);
 				}
 			} catch (Exception ex) {
 				logger.WriteErrorLog("Extract failed.[{0}]", extractFile);
@@ -1408,7 +1408,7 @@ namespace SecureBrowserUserControl {
 				}
 
 				string fpass = "";
-				bool aesRetry = true;
+				bool passwordAccepted = true;
 				for (int i = 0; i < zip.Entries.Count; i++) {
 					if (isDir) {
 						if (!zip[i].FileName.StartsWith(baseCompareDirName) && !zip[i].FileName.StartsWith(baseCompareDirName.Replace("/", "\\")))
@@ -1419,7 +1419,7 @@ namespace SecureBrowserUserControl {
 					}
 
 					do {
-						aesRetry = true;
+						passwordAccepted = true;
 						if (zip[i].UsesEncryption) {
 							//入力されたパスワードがない時のみ設定する
 							if (string.IsNullOrEmpty(inputPass) && string.IsNullOrEmpty(fpass)) {
@@ -1467,11 +1467,11 @@ namespace SecureBrowserUserControl {
 							if (!string.IsNullOrEmpty(fpass))
 								inputPass = fpass;
 						} catch (Ionic.Zip.BadPasswordException) {
-							aesRetry = false;
+							passwordAccepted = false;
 							fpass = "";
 							inputPass = "";
 						}
-					} while (aesRetry == false);
+					} while (passwordAccepted == false);
 				}
 				pass = inputPass;
 			} catch (Exception ex) {

@@ -349,12 +349,12 @@ namespace SecureBrowserUserControl
                             }
 
                             // ごみのファイルがデータグリッドに残っている場合エラーになる為とりあえず回避処理
-                            bool isRootZiperror = false;
+                            bool isRootZipFile = false;
                             // Reading IsRootZipFile can throw for a stale row left in the grid.
                             // The menu is then suppressed.
                             try
                             {
-                                isRootZiperror = item.IsRootZipFile;
+                                isRootZipFile = item.IsRootZipFile;
                             }
                             catch
                             {
@@ -870,12 +870,12 @@ namespace SecureBrowserUserControl
                     {
                         DownloadItemViewModel item = dgFiles.SelectedItem as DownloadItemViewModel;
                         // ごみのファイルがデータグリッドに残っている場合エラーになる為とりあえず回避処理
-                        bool isRootZiperror = false;
+                        bool isRootZipFile = false;
                         try
                         {
                             // IsRootZipFile can throw for a stale row left in the grid. The menu
                             // is then closed instead of shown.
-                            isRootZiperror = item.IsRootZipFile;
+                            isRootZipFile = item.IsRootZipFile;
                         }
                         catch
                         {

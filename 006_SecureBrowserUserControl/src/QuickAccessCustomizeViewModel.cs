@@ -703,7 +703,7 @@ namespace SecureBrowserUserControl
                     }
                     else
                     {
-                        bool faviconFlg = true;
+                        bool isTouchIcon = true;
                         string faviconPath = "";
                         //リンクの場合
                         if (!string.IsNullOrEmpty(data.ItemUrl))
@@ -711,21 +711,21 @@ namespace SecureBrowserUserControl
                             try
                             {
                                 // A touch icon is looked for first. If there is none, the favicon
-                                // cache is tried and faviconFlg records that no touch icon was
+                                // cache is tried and isTouchIcon is set false: no touch icon was
                                 // found. Lookup errors are ignored, and the entry is still added
                                 // without an image path.
                                 if (!SysUtil.IsExistsUrlIconFile(GrobalInfo.TouchIconDirPath, data.ItemUrl, out faviconPath, true))
                                 {
                                     SysUtil.IsExistsUrlIconFile(GrobalInfo.FaviconDirPath, data.ItemUrl, out faviconPath, true);
 
-                                    faviconFlg = false;
+                                    isTouchIcon = false;
                                 }
                             }
                             catch { }
                         }
                         else
                         {
-                            faviconFlg = false;
+                            isTouchIcon = false;
                         }
 
                         QuickAccessDataViewModel model = new QuickAccessDataViewModel();
@@ -733,7 +733,7 @@ namespace SecureBrowserUserControl
                         model.Name = data.ItemTitle;
                         // The order of choice is touch icon, then favicon, then null when neither
                         // was found.
-                        model.ImagePath = (faviconFlg) ? "../touchicon/" + Path.GetFileName(faviconPath) : string.IsNullOrEmpty(faviconPath) ? null : "../favicon/" + Path.GetFileName(faviconPath);
+                        model.ImagePath = (isTouchIcon) ? "../touchicon/" + Path.GetFileName(faviconPath) : string.IsNullOrEmpty(faviconPath) ? null : "../favicon/" + Path.GetFileName(faviconPath);
                         model.ImageData = data.ItemIcon;
                         model.Command = data.ItemUrl;
                         model.IsBoomarkLink = true;

@@ -183,7 +183,7 @@ namespace SecureBrowserUserControl
             string chkPath = Path.Combine(GlobalInfo.DownloadDir, fileName);
 
             // ファイル名
-            var filename = Path.GetFileNameWithoutExtension(fileName);
+            var baseName = Path.GetFileNameWithoutExtension(fileName);
             // 拡張子
             var extension = Path.GetExtension(fileName);
 
@@ -215,7 +215,7 @@ namespace SecureBrowserUserControl
                 index++;
                 // The counter is placed before the extension, and a folder name containing a
                 // period is split the same way.
-                fileName = string.Format("{0}({1}){2}", filename, index.ToString(), extension);
+                fileName = string.Format("{0}({1}){2}", baseName, index.ToString(), extension);
 
                 // 重複チェック用
                 chkPath = Path.Combine(GlobalInfo.DownloadDir, fileName);

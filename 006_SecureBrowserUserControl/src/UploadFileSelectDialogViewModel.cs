@@ -423,24 +423,24 @@ namespace SecureBrowserUserControl
             try
             {
                 DirectoryInfo dirInfo = new DirectoryInfo(parent.FilePath);
-                var dirs = dirInfo.GetFiles();
-                if (dirs != null)
+                var files = dirInfo.GetFiles();
+                if (files != null)
                 {
-                    foreach (var dir in dirs)
+                    foreach (var fileInfo in files)
                     {
                         // A file whose attributes can't be read is skipped without stopping the
                         // listing.
                         try
                         {
-                            if (dir.Attributes != FileAttributes.Hidden && dir.Attributes != FileAttributes.System)
+                            if (fileInfo.Attributes != FileAttributes.Hidden && fileInfo.Attributes != FileAttributes.System)
                             {
                                 DownloadItemViewModel file = new DownloadItemViewModel();
                                 file.IsDirectory = false;
                                 file.ShowUpdateDate = false;                               
-                                file.FilePath = dir.FullName;
-                                file.FileName = dir.Name;
+                                file.FilePath = fileInfo.FullName;
+                                file.FileName = fileInfo.Name;
                                 file.Status = BINDSTATUS.BINDSTATUS_ENDDOWNLOADDATA;
-                                file.UpdateDate = dir.LastWriteTime;
+                                file.UpdateDate = fileInfo.LastWriteTime;
                                 file.SetIcon();
                                 parent.Children.Add(file);
                             }

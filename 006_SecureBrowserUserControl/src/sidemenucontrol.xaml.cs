@@ -94,17 +94,17 @@ namespace SecureBrowserUserControl
 
         private static void OnIsContextMenuUsableChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            SideMenuControl oo
+            SideMenuControl control
                 = obj as SideMenuControl;
-            if (oo != null)
+            if (control != null)
             {
                 if ((bool)e.NewValue)
                 {
-                    oo.trMenu.Visibility = Visibility.Visible;
+                    control.trMenu.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    oo.trMenu.Visibility = Visibility.Collapsed;
+                    control.trMenu.Visibility = Visibility.Collapsed;
                 }
             }
         }
@@ -126,17 +126,17 @@ namespace SecureBrowserUserControl
 
         private static void OnIsEditableChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            SideMenuControl oo
+            SideMenuControl control
                 = obj as SideMenuControl;
-            if (oo != null)
+            if (control != null)
             {
                 if ((bool)e.NewValue)
                 {
-                    oo.miEdit.Visibility = Visibility.Visible;
+                    control.miEdit.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    oo.miEdit.Visibility = Visibility.Collapsed;
+                    control.miEdit.Visibility = Visibility.Collapsed;
                 }
             }
         }
@@ -160,17 +160,17 @@ namespace SecureBrowserUserControl
 
         private static void OnIsDeletableChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            SideMenuControl oo
+            SideMenuControl control
                 = obj as SideMenuControl;
-            if (oo != null)
+            if (control != null)
             {
                 if ((bool)e.NewValue)
                 {
-                    oo.miDelete.Visibility = Visibility.Visible;
+                    control.miDelete.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    oo.miDelete.Visibility = Visibility.Collapsed;
+                    control.miDelete.Visibility = Visibility.Collapsed;
                 }
             }
         }
@@ -192,17 +192,17 @@ namespace SecureBrowserUserControl
 
         private static void OnIsAllDeletableChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            SideMenuControl oo
+            SideMenuControl control
                 = obj as SideMenuControl;
-            if (oo != null)
+            if (control != null)
             {
                 if ((bool)e.NewValue)
                 {
-                    oo.miAllDelete.Visibility = Visibility.Visible;
+                    control.miAllDelete.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    oo.miAllDelete.Visibility = Visibility.Collapsed;
+                    control.miAllDelete.Visibility = Visibility.Collapsed;
                 }
             }
         }
@@ -227,17 +227,17 @@ namespace SecureBrowserUserControl
 
         private static void OnIsRegistableChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            SideMenuControl oo
+            SideMenuControl control
                 = obj as SideMenuControl;
-            if (oo != null)
+            if (control != null)
             {
                 if ((bool)e.NewValue)
                 {
-                    oo.miCreate.Visibility = Visibility.Visible;
+                    control.miCreate.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    oo.miCreate.Visibility = Visibility.Collapsed;
+                    control.miCreate.Visibility = Visibility.Collapsed;
                 }
             }
         }
@@ -312,14 +312,14 @@ namespace SecureBrowserUserControl
 
         private static void OnIsViewMinHeight(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            SideMenuControl oo = obj as SideMenuControl;
-            if (oo != null)
+            SideMenuControl control = obj as SideMenuControl;
+            if (control != null)
             {
                 // Zero or negative values are ignored and keep the last height; the property still
                 // holds them.
                 if ((double)e.NewValue > 0)
                 {
-                    oo.trViewData.MinHeight = (double)e.NewValue;
+                    control.trViewData.MinHeight = (double)e.NewValue;
                 }
             }
         }
@@ -345,17 +345,17 @@ namespace SecureBrowserUserControl
 
         private static void OnIsTitleVisivleChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            SideMenuControl oo
+            SideMenuControl control
                 = obj as SideMenuControl;
-            if (oo != null)
+            if (control != null)
             {
                 if ((bool)e.NewValue)
                 {
-                    oo.bdTitle.Visibility = Visibility.Visible;
+                    control.bdTitle.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    oo.bdTitle.Visibility = Visibility.Collapsed;
+                    control.bdTitle.Visibility = Visibility.Collapsed;
                 }
             }
         }
@@ -393,15 +393,15 @@ namespace SecureBrowserUserControl
         /// <param name="e"></param>
         private void trViewData_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
-            TreeView oo = sender as TreeView;
-            if (oo != null)
+            TreeView tree = sender as TreeView;
+            if (tree != null)
             {
                 // Header text is read again on every open, so a changed global setting shows
                 // without rebuilding the menu.
                 miAllDelete.Header = GrobalSettingInfo.GetInstance().ctxAlldelete;
 
                 //個別のメニュー構成変更
-                TreeDataViewModel t = oo.SelectedItem as TreeDataViewModel;
+                TreeDataViewModel t = tree.SelectedItem as TreeDataViewModel;
                 // The menu is suppressed only when the selected item allows neither editing nor
                 // its own context menu; the Edit and Delete enable states are still updated below.
                 if ((t != null) && (!t.IsEditable) && (!t.IsEnabledContextMenu))
@@ -494,8 +494,8 @@ namespace SecureBrowserUserControl
         {
             if (sender is TreeViewItem)
             {
-                TreeViewItem oo = sender as TreeViewItem;
-                oo.IsSelected =true;
+                TreeViewItem tvi = sender as TreeViewItem;
+                tvi.IsSelected =true;
                 // Selecting on right-button down makes the context menu act on the item under the
                 // cursor; Handled stops the click from bubbling to ancestor items.
                 e.Handled = true;

@@ -79,12 +79,12 @@ namespace SOControlUI
         }
         private void updateFormat_Changed()
         {
-            int initSelectIndex = secondListBox.SelectedIndex;
-            if (initSelectIndex < 0)
+            int formatIndex = secondListBox.SelectedIndex;
+            if (formatIndex < 0)
                 return;
             // formats must be the list bound to secondListBox, so that this index refers to the
             // same entry.
-            string format = formats[initSelectIndex];
+            string format = formats[formatIndex];
             if (!format.Equals(_dgt.cellFormat))
             {
                 _dgt.cellFormat = format;

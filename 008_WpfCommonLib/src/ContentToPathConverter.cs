@@ -15,16 +15,16 @@ namespace WpfCommonLib
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var pathsegment = new PathSegmentCollection();
+            var segments = new PathSegmentCollection();
             DockPanel target = (DockPanel)value;
-            var Thr_H = target.ActualHeight;
-            var Thr_W = target.ActualWidth;
-            pathsegment.Add(new LineSegment(new System.Windows.Point(0, Thr_H), true));
-			pathsegment.Add(new LineSegment(new System.Windows.Point(Thr_W * 0.25, 0), true));
-			pathsegment.Add(new LineSegment(new System.Windows.Point(Thr_W * 0.75, 0), true));
-			pathsegment.Add(new LineSegment(new System.Windows.Point(Thr_W, Thr_H), true));
-			pathsegment.Add(new LineSegment(new System.Windows.Point(0, Thr_H), true));
-            return pathsegment;
+            var height = target.ActualHeight;
+            var width = target.ActualWidth;
+            segments.Add(new LineSegment(new System.Windows.Point(0, height), true));
+			segments.Add(new LineSegment(new System.Windows.Point(width * 0.25, 0), true));
+			segments.Add(new LineSegment(new System.Windows.Point(width * 0.75, 0), true));
+			segments.Add(new LineSegment(new System.Windows.Point(width, height), true));
+			segments.Add(new LineSegment(new System.Windows.Point(0, height), true));
+            return segments;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

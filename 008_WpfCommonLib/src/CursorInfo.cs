@@ -26,8 +26,8 @@ namespace WpfCommonLib
 			POINT clP;
 			GetCursorPos(out clP);
 			HwndSource source = PresentationSource.FromVisual(v) as HwndSource;
-			IntPtr screenPnt = source.Handle;
-			ScreenToClient(screenPnt, ref clP);
+			IntPtr hwnd = source.Handle;
+			ScreenToClient(hwnd, ref clP);
 			return new Point(clP.X, clP.Y);
 		}
 

@@ -472,15 +472,15 @@ namespace WpfCommonLib
             TRAYPLUGIN_FileManager_initialize((uint)Process.GetCurrentProcess().SessionId);
 
             // Dllから結果を取得する関数呼び出し
-            var folderNameParts = new StringBuilder(253);
-            var ret = TRAYPLUGIN_FileManager_GetSSBDownloadPath(folderNameParts, (UIntPtr)folderNameParts.Capacity);
+            var downloadPath = new StringBuilder(253);
+            var ret = TRAYPLUGIN_FileManager_GetSSBDownloadPath(downloadPath, (UIntPtr)downloadPath.Capacity);
 
             // Terminated before the result is checked, so no path leaves FileManager initialized.
             TRAYPLUGIN_FileManager_terminate();
 
             if (ret == 0)
             {
-                return folderNameParts.ToString();
+                return downloadPath.ToString();
             }
             return "";
         }
