@@ -763,7 +763,7 @@ namespace FenvaNia
 		{
 			var info = GrobalSettingInfo.GetInstance();
 
-			// #28326 アップロード抑止設定状態なら停止する
+			// アップロード抑止設定状態なら停止する
 			if (info.ProhibitedUpload)
 			{
 				Current.Dispatcher.BeginInvoke(new Action(() =>

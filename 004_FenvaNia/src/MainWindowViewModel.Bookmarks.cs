@@ -487,7 +487,7 @@ namespace FenvaNia
                     this.FileZenApp.Folder = data.FileZen.config.folder.Replace("%s", GrobalInfo.UserId);
                     GrobalInfo.FileZenFolderName = this.FileZenApp.Folder;
 
-                    // PF00002 : iframe認証(FileZen):利用者IDとパスワード取得の画面分割
+                    // iframe認証(FileZen):利用者IDとパスワード取得の画面分割
                     GrobalInfo.FileZenUser = GrobalInfo.UserId;
                     GrobalInfo.FileZenPass = GrobalInfo.Password2;
                 }

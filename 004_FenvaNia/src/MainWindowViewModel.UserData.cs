@@ -266,7 +266,7 @@ namespace FenvaNia
 
 
         /// <summary>
-        /// 【メソッド】[P-Policy.3] プライベートポリシー適用
+        /// 【メソッド】プライベートポリシー適用
         /// </summary>
         private void SetPrivatePolicy()
         {
@@ -419,7 +419,6 @@ namespace FenvaNia
                                 GrobalInfo.ProhibitedAddon = (bool)m_PrivatePolicy.commonpolicy.browser.browser17;
                             }
 
-                            // SSBP-707
                             if (m_PrivatePolicy.commonpolicy.browser.browser18 != null)
                             {
                                 // ダウンロード上限設定

@@ -59,7 +59,7 @@ namespace FenvaNia
         /// </summary>
         public void NavigatePortalSite()
         {
-            //[SSB_BTS#18027] 「ポータルサイト候補」が有効になりません
+            //「ポータルサイト候補」が有効になりません
             this.logger.WriteInfoLog("View PortalSite.");
 
             //起動URL
@@ -89,7 +89,7 @@ namespace FenvaNia
             }
             else
             {
-                //[SSB_BTS#18455] バブリーお気に入りが動いておりません
+                //バブリーお気に入りが動いておりません
                 url = Path.Combine(GrobalInfo.QuickAccessDirPath, "index.html");
             }
             // Raised after the start page is chosen, so bindings re-read the address-bar state
@@ -97,7 +97,7 @@ namespace FenvaNia
             OnPropertyChanged("IsAddressEnable");
 
             //再表示 edge, cefSharpblankを再表示
-            //[SSB_BTS#18027] 「ポータルサイト候補」が有効になりません
+            //「ポータルサイト候補」が有効になりません
             if(string.Compare(url, "about:blank") != 0 && this.SelectedItem != null)
             {
                 // The null check covers a tab whose content is not an AppContainerBase.
@@ -106,7 +106,7 @@ namespace FenvaNia
                 if (appWin != null && appWin.AppTye != AppType.BLANK)
                 {
                     //--------------------------------------------------------------
-                    //[SSB_BTS#18208] 使用上の注意を表示したときに徐々にポータルサイトが現れる
+                    //使用上の注意を表示したときに徐々にポータルサイトが現れる
                     appWin.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             // Navigation is queued on the tab's dispatcher instead of
@@ -343,7 +343,7 @@ namespace FenvaNia
                         this.GrobalInfo.AllowPrivateBookmark = false;
                     }
 
-                    //[SSB_BTS#18456] 「バブリーお気に入り」から「新規ページを開く際に表示するサイト」編集を使用可能
+                    //「バブリーお気に入り」から「新規ページを開く際に表示するサイト」編集を使用可能
                     if (this.GrobalInfo.PageNewTab == 0 || this.m_DefaultPolicy.commonpolicy.browser.browser14 == null)
                     {
                         // 新規タブを開く際のページ指定は「バブリーお気に入り」固定の為,
@@ -590,10 +590,10 @@ namespace FenvaNia
         /// </summary>
         public void CloseModalWindows()
         {
-            //[2017/08/25]UNE_BTS#14632 フィードバック表示状態で透過ダイアログを閉じると操作不能になる
+            //フィードバック表示状態で透過ダイアログを閉じると操作不能になる
             CloseChildWindow();
 
-            //[SSB_BTS#11972]画面上にダイヤログが表示されているときは、ダイヤログを全て閉じる。
+            //画面上にダイヤログが表示されているときは、ダイヤログを全て閉じる。
             AutomationElement ae = AutomationElement.FromHandle(Process.GetCurrentProcess().MainWindowHandle);
             // UI Automation may give no element for the process's main window handle, for example
             // when it is zero; there is nothing to close then.
@@ -649,10 +649,10 @@ namespace FenvaNia
             return (short)HIWORD(wParam);
         }
         //--------------------------------------------------------------
-        //[2017/05/30]UNE_BTS#12178　バージョンアップ確認の追加instant時処理を復活
+        //バージョンアップ確認の追加instant時処理を復活
         public event EventHandler<BackgroudLogoutTimerEventArgs> BackGroundTimerStart;
         //--------------------------------------------------------------
-        //[2017/08/31]UNE_BTS#14785　webp画像がプレビューできない問題
+        //webp画像がプレビューできない問題
         private bool OnRemoteCertificateValidationCallback(System.Object sender,
             X509Certificate certificate,
             X509Chain chain,

@@ -48,7 +48,7 @@ namespace SecureBrowserUserControl
         public string SrcFileName { get; set; }
         public string DirPath { get; set; }
 
-        //40018 1.5.0 ZIP新規追加
+        //ZIP新規追加
         private Visibility _CancelBtnVisible;
         public Visibility CancelBtnVisible
         {
@@ -128,7 +128,7 @@ namespace SecureBrowserUserControl
                 return this._UsePassVisible != Visibility.Visible || this._PassChecked == true;
             }
         }
-        //40016 1.5.0 ZIP圧縮形式選択機能追加
+        //ZIP圧縮形式選択機能追加
         //圧縮ファイル形式選択
         private bool? _UseZip20Checked = false;
         public bool? UseZip20Checked
@@ -274,7 +274,7 @@ namespace SecureBrowserUserControl
                     // or " . ".
                     if (this.IsDirectory)
                     {
-                        // 32005 1.2.0 フォルダ名が空白・ピリオドのみの場合はNG
+                        // フォルダ名が空白・ピリオドのみの場合はNG
                         string chkdir = this.FileName.Replace(".", "");
                         chkdir = chkdir.Replace(" ", "");
                         if (chkdir.Length == 0)
@@ -283,7 +283,7 @@ namespace SecureBrowserUserControl
                             return;
                         }
 
-                        // 40003 1.5.0 フォルダ名末尾にピリオド・空白だと追加できない問題修正
+                        // フォルダ名末尾にピリオド・空白だと追加できない問題修正
                         this.FileName = this.FileName.TrimEnd(this.TrimChar);
                     }
 

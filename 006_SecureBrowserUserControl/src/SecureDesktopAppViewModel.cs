@@ -17,10 +17,10 @@ namespace SecureBrowserUserControl
         /// </summary>
         public SecureDesktopAppViewModel()
         {
-            this.AppName = "SecureDesktop"; //40017 1.9.9
+            this.AppName = "SecureDesktop";
             // The scheme is set here in the constructor and set again in Init, so Init restores it
             // after base.Init runs.
-            this.Scheme = "ssg+splashtop"; // 40017 1.9.9 決め打ち修正
+            this.Scheme = "ssg+splashtop"; // 決め打ち修正
 
             this.DataList = new List<ApplicationServerInfo>();
             this.IsAppExist = false;
@@ -43,8 +43,8 @@ namespace SecureBrowserUserControl
         {
             base.Init();
 
-            this.AppName = "SecureDesktop"; //40017 1.9.9
-            this.Scheme = "ssg+splashtop"; // 40017 1.9.9 決め打ち修正
+            this.AppName = "SecureDesktop";
+            this.Scheme = "ssg+splashtop"; // 決め打ち修正
 
             // Clear keeps the same list instance, so earlier event args still point at it.
             this.DataList.Clear();

@@ -16,7 +16,7 @@ namespace SecureBrowserUserControl
         /// </summary>
         public SecureMailAppViewModel()
         {
-            this.AppName = "SecureMail"; // 40017 1.9.9 ハードコーディング修正
+            this.AppName = "SecureMail"; // ハードコーディング修正
             this.Scheme = "https";
 
             this.DataList = new List<ApplicationServerInfo>();
@@ -38,7 +38,7 @@ namespace SecureBrowserUserControl
             // AppName and Scheme are set after base.Init, so this app's values take effect over
             // whatever base.Init sets.
             base.Init();
-            this.AppName = "SecureMail"; // 40017 1.9.9 ハードコーディング
+            this.AppName = "SecureMail"; // ハードコーディング
             this.Scheme = "https";
             this.DataList.Clear();
         }

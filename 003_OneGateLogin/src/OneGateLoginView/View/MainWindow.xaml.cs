@@ -1,4 +1,4 @@
-// Stand-in for the launcher's sign-in screen, which is not in the first commit: this window only
+// Stand-in for the launcher's sign-in screen, which is not in these sources: this window only
 // shows the startup error handed to Main.ConfigureService. It neither signs in nor starts the browser.
 using System.Windows;
 
