@@ -332,16 +332,15 @@ namespace SecureBrowserUserControl
 
                 if (iWinInetHttpInfo != null)
                 {
-                    // BINDF_SILENTOPERATION is used here only as the number 4096, as the first
-                    // buffer size guess. The first QueryInfo call, with a null buffer, replaces it
-                    // with the required length.
-                    uint bufferLength = BINDF_SILENTOPERATION;
+                    // 4096 is the first buffer size guess. The first QueryInfo call, with a null
+                    // buffer, replaces it with the required length.
+                    uint bufferLength = 4096u;
                     uint flags = 0;
                     uint reserved = 0;
                     iWinInetHttpInfo.QueryInfo(HTTP_QUERY_RAW_HEADERS_CRLF, IntPtr.Zero, ref bufferLength, ref flags, ref reserved);
                     if (bufferLength <= 0)
                     {
-                        bufferLength = BINDF_SILENTOPERATION;
+                        bufferLength = 4096u;
                     }
                     IntPtr buffer = Marshal.AllocCoTaskMem((int)bufferLength);
                     if (iWinInetHttpInfo.QueryInfo(HTTP_QUERY_RAW_HEADERS_CRLF, buffer, ref bufferLength, ref flags, ref reserved) == (int)CONST_VALUES.S_OK)
