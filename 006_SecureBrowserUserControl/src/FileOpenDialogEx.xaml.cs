@@ -2254,9 +2254,9 @@ namespace SecureBrowserUserControl
         {
             if (e.EscapePressed)
             {
-                // DROP_UP - 1 is -1, below DROP_NORMAL, so the code after DoDragDrop in
+                // -1 is below DROP_NORMAL, so the code after DoDragDrop in
                 // dgBookmarkRow_PreviewMouseMove skips the move when Escape cancels the drag.
-                this.DropState = DROP_UP - 1;
+                this.DropState = -1;
                 e.Action = DragAction.Cancel;
             }
 
@@ -2428,19 +2428,19 @@ namespace SecureBrowserUserControl
             // second time.
             if (dragItem == null)
             {
-                DropState = DROP_UP - 1;
+                DropState = -1;
                 return;
             }
 
             var tdr = sender as DataGridRow;
             if (tdr == null)
             {
-                DropState = DROP_UP - 1;
+                DropState = -1;
                 return;
             }
             if (dragItem == tdr)
             {
-                DropState = DROP_UP - 1;
+                DropState = -1;
                 return;
             }
 
@@ -2470,7 +2470,7 @@ namespace SecureBrowserUserControl
                         if (indexDragItem == indexDragEnterItem)
                         {
                             // 同じ
-                            DropState = DROP_UP - 1;
+                            DropState = -1;
                             return;
                         }
                         else if (indexDragItem > indexDragEnterItem)
@@ -2493,21 +2493,21 @@ namespace SecureBrowserUserControl
                 }
             }
 
-            DropState = DROP_UP - 1;
+            DropState = -1;
         }
 
         private void tiBookmarkItem_Drop(object sender, DragEventArgs e)
         {
             if (dragItem == null)
             {
-                DropState = DROP_UP - 1;
+                DropState = -1;
                 return;
             }
 
             var tdr = sender as TreeViewItem;
             if (tdr == null)
             {
-                DropState = DROP_UP - 1;
+                DropState = -1;
                 return;
             }
 
@@ -2525,7 +2525,7 @@ namespace SecureBrowserUserControl
             // Marking the drop as handled stops it from bubbling on to parent TreeViewItems.
             // Otherwise each ancestor would insert the item again.
             e.Handled = true;
-            DropState = DROP_UP - 1;
+            DropState = -1;
         }
 
         private void dgBookmarkRow_DragOver(object sender, DragEventArgs e)
