@@ -897,7 +897,7 @@ namespace FenvaNia
                         if (GrobalInfo.AllowFileDownload)
                         {
                             //ファイル名を保存ダイアログ
-                            StringBuilder strbFileName = new StringBuilder(WM_MOUSEMOVE);
+                            StringBuilder strbFileName = new StringBuilder(512);
 
                             bool result = ShowSaveFileDialog(GrobalInfo.MainWindowHandle, FenvaNia.Properties.Resources.dlgComTitle,
                                 "All Files(*.*)|*.*||", fileName, null, strbFileName);
