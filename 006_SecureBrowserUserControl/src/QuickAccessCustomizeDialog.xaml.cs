@@ -227,9 +227,9 @@ namespace SecureBrowserUserControl
                 return;
             }
 
-            // DROP_UP - 1 equals DROP_NORMAL (0). Because of this, the mouse-move code after
-            // DoDragDrop falls back to using dragEnterItem.
-            DropState = DROP_UP - 1;
+            // With DROP_NORMAL the mouse-move code after DoDragDrop falls back to using
+            // dragEnterItem.
+            DropState = DROP_NORMAL;
 
             // Drag&Dropの操作順を取得する
             QuickAccessCustomizeViewModel qvm = DataContext as QuickAccessCustomizeViewModel;
