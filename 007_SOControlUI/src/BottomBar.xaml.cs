@@ -52,7 +52,7 @@ namespace SOControlUI
         public string pageDisplay
         {
             // currentPage is zero-based; index 0 of 12 pages shows as 1 of 12.
-            get { return _rscHandle.sprintf(_rscHandle.GetStringResource(736u), currentPage + 1, pageCount); }
+            get { return _rscHandle.sprintf(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_page_d_of_d), currentPage + 1, pageCount); }
         }
         private DateTime lastClickTime = DateTime.Now;
         private int clickCount = 0;
@@ -75,14 +75,14 @@ namespace SOControlUI
                 // With fewer than four version strings, the notice is shown instead.
                 if (versionStrings.Count >= 4)
                 {
-                    MessageBox.Show(_rscHandle.sprintf(_rscHandle.GetStringResource(814u),
+                    MessageBox.Show(_rscHandle.sprintf(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_version_format),
                         versionStrings[0], versionStrings[1], versionStrings[2], versionStrings[3]),
-                        _rscHandle.GetStringResource(815u));
+                        _rscHandle.GetStringResource((uint)ResourceStringIds.IDS_version_title));
                 }
                 else
                 {
-                    MessageBox.Show(_rscHandle.GetStringResource(665u),
-                        _rscHandle.GetStringResource(815u));
+                    MessageBox.Show(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_error),
+                        _rscHandle.GetStringResource((uint)ResourceStringIds.IDS_version_title));
                 }
             }
         }

@@ -97,7 +97,7 @@ namespace SOControlUI {
         /// loadData must run before setInitialValues, which searches cur_formats.
         /// </summary>
         private void populateDialog() {
-            twoPlacesDesc.Text = _rscHandle.GetStringResource(807u);
+            twoPlacesDesc.Text = _rscHandle.GetStringResource((uint)ResourceStringIds.IDS_two_decimal_places);
             loadData();
             setInitialValues();
             firstListBox.ItemsSource = cur_descriptions;

@@ -116,7 +116,7 @@ namespace SOControlUI {
         /// Data must load before setInitialValues, which looks up cur_formats and negRepListItems.
         /// </summary>
         private void populateDialog() {
-            twoPlacesDesc.Text = _rscHandle.GetStringResource(807u);
+            twoPlacesDesc.Text = _rscHandle.GetStringResource((uint)ResourceStringIds.IDS_two_decimal_places);
             loadData();
             setInitialValues();
             firstListBox.ItemsSource = cur_descriptions;

@@ -170,12 +170,12 @@ namespace SOControlUI
             // ItemsSource afterwards lets the SelectedIndex set earlier apply to the bound list.
             loadData();
             setInitialValues();
-            thousandDesc.Text = _rscHandle.GetStringResource(634);
-            scienttificDesc.Text = _rscHandle.GetStringResource(657);
+            thousandDesc.Text = _rscHandle.GetStringResource((uint)ResourceStringIds.IDS_create_new);
+            scienttificDesc.Text = _rscHandle.GetStringResource((uint)ResourceStringIds.IDS_edit_function);
 
             firstListBox.ItemsSource = desc_localized;
-            EditCancel.Content = _rscHandle.GetStringResource(610);
-            EditOK.Content = _rscHandle.GetStringResource(731);
+            EditCancel.Content = _rscHandle.GetStringResource((uint)ResourceStringIds.IDS_cancel);
+            EditOK.Content = _rscHandle.GetStringResource((uint)ResourceStringIds.IDS_OK);
         }
 
         private void firstListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -97,8 +97,8 @@ namespace SOControlUI
         }
         private void populateDialog()
         {   // column
-            thousandDesc.Text = _rscHandle.GetStringResource(803);
-            scienttificDesc.Text = _rscHandle.GetStringResource(765);
+            thousandDesc.Text = _rscHandle.GetStringResource((uint)ResourceStringIds.IDS_thousand_separator);
+            scienttificDesc.Text = _rscHandle.GetStringResource((uint)ResourceStringIds.IDS_scientific);
             // double update
             firstListBox.ItemsSource = leftListItems;
             secondListBox.ItemsSource = rightListItems;

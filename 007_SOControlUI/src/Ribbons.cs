@@ -22,16 +22,16 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> docFileRibbon = new List<ControlDesc>()
 		{
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(763), "icon_save", Commands.SAVE, new HiddenTester((Options opts, DocType docType) => { return !opts.editingEnabled || !opts.saveEnabled; })), // Save
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(761), "icon_save_as", Commands.SAVEAS, new HiddenTester((Options opts, DocType docType) => { return !opts.saveAsEnabled; })), // Save As
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(762), "icon_save_pdf", Commands.SAVEASPDF, new HiddenTester((Options opts, DocType docType) => { return !opts.saveAsPdfEnabled || docType == DocType.DocType_PDF; })), // Save As PDF
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(1012), "icon_pdf_export_as", Commands.EXPORT_PDF, new HiddenTester((Options opts, DocType docType) => { return !opts.pdfExportAsEnabled || docType != DocType.DocType_PDF; })), // Export File as PDF
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_save_upper), "icon_save", Commands.SAVE, new HiddenTester((Options opts, DocType docType) => { return !opts.editingEnabled || !opts.saveEnabled; })), // Save
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_save_as_upper), "icon_save_as", Commands.SAVEAS, new HiddenTester((Options opts, DocType docType) => { return !opts.saveAsEnabled; })), // Save As
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_save_pdf_upper), "icon_save_pdf", Commands.SAVEASPDF, new HiddenTester((Options opts, DocType docType) => { return !opts.saveAsPdfEnabled || docType == DocType.DocType_PDF; })), // Save As PDF
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_export_upper), "icon_pdf_export_as", Commands.EXPORT_PDF, new HiddenTester((Options opts, DocType docType) => { return !opts.pdfExportAsEnabled || docType != DocType.DocType_PDF; })), // Export File as PDF
 
 			new Separator(),
 
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(746), "icon_print", Commands.PRINT, new HiddenTester((Options opts, DocType docType) => { return !opts.printingEnabled; })), // Print
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(774), "icon_share", Commands.SHARE, new HiddenTester((Options opts, DocType docType) => { return !opts.shareEnabled; })), // Share
-            new IconOverTextButtonDesc(_rscHandle.GetStringResource(734), "icon_open_pdf_in", Commands.OPENINWEBAPP, new HiddenTester((Options opts, DocType docType) => { return !opts.openPdfInEnabled || docType != DocType.DocType_PDF; })), // Open File In
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_print_upper), "icon_print", Commands.PRINT, new HiddenTester((Options opts, DocType docType) => { return !opts.printingEnabled; })), // Print
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_share_upper), "icon_share", Commands.SHARE, new HiddenTester((Options opts, DocType docType) => { return !opts.shareEnabled; })), // Share
+            new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_open_pdf_in_upper), "icon_open_pdf_in", Commands.OPENINWEBAPP, new HiddenTester((Options opts, DocType docType) => { return !opts.openPdfInEnabled || docType != DocType.DocType_PDF; })), // Open File In
 		};
 
 		/// <summary>
@@ -40,10 +40,10 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> simpleFileRibbon = new List<ControlDesc>() // TXT viewer
 		{
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(673), "icon_first_page", Commands.MOVETOFIRSTPAGE, new HiddenTester((Options opts, DocType docType) => { return docType != DocType.DocType_TXT; })), // FirstPage
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(698), "icon_last_page", Commands.MOVETOLASTPAGE, new HiddenTester((Options opts, DocType docType) => { return docType != DocType.DocType_TXT; })), // LastPage
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_first_page_upper), "icon_first_page", Commands.MOVETOFIRSTPAGE, new HiddenTester((Options opts, DocType docType) => { return docType != DocType.DocType_TXT; })), // FirstPage
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_last_page_upper), "icon_last_page", Commands.MOVETOLASTPAGE, new HiddenTester((Options opts, DocType docType) => { return docType != DocType.DocType_TXT; })), // LastPage
 			new Separator(),
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(746), "icon_print", Commands.PRINT, new HiddenTester((Options opts, DocType docType) => { return !opts.printingEnabled; })), // Print
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_print_upper), "icon_print", Commands.PRINT, new HiddenTester((Options opts, DocType docType) => { return !opts.printingEnabled; })), // Print
 		};
 
 
@@ -75,12 +75,12 @@ namespace SOControlUI
 			new IconButtonDesc("icon_indent_text_left", 975, Commands.DECREASEINDENT, new HiddenTester(Tests.NotDoc)), // Decrease Indent
 			new IconButtonDesc("icon_indent_text_right", 976, Commands.INCREASEINDENT, new HiddenTester(Tests.NotDoc)), // Increase Indent
 
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(977), "icon_alignment", Commands.ALIGNMENTDIALOG, new HiddenTester(Tests.NotXls)), // Align...
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_alignment_upper), "icon_alignment", Commands.ALIGNMENTDIALOG, new HiddenTester(Tests.NotXls)), // Align...
 
 			new Separator(),
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(635), "icon_cut", Commands.CUT), // Cut
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(631), "icon_copy", Commands.COPY), // Copy
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(740), "icon_paste", Commands.PASTE), // Paste
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_cut_upper), "icon_cut", Commands.CUT), // Cut
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_copy_upper), "icon_copy", Commands.COPY), // Copy
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_paste_upper), "icon_paste", Commands.PASTE), // Paste
 		};
 
 
@@ -90,9 +90,9 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> docInsertRibbon = new List<ControlDesc>()
 		{
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(685), "icon_insert_image", Commands.INSERTIMAGE, new HiddenTester((Options opts, DocType docType) => { return !opts.imageInsertEnabled || docType == DocType.DocType_PDF; })), // Insert Image
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(741), "icon_insert_photo", Commands.INSERTPHOTO, new HiddenTester((Options opts, DocType docType) => { return !opts.photoInsertEnabled || docType == DocType.DocType_PDF; })), // Insert Photo
-            new IconOverTextButtonDesc(_rscHandle.GetStringResource(770), "icon_insert_shape", Commands.INSERTSHAPE, 
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_image_upper), "icon_insert_image", Commands.INSERTIMAGE, new HiddenTester((Options opts, DocType docType) => { return !opts.imageInsertEnabled || docType == DocType.DocType_PDF; })), // Insert Image
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_photo_upper), "icon_insert_photo", Commands.INSERTPHOTO, new HiddenTester((Options opts, DocType docType) => { return !opts.photoInsertEnabled || docType == DocType.DocType_PDF; })), // Insert Photo
+            new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_shape_upper), "icon_insert_shape", Commands.INSERTSHAPE, 
                 new HiddenTester(Tests.NotPpt)), // Insert Shape
 		};
 
@@ -105,24 +105,24 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> docReviewRibbon = new List<ControlDesc>()
 		{
-			new TwoIconToggleOverTextButtonDesc(_rscHandle.GetStringResource(806), "icon_toggle_off", "icon_toggle_on", Commands.TOGGLEEDITING, new HiddenTester(Tests.ReadOnly)), // Toggle On/Off Editing
-			new TwoIconToggleOverTextButtonDesc(_rscHandle.GetStringResource(778), "icon_toggle_off", "icon_toggle_on", Commands.TOGGLECHANGETRACKING), // Toggle On/Off Tracking
+			new TwoIconToggleOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_track_changes_upper), "icon_toggle_off", "icon_toggle_on", Commands.TOGGLEEDITING, new HiddenTester(Tests.ReadOnly)), // Toggle On/Off Editing
+			new TwoIconToggleOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_show_changes_upper), "icon_toggle_off", "icon_toggle_on", Commands.TOGGLECHANGETRACKING), // Toggle On/Off Tracking
 
 			new Separator(),
 
-			new IconOverTextButton2Desc(_rscHandle.GetStringResource(626), "icon_highlight", Commands.HIGHLIGHTALLCHANGES, new HiddenTester(Tests.ReadOnly)), // Highlight
-			new IconOverTextButton2Desc(_rscHandle.GetStringResource(641), "icon_delete", Commands.REMOVEALLHIGHLIGHTEDCHANGES, new HiddenTester(Tests.ReadOnly)), // Delete
+			new IconOverTextButton2Desc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_comment_upper), "icon_highlight", Commands.HIGHLIGHTALLCHANGES, new HiddenTester(Tests.ReadOnly)), // Highlight
+			new IconOverTextButton2Desc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_delete_upper), "icon_delete", Commands.REMOVEALLHIGHLIGHTEDCHANGES, new HiddenTester(Tests.ReadOnly)), // Delete
 
 			new Separator(new HiddenTester(Tests.ReadOnly)),
 
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(601), "icon_accept_change", Commands.ACCEPTCHANGE, new HiddenTester(Tests.ReadOnly)), // Accept
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(753), "icon_reject_change", Commands.REJECTCHANGE, new HiddenTester(Tests.ReadOnly)), // Reject
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(713), "icon_next_change", Commands.NEXTCHANGE), // Next
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(745), "icon_previous_change", Commands.PREVIOUSCHANGE), // Previous
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_accept_upper), "icon_accept_change", Commands.ACCEPTCHANGE, new HiddenTester(Tests.ReadOnly)), // Accept
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_reject_upper), "icon_reject_change", Commands.REJECTCHANGE, new HiddenTester(Tests.ReadOnly)), // Reject
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_next_upper), "icon_next_change", Commands.NEXTCHANGE), // Next
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_previous_upper), "icon_previous_change", Commands.PREVIOUSCHANGE), // Previous
 
 			new Separator(new HiddenTester(Tests.ReadOnly)),
 
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(606), "icon_author", Commands.SETUSERNAME, new HiddenTester(Tests.ReadOnly)), // New Author
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_author_upper), "icon_author", Commands.SETUSERNAME, new HiddenTester(Tests.ReadOnly)), // New Author
 		};
 
 
@@ -131,8 +131,8 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> docPagesRibbon = new List<ControlDesc>()
 		{
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(673), "icon_first_page", Commands.MOVETOFIRSTPAGE), // FirstPage
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(698), "icon_last_page", Commands.MOVETOLASTPAGE), // LastPage
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_first_page_upper), "icon_first_page", Commands.MOVETOFIRSTPAGE), // FirstPage
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_last_page_upper), "icon_last_page", Commands.MOVETOLASTPAGE), // LastPage
 		};
 
 
@@ -142,7 +142,7 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> pptFormatRibbon = new List<ControlDesc>()
 		{
-            new LabelDesc(_rscHandle.GetStringResource(769), Commands.MOREFORMATS),
+            new LabelDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_shape_and_line_upper), Commands.MOREFORMATS),
 
             new IconButtonDesc("icon_shape_color", 984, Commands.FORMAT_SHAPE_COLOR), // Format Shape
 			new IconButtonDesc("icon_line_color", 985, Commands.FORMAT_LINE_COLOR), // Line Color
@@ -151,7 +151,7 @@ namespace SOControlUI
 
 			new Separator(),
 
-			new LabelDesc(_rscHandle.GetStringResource(603), Commands.ARRANGE),
+			new LabelDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_arrange_upper), Commands.ARRANGE),
 			new IconButtonDesc("icon_arrange_back", 988, Commands.FORMAT_ARRANGE_BACK), // Send to Back
 			new IconButtonDesc("icon_arrange_backward", 989, Commands.FORMAT_ARRANGE_BACKWARD), // Send Backward
 			new IconButtonDesc("icon_arrange_forward", 990, Commands.FORMAT_ARRANGE_FORWARD), // Bring Forward
@@ -164,8 +164,8 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> pptSlidesRibbon = new List<ControlDesc>()
 		{
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(993), "icon_play_slideshow", Commands.PLAY_SLIDESHOW_FROM_BEGINNING), // Play From Beginning
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(994), "icon_play_slideshow", Commands.PLAY_SLIDESHOW_FROM_CURRENT), // Play From Current Slide
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_from_start), "icon_play_slideshow", Commands.PLAY_SLIDESHOW_FROM_BEGINNING), // Play From Beginning
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_current_slide), "icon_play_slideshow", Commands.PLAY_SLIDESHOW_FROM_CURRENT), // Play From Current Slide
 		};
 
 
@@ -175,17 +175,17 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> pdfAnnotateRibbon = new List<ControlDesc>()
 		{
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(684), "icon_highlight", Commands.COMMENTHIGHLIGHTER), // Highlighter
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_highlight_upper), "icon_highlight", Commands.COMMENTHIGHLIGHTER), // Highlighter
 			new Separator(),
 
-			new InkAnnotationControl(_rscHandle.GetStringResource(655)),
+			new InkAnnotationControl(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_draw_upper)),
 
 			new Separator(),
 
-			new OneIconToggleOverTextButtonDesc(_rscHandle.GetStringResource(721), "icon_note", Commands.COMMENTNOTE), // Note
+			new OneIconToggleOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_note_upper), "icon_note", Commands.COMMENTNOTE), // Note
 			new Separator(),
 
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(641), "icon_delete", Commands.COMMENTDELETE), // Delete
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_delete_upper), "icon_delete", Commands.COMMENTDELETE), // Delete
 		};
 
 
@@ -213,13 +213,13 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> xlsFormatRibbon = new List<ControlDesc>()
 		{
-			new LabelDesc(_rscHandle.GetStringResource(614), 50000),
+			new LabelDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_cell_width_upper), 50000),
 			new CellSizeControl(42064),
-            new LabelDesc(_rscHandle.GetStringResource(613), 50000),
+            new LabelDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_cell_height_upper), 50000),
 			new CellSizeControl(42067),
-			new IconOverTextButton3Desc(_rscHandle.GetStringResource(705), _rscHandle.GetStringResource(1011), "icon_merge_cells", 42070), // Toggle Merge Cells
+			new IconOverTextButton3Desc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_merge_cells_upper), _rscHandle.GetStringResource((uint)ResourceStringIds.IDS_unmerge_cells_upper), "icon_merge_cells", 42070), // Toggle Merge Cells
 			new Separator(),
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(729), "icon_number_format", 42071), // Number format
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_number_format_upper), "icon_number_format", 42071), // Number format
 		};
 
 
@@ -229,18 +229,18 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> xlsFormulaRibbon = new List<ControlDesc>()
 		{
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(607), "icon_formula_autosum", Commands.INSERT_FORMULA), // AutoSum
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_autosum_text), "icon_formula_autosum", Commands.INSERT_FORMULA), // AutoSum
 			new Separator(),
 
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(636), "icon_formula_date_time", Commands.GET_DATE_TIME_FORMULAS), // Date&Time Functions
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(658), "icon_formula_engineering", Commands.GET_ENGINEERING_FORMULAS), // Engineering Formulas
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(671), "icon_formula_financial", Commands.GET_FINANCIAL_FORMULAS), // Financial Formulas
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(688), "icon_formula_information", Commands.GET_INFORMATION_FORMULAS), // Information Formulas
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(702), "icon_formula_logical", Commands.GET_LOGICAL_FORMULAS), // Logical Formulas
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(703), "icon_formula_lookup", Commands.GET_LOOKUP_FORMULAS), // Lookup&Reference Formulas
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(704), "icon_formula_maths", Commands.GET_MATH_FORMULAS), // Math Formulas
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(783), "icon_formula_statistical", Commands.GET_STATISTICAL_FORMULAS), // Statistical Formulas
-			new IconOverTextButtonDesc(_rscHandle.GetStringResource(802), "icon_formula_text", Commands.GET_TEXT_FORMULAS), // Text Formulas
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_datetime_upper), "icon_formula_date_time", Commands.GET_DATE_TIME_FORMULAS), // Date&Time Functions
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_engineering_upper), "icon_formula_engineering", Commands.GET_ENGINEERING_FORMULAS), // Engineering Formulas
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_financial_upper), "icon_formula_financial", Commands.GET_FINANCIAL_FORMULAS), // Financial Formulas
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_information_upper), "icon_formula_information", Commands.GET_INFORMATION_FORMULAS), // Information Formulas
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_logical_upper), "icon_formula_logical", Commands.GET_LOGICAL_FORMULAS), // Logical Formulas
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_lookup_upper), "icon_formula_lookup", Commands.GET_LOOKUP_FORMULAS), // Lookup&Reference Formulas
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_maths_upper), "icon_formula_maths", Commands.GET_MATH_FORMULAS), // Math Formulas
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_statistical_upper), "icon_formula_statistical", Commands.GET_STATISTICAL_FORMULAS), // Statistical Formulas
+			new IconOverTextButtonDesc(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_text_upper), "icon_formula_text", Commands.GET_TEXT_FORMULAS), // Text Formulas
 		};
 	};
 	#endregion

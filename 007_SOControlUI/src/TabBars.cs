@@ -19,12 +19,12 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> docTabBar = new List<ControlDesc>()
 		{
-			new TabItem(_rscHandle.GetStringResource(791), Ribbons.docFileRibbon, null), // File
-			new TabItem(_rscHandle.GetStringResource(790), Ribbons.docEditRibbon, new HiddenTester(Tests.ReadOnly)), // Edit
-			new TabItem(_rscHandle.GetStringResource(796), Ribbons.docInsertRibbon, new HiddenTester(Tests.NonEmptyInsertTab)), // Insert
-			new TabItem(_rscHandle.GetStringResource(798), Ribbons.docReviewRibbon, new HiddenTester( // Review
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_file), Ribbons.docFileRibbon, null), // File
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_edit), Ribbons.docEditRibbon, new HiddenTester(Tests.ReadOnly)), // Edit
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_insert), Ribbons.docInsertRibbon, new HiddenTester(Tests.NonEmptyInsertTab)), // Insert
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_review), Ribbons.docReviewRibbon, new HiddenTester( // Review
                     (Options opts, DocType docType) => { return !opts.editingEnabled || !opts.trackChangesFeatureEnabled || docType != DocType.DocType_DOCX; })),
-			new TabItem(_rscHandle.GetStringResource(797), Ribbons.docPagesRibbon, null), // Page Navigation
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_pages), Ribbons.docPagesRibbon, null), // Page Navigation
 		};
 
 		/// <summary>
@@ -33,11 +33,11 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> pptTabBar = new List<ControlDesc>()
 		{
-			new TabItem(_rscHandle.GetStringResource(791), Ribbons.docFileRibbon, null), // File
-			new TabItem(_rscHandle.GetStringResource(790), Ribbons.docEditRibbon, new HiddenTester(Tests.ReadOnly)), // Edit
-			new TabItem(_rscHandle.GetStringResource(796), Ribbons.docInsertRibbon, new HiddenTester(Tests.ReadOnly)), // Insert
-            new TabItem(_rscHandle.GetStringResource(793), Ribbons.pptFormatRibbon, new HiddenTester(Tests.ReadOnly)), // Format
-			new TabItem(_rscHandle.GetStringResource(800), Ribbons.pptSlidesRibbon, null), // Slides
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_file), Ribbons.docFileRibbon, null), // File
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_edit), Ribbons.docEditRibbon, new HiddenTester(Tests.ReadOnly)), // Edit
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_insert), Ribbons.docInsertRibbon, new HiddenTester(Tests.ReadOnly)), // Insert
+            new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_format), Ribbons.pptFormatRibbon, new HiddenTester(Tests.ReadOnly)), // Format
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_slides), Ribbons.pptSlidesRibbon, null), // Slides
 		};
 
 		/// <summary>
@@ -46,9 +46,9 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> pdfTabBar = new List<ControlDesc>()
 		{
-			new TabItem(_rscHandle.GetStringResource(791), Ribbons.docFileRibbon, null), // File
-			new TabItem(_rscHandle.GetStringResource(789), Ribbons.pdfAnnotateRibbon, new HiddenTester(Tests.ReadOnly)), // Annotate
-			new TabItem(_rscHandle.GetStringResource(797), Ribbons.docPagesRibbon, null), // Page Navigation
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_file), Ribbons.docFileRibbon, null), // File
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_annotate), Ribbons.pdfAnnotateRibbon, new HiddenTester(Tests.ReadOnly)), // Annotate
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_pages), Ribbons.docPagesRibbon, null), // Page Navigation
 		};
 
 		/// <summary>
@@ -57,11 +57,11 @@ namespace SOControlUI
 		/// </summary>
 		static public List<ControlDesc> xlsTabBar = new List<ControlDesc>()
 		{
-			new TabItem(_rscHandle.GetStringResource(791), Ribbons.docFileRibbon, null), // File
-			new TabItem(_rscHandle.GetStringResource(790), Ribbons.docEditRibbon, new HiddenTester(Tests.ReadOnly)), // Edit
-			new TabItem(_rscHandle.GetStringResource(796), Ribbons.xlsInsertRibbon, new HiddenTester(Tests.ReadOnly)), // Insert
-            new TabItem(_rscHandle.GetStringResource(793), Ribbons.xlsFormatRibbon, new HiddenTester(Tests.ReadOnly)), // Format
-			new TabItem(_rscHandle.GetStringResource(794), Ribbons.xlsFormulaRibbon, new HiddenTester(Tests.ReadOnly)), // Formula
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_file), Ribbons.docFileRibbon, null), // File
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_edit), Ribbons.docEditRibbon, new HiddenTester(Tests.ReadOnly)), // Edit
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_insert), Ribbons.xlsInsertRibbon, new HiddenTester(Tests.ReadOnly)), // Insert
+            new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_format), Ribbons.xlsFormatRibbon, new HiddenTester(Tests.ReadOnly)), // Format
+			new TabItem(_rscHandle.GetStringResource((uint)ResourceStringIds.IDS_tab_formulas), Ribbons.xlsFormulaRibbon, new HiddenTester(Tests.ReadOnly)), // Formula
 		};
 	};
 }
