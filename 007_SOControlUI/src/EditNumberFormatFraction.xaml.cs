@@ -104,10 +104,10 @@ namespace SOControlUI
         private void populateDialog()
         {
             loadData();
-            // The selection is set before ItemsSource; it applies once the items are bound, and
-            // scrollIntoViews then shows it.
-            setInitialValues();
+            // The selection is set after ItemsSource, since a list box with no items rejects any
+            // SelectedIndex, and scrollIntoViews then shows it.
             firstListBox.ItemsSource = desc_localized;
+            setInitialValues();
             scrollIntoViews();
         }
         private void firstListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)

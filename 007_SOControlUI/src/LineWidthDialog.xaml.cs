@@ -70,11 +70,12 @@ namespace SOControlUI
         //--------------------------------------------------------------------
         private void populateDialog()
         {
-            // The initial selection is set before ItemsSource is assigned, and scrolling comes
-            // last so there is a selected item to scroll to.
+            // ItemsSource is assigned before the initial selection, since a list box with no
+            // items rejects any SelectedIndex. Scrolling comes last so there is a selected item
+            // to scroll to.
             loadData();
-            setInitialValues();
             firstListBox.ItemsSource = theFormats;
+            setInitialValues();
             scrollIntoViews();
         }
         #endregion
