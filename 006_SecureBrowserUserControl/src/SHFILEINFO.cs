@@ -10,7 +10,7 @@ namespace SecureBrowserUserControl
     public struct SHFILEINFO
     {
         public IntPtr hIcon;
-        public IntPtr iIcon;
+        public int iIcon;
         public uint dwAttributes;
 
         /// <summary>

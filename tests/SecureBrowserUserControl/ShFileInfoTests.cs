@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.InteropServices;
+using SecureBrowserUserControl;
+using Xunit;
+
+namespace SecureBrowser.Tests.SecureBrowserUserControl
+{
+    public class ShFileInfoTests
+    {
+        [Fact]
+        public void FieldsSitWhereTheShellWritesThem()
+        {
+            // The shell's struct: an icon handle, then a 4-byte icon index and 4-byte attributes.
+            Assert.Equal(IntPtr.Size, (int)Marshal.OffsetOf(typeof(SHFILEINFO), "dwAttributes") - 4);
+            Assert.Equal(IntPtr.Size + 8, (int)Marshal.OffsetOf(typeof(SHFILEINFO), "szDisplayName"));
+        }
+    }
+}
