@@ -555,7 +555,7 @@ namespace SecureBrowserUserControl {
 					if (!string.IsNullOrEmpty(pass))
 						inputPass = pass;
 				}
-				if (model.IsDirectory) {
+				if (model.IsDirectory && !string.IsNullOrEmpty(path)) {
 					path = Path.GetDirectoryName(path);
 				}
 			}
@@ -1410,6 +1410,11 @@ namespace SecureBrowserUserControl {
 				string fpass = "";
 				bool passwordAccepted = true;
 				for (int i = 0; i < zip.Entries.Count; i++) {
+					//解凍先の外へ出るエントリは中止
+					if (!SysUtil.CheckCVE202448510(path, zip[i].FileName, zip.FlattenFoldersOnExtract)) {
+						logger.WriteErrorLog("invalid entry.[{0}]", zip[i].FileName);
+						throw new NotSupportedException("invalid entry.");
+					}
 					if (isDir) {
 						if (!zip[i].FileName.StartsWith(baseCompareDirName) && !zip[i].FileName.StartsWith(baseCompareDirName.Replace("/", "\\")))
 							continue;
