@@ -500,20 +500,21 @@ namespace SecureBrowserUserControl
             foreach (var data in DefaultQuickAccessDataList)
             {
                 data.Visible = true;
-                // The DefaultQuickAccessDataList objects go in directly, not clones. Later edits
-                // in this dialog therefore change the default list too.
-                QuickAccessDataList.Add(data);
+                // Clones go in, so later edits in this dialog (reordering renumbers Order) leave
+                // the default list as it is for the next reset.
+                QuickAccessDataList.Add((QuickAccessDataViewModel)data.Clone());
             }
             //ブックマークからリンクを追加
             if (SaveDataList.Count > 0)
             {
                 // Saved bookmark links are added back in bookmark-tree order, not their earlier
                 // quick-access order. Links whose Uid is no longer in the tree are dropped.
-                // ResetOrder is not called here, so existing Order values stay as they are.
                 FindAddBookmarkData(BookmarkDataList, SaveDataList);
             }
             SaveDataList.Clear();
             SaveDataList = null;
+            //並び順をリセット
+            ResetOrder();
         }
 
         #endregion
@@ -934,7 +935,13 @@ namespace SecureBrowserUserControl
                                 catch
                                 {
                                     //2019.6.6 ごみ処理
-                                    File.Delete(iconPath);
+                                    try
+                                    {
+                                        File.Delete(iconPath);
+                                    }
+                                    catch
+                                    {
+                                    }
                                     trNode.ItemIcon = (BitmapImage)((FrameworkElement)View).TryFindResource("QaDfBk");
                                 }
                             }
@@ -1077,7 +1084,13 @@ namespace SecureBrowserUserControl
                             model.ItemIcon = (BitmapImage)((FrameworkElement)View).TryFindResource("QaDfBk");
 
                             //2019.6.6 ごみ処理
-                            File.Delete(iconPath);
+                            try
+                            {
+                                File.Delete(iconPath);
+                            }
+                            catch
+                            {
+                            }
                         }
                     }
                     else
