@@ -11,7 +11,7 @@ namespace SecureBrowser.Tests.SecureBrowserUserControl
         public void FieldsSitWhereTheShellWritesThem()
         {
             // The shell's struct: an icon handle, then a 4-byte icon index and 4-byte attributes.
-            Assert.Equal(IntPtr.Size, (int)Marshal.OffsetOf(typeof(SHFILEINFO), "dwAttributes") - 4);
+            Assert.Equal(IntPtr.Size + 4, (int)Marshal.OffsetOf(typeof(SHFILEINFO), "dwAttributes"));
             Assert.Equal(IntPtr.Size + 8, (int)Marshal.OffsetOf(typeof(SHFILEINFO), "szDisplayName"));
         }
     }
